@@ -1,0 +1,7 @@
+public class DialogTasksAccomplished : DialogBase
+{
+    public void OnClick()
+    {
+        Close();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public sealed class M3LevelNameAttribute : PropertyAttribute
+{
+    public M3LevelNameAttribute() { }
+}

@@ -1,0 +1,10 @@
+/*
+ * SponsorPay user connection type: wifi is 0, three_g is 1.
+ */
+namespace SponsorPay{
+	
+	public enum SPUserConnection{
+		wifi,
+		three_g
+	}
+}

@@ -1,0 +1,17 @@
+/*
+ * SponsorPay user ethnicity values; other is last here, at 8.
+ */
+namespace SponsorPay{
+	
+	public enum SPUserEthnicity{
+		asian,
+		black,
+		hispanic,
+		indian,
+		middle_eastern,
+		native_american,
+		pacific_islander,
+		white,
+		other
+	}
+}

@@ -1,0 +1,7 @@
+namespace TrueVK.Core
+{
+    /// <summary>
+    /// Response delegate
+    /// </summary>
+    public delegate void VKDelegate(IResponseVK response);
+}

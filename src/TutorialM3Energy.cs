@@ -1,0 +1,6 @@
+/// <summary>
+/// Tutorial for Energy.
+/// </summary>
+public class TutorialM3Energy : TutorialBase
+{
+}
