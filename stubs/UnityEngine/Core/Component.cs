@@ -1,0 +1,104 @@
+// Part of the stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (messages, coroutines, Invoke).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_GameObject;
+        internal bool m_Awoken;
+
+        public GameObject gameObject { get { return m_GameObject; } }
+        public Transform transform { get { return m_GameObject.transform; } }
+        public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
+        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+        public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
+
+        public virtual string DumpInfo() { return null; }
+
+        internal virtual void ResetClone() { m_Awoken = false; m_Destroyed = false; }
+
+        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+        public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
+        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> results) { m_GameObject.GetComponentsInChildren(results); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { m_GameObject.GetComponentsInChildren(includeInactive, results); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+        public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+
+        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+        public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+        internal bool m_EnabledNotified;
+        internal bool m_Started;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (m_Destroyed || !m_GameObject.activeInHierarchy) return;
+                if (value && !m_EnabledNotified) NotifyEnable(true);
+                else if (!value && m_EnabledNotified) NotifyEnable(false);
+            }
+        }
+        public bool isActiveAndEnabled { get { return m_Enabled && m_EnabledNotified && m_GameObject.activeInHierarchy; } }
+
+        internal void NotifyEnable(bool on)
+        {
+            m_EnabledNotified = on;
+            Engine.Send(this, on ? "OnEnable" : "OnDisable");
+            if (on && !m_Started) Engine.QueueStart(this);
+        }
+
+        internal override void ResetClone() { base.ResetClone(); m_EnabledNotified = false; m_Started = false; }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public bool useGUILayout { get; set; }
+
+        public static void print(object message) { Debug.Log(message); }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            IEnumerator routine = Engine.CallRoutine(this, methodName, value);
+            if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            return Engine.StartCoroutine(this, routine, methodName);
+        }
+        public void StopCoroutine(IEnumerator routine) { if (routine != null) Engine.StopCoroutines(this, routine); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.StopCoroutines(this, routine); }
+        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
+        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
+
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+    }
+}

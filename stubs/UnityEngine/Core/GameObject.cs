@@ -1,0 +1,206 @@
+// Part of the stand-in for the Unity engine: GameObject (components, activation, tags, layers, Find).
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public sealed class GameObject : Object
+    {
+        internal List<Component> m_Components = new List<Component>();
+        internal bool m_ActiveSelf = true;
+        internal bool m_DontDestroy;
+        internal string m_Tag = "Untagged";
+        internal int m_Layer;
+        internal Scene m_Scene;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            m_Scene = SceneManager.GetActiveScene();
+            m_Components.Add(new Transform { m_GameObject = this });
+            Engine.Register(new List<GameObject> { this });
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public Transform transform { get { return (Transform)m_Components[0]; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return m_ActiveSelf; } }
+        public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); } }
+        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+        public string tag { get { return m_Tag; } set { m_Tag = value; } }
+        public int layer { get { return m_Layer; } set { m_Layer = value; } }
+        public bool isStatic { get; set; }
+        public Scene scene { get { return m_Scene; } }
+        public bool CompareTag(string tag) { return m_Tag == tag; }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value || m_Destroyed) return;
+            bool was = activeInHierarchy;
+            m_ActiveSelf = value;
+            if (was != activeInHierarchy) NotifyActivation(!was);
+        }
+
+        internal void NotifyActivation(bool on)
+        {
+            if (on)
+            {
+                foreach (Component c in m_Components.ToArray())
+                {
+                    if (c.m_Destroyed || !m_ActiveSelf || !activeInHierarchy) return;
+                    if (!c.m_Awoken) { c.m_Awoken = true; Engine.Send(c, "Awake"); }
+                    if (c is Behaviour b && b.m_Enabled && !b.m_EnabledNotified && activeInHierarchy) b.NotifyEnable(true);
+                }
+            }
+            foreach (Transform t in transform.m_Children.ToArray())
+                if (t.gameObject.m_ActiveSelf && t.m_Parent == transform) t.gameObject.NotifyActivation(on);
+            if (!on)
+            {
+                foreach (Component c in m_Components.ToArray())
+                    if (c is Behaviour b && b.m_EnabledNotified) b.NotifyEnable(false);
+                foreach (Component c in m_Components)
+                    if (c is MonoBehaviour mb) Engine.StopCoroutines(mb, null);
+            }
+        }
+
+        internal void ResetClone()
+        {
+            m_DontDestroy = false;
+            m_Scene = SceneManager.GetActiveScene();
+            foreach (Component c in m_Components) c.ResetClone();
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (req != null && GetComponent(req) == null) AddComponent(req);
+            Component c;
+            if (type == typeof(Transform)) return transform;
+            if (type == typeof(RectTransform))
+            {
+                if (transform is RectTransform rt) return rt;
+                RectTransform r = new RectTransform();
+                r.ReplaceTransform(transform);
+                return r;
+            }
+            c = (Component)Activator.CreateInstance(type, true);
+            c.m_GameObject = this;
+            m_Components.Add(c);
+            if (activeInHierarchy)
+            {
+                c.m_Awoken = true;
+                Engine.Send(c, "Awake");
+                if (c is Behaviour b && b.m_Enabled && !c.m_Destroyed && activeInHierarchy) b.NotifyEnable(true);
+            }
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
+            return null;
+        }
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components) if (c.GetType().Name == type && !c.m_Destroyed) return c;
+            return null;
+        }
+        public T[] GetComponents<T>() { return Collect<T>(false, false, true); }
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+        public Component[] GetComponents(Type type) { return Array.ConvertAll(Collect<Component>(false, false, true, type), c => c); }
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { T[] all = Collect<T>(true, includeInactive, false); return all.Length > 0 ? all[0] : default(T); }
+        public Component GetComponentInChildren(Type type) { Component[] all = Collect<Component>(true, false, false, type); return all.Length > 0 ? all[0] : null; }
+        public T[] GetComponentsInChildren<T>() { return Collect<T>(true, false, true); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, true); }
+        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, false, true)); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, includeInactive, true)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect<Component>(true, includeInactive, true, type); }
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+        public Component GetComponentInParent(Type type)
+        {
+            for (Transform t = transform; t != null; t = t.m_Parent)
+                if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
+            return null;
+        }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            List<T> list = new List<T>();
+            for (Transform t = transform; t != null; t = t.m_Parent)
+                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        private T[] Collect<T>(bool children, bool includeInactive, bool all, Type type = null)
+        {
+            List<T> list = new List<T>();
+            Collect(this, type ?? typeof(T), children, includeInactive, all, list);
+            return list.ToArray();
+        }
+        private static void Collect<T>(GameObject go, Type type, bool children, bool includeInactive, bool all, List<T> list)
+        {
+            if (children && !includeInactive && !go.activeInHierarchy) return;
+            foreach (Component c in go.m_Components)
+                if (!c.m_Destroyed && type.IsInstanceOfType(c)) { list.Add((T)(object)c); if (!all) return; }
+            if (!children) return;
+            foreach (Transform t in go.transform.m_Children)
+            {
+                Collect(t.gameObject, type, true, includeInactive, all, list);
+                if (!all && list.Count > 0) return;
+            }
+        }
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool any = false;
+            foreach (Component c in m_Components.ToArray())
+                if (c is MonoBehaviour) any |= value == null ? Engine.Send(c, methodName) : Engine.Send(c, methodName, value);
+            if (!any && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (Component c in GetComponentsInChildren<MonoBehaviour>())
+                if (value == null) Engine.Send(c, methodName); else Engine.Send(c, methodName, value);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                foreach (GameObject go in Engine.AllObjects())
+                    if (go.transform.m_Parent == null && go.activeInHierarchy)
+                    {
+                        string path = name.TrimStart('/');
+                        int i = path.IndexOf('/');
+                        if (go.name == path.Substring(0, i)) { Transform t = go.transform.Find(path.Substring(i + 1)); if (t != null && t.gameObject.activeInHierarchy) return t.gameObject; }
+                    }
+                return null;
+            }
+            foreach (GameObject go in Engine.AllObjects()) if (go.name == name && go.activeInHierarchy) return go;
+            return null;
+        }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in Engine.AllObjects()) if (go.m_Tag == tag && go.activeInHierarchy) return go;
+            return null;
+        }
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            List<GameObject> list = new List<GameObject>();
+            foreach (GameObject go in Engine.AllObjects()) if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
+            return list.ToArray();
+        }
+    }
+}

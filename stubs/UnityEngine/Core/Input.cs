@@ -1,0 +1,78 @@
+// Part of the stand-in for the Unity engine: Input (pointer and keys set by the host for the next frame), KeyCode, Touch.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
+        public float pressure { get; set; }
+        public float maximumPossiblePressure { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly bool[] s_Held = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
+        private static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
+
+        public static Vector3 mousePosition { get; private set; }
+        public static bool touchPressureSupported { get { return false; } }
+        public static bool multiTouchEnabled { get; set; }
+        public static bool touchSupported { get { return false; } }
+        public static int touchCount { get { return 0; } }
+        public static Touch GetTouch(int index) { throw new UnityException("Index out of bounds."); }
+        public static Touch[] touches { get { return new Touch[0]; } }
+        public static bool anyKey { get { return s_Keys.Count > 0 || s_Held[0]; } }
+        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_Down[0]; } }
+
+        public static bool GetMouseButton(int button) { return s_Held[button]; }
+        public static bool GetMouseButtonDown(int button) { return s_Down[button]; }
+        public static bool GetMouseButtonUp(int button) { return s_Up[button]; }
+        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
+        public static float GetAxis(string axisName) { return 0f; }
+
+        internal static void BeginFrame()
+        {
+            for (int i = 0; i < 3; i++) s_Down[i] = s_Up[i] = false;
+            s_KeysDown.Clear();
+            s_KeysUp.Clear();
+        }
+        internal static void Reset()
+        {
+            BeginFrame();
+            for (int i = 0; i < 3; i++) s_Held[i] = false;
+            s_Keys.Clear();
+            mousePosition = Vector3.zero;
+        }
+        internal static void SetButton(int button, Vector2 pos, bool down)
+        {
+            mousePosition = new Vector3(pos.x, pos.y, 0f);
+            if (down) { s_Down[button] = !s_Held[button]; s_Held[button] = true; }
+            else { s_Up[button] = s_Held[button]; s_Held[button] = false; }
+        }
+        internal static void SetKey(KeyCode key, bool down)
+        {
+            if (down) { if (s_Keys.Add(key)) s_KeysDown.Add(key); }
+            else { s_Keys.Remove(key); s_KeysUp.Add(key); }
+        }
+    }
+}

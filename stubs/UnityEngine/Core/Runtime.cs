@@ -1,0 +1,227 @@
+// Part of the stand-in for the Unity engine: Time, Debug, Application, Screen, SystemInfo, LayerMask, Resources, assets, attributes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float s_TimeScale = 1f;
+        internal static float s_LevelLoadTime;
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static int frameCount { get; private set; }
+        public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Math.Max(0f, value); } }
+
+        internal static void Advance(float step)
+        {
+            frameCount++;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
+            deltaTime = step * s_TimeScale;
+            time += deltaTime;
+        }
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = s_LevelLoadTime = 0f;
+            frameCount = 0;
+            s_TimeScale = 1f;
+        }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return Engine.IsDebugBuild; } }
+        public static bool developerConsoleVisible { get; set; }
+
+        private static void Write(string prefix, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            Console.Out.WriteLine(prefix + text.Replace("\r", "").Replace("\n", " | "));
+        }
+        public static void Log(object message) { Write("", message); }
+        public static void Log(object message, Object context) { Write("", message); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+        public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogError(object message, Object context) { Write("Error: ", message); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
+        public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed: ", message); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
+        public static void Break() { }
+
+        private static string FirstFrame(Exception e)
+        {
+            string st = e.StackTrace ?? "";
+            int i = st.IndexOf('\n');
+            return (i < 0 ? st : st.Substring(0, i)).Trim();
+        }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, Chinese = 6, Unknown = 42 }
+
+    public static class Application
+    {
+        private static string s_DataPath;
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isMobilePlatform { get { return true; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string version { get; set; } = "1.0";
+        public static string identifier { get { return "com.game.app"; } }
+        public static string bundleIdentifier { get { return identifier; } }
+        public static string productName { get { return "Game"; } }
+        public static string unityVersion { get { return "2017.4"; } }
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static int targetFrameRate { get; set; } = 30;
+        public static bool runInBackground { get; set; }
+        public static string dataPath { get { return AppContext.BaseDirectory; } }
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+        public static string temporaryCachePath { get { return persistentDataPath; } }
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (s_DataPath == null)
+                {
+                    s_DataPath = Path.Combine(Path.GetTempPath(), "game-persistent-" + Environment.ProcessId);
+                    Directory.CreateDirectory(s_DataPath);
+                }
+                return s_DataPath;
+            }
+        }
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            Engine.Quit();
+            Engine.QuitRequested = true;
+        }
+    }
+
+    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+        public static float dpi { get; set; } = 320f;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+        public static bool fullScreen { get; set; } = true;
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
+        public static string deviceModel { get { return "Stand-in"; } }
+        public static string deviceName { get { return "Stand-in"; } }
+        public static string operatingSystem { get { return "Android OS (stand-in)"; } }
+        public static int systemMemorySize { get { return 2048; } }
+    }
+
+    public struct LayerMask
+    {
+        private static readonly List<string> s_Names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+        private int m_Mask;
+        public int value { get { return m_Mask; } set { m_Mask = value; } }
+        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+        public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
+
+        // Unknown layer names get the next free user layer, so a scene and the code that asks agree.
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName)) return -1;
+            int i = s_Names.IndexOf(layerName);
+            if (i >= 0) return i;
+            if (s_Names.Count >= 32) return -1;
+            s_Names.Add(layerName);
+            return s_Names.Count - 1;
+        }
+        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : ""; }
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
+            return mask;
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.Send(so, "Awake");
+            Engine.Send(so, "OnEnable");
+            return so;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_Bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; this.name = name; }
+        public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
+        public byte[] bytes { get { return m_Bytes; } }
+        public override string ToString() { return text; }
+    }
+
+    public static class Resources
+    {
+        public static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static Object Load(string path, Type type)
+        {
+            if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
+            string file = FindFile(path);
+            return file == null ? null : new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+        }
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<T> list = new List<T>();
+            string dir = Path.Combine(Root, path);
+            if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && Directory.Exists(dir))
+                foreach (string f in Directory.GetFiles(dir)) list.Add(new TextAsset(File.ReadAllBytes(f), Path.GetFileNameWithoutExtension(f)) as T);
+            return list.ToArray();
+        }
+        public static void UnloadAsset(Object asset) { }
+        public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
+
+        private static string FindFile(string path)
+        {
+            string full = Path.Combine(Root, path);
+            string dir = Path.GetDirectoryName(full), stem = Path.GetFileName(full);
+            if (!Directory.Exists(dir)) return null;
+            foreach (string f in Directory.GetFiles(dir))
+                if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
+            return null;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Part of the stand-in for the Unity engine: UnityEngine.SceneManagement (scenes are builds registered by the host).
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        private readonly string m_Name;
+        private readonly int m_Index;
+        internal Scene(string name, int index) { m_Name = name; m_Index = index; }
+        public string name { get { return m_Name ?? ""; } }
+        public int buildIndex { get { return m_Name == null ? -1 : m_Index; } }
+        public bool isLoaded { get { return m_Name != null; } }
+        public bool IsValid() { return m_Name != null; }
+        public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
+        public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
+        public override bool Equals(object o) { return o is Scene s && s == this; }
+        public override int GetHashCode() { return (m_Name ?? "").GetHashCode(); }
+    }
+
+    public static class SceneManager
+    {
+        internal static Scene s_Active = new Scene("", -1);
+        public static Scene GetActiveScene() { return s_Active; }
+        public static int sceneCount { get { return 1; } }
+        public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }
+        public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(Engine.SceneName(sceneBuildIndex)); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.RequestScene(sceneName); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.RequestScene(sceneName); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Engine.RequestScene(Engine.SceneName(sceneBuildIndex)); }
+    }
+}

@@ -1,0 +1,77 @@
+// Part of the stand-in for the Unity engine: coroutine handles and yield instructions.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour m_Owner;
+        internal IEnumerator m_Routine;
+        internal string m_Name;
+        internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+        internal object m_Wait;
+        internal float m_Until;
+        internal int m_Frame;
+        internal bool m_Done;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float m_Seconds;
+        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public void Reset() { }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        internal float m_Seconds;
+        private float m_Until = -1f;
+        public WaitForSecondsRealtime(float time) { m_Seconds = time; }
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (m_Until < 0) m_Until = Time.realtimeSinceStartup + m_Seconds;
+                return Time.realtimeSinceStartup < m_Until - 1e-5f;
+            }
+        }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly System.Func<bool> m_Predicate;
+        public WaitUntil(System.Func<bool> predicate) { m_Predicate = predicate; }
+        public override bool keepWaiting { get { return !m_Predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly System.Func<bool> m_Predicate;
+        public WaitWhile(System.Func<bool> predicate) { m_Predicate = predicate; }
+        public override bool keepWaiting { get { return m_Predicate(); } }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        private bool m_AllowSceneActivation = true;
+        public bool isDone { get; private set; }
+        public float progress { get { return isDone ? 1f : 0.9f; } }
+        public int priority { get; set; }
+        public bool allowSceneActivation { get { return m_AllowSceneActivation; } set { m_AllowSceneActivation = value; } }
+        public event System.Action<AsyncOperation> completed;
+        internal void Complete() { isDone = true; completed?.Invoke(this); }
+    }
+}
