@@ -26,7 +26,6 @@ namespace UnityEngine
         private static readonly Queue<Action> s_InputEvents = new Queue<Action>();
         private static string s_PendingScene;
         private static AsyncOperation s_PendingOp;
-        private static bool s_EndOfFrame;
 
         private class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Time; public float Rate; }
 
