@@ -58,7 +58,7 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
-                if (m_Destroyed || !m_GameObject.activeInHierarchy) return;
+                if (m_Destroyed || !m_GameObject.activeInHierarchy || (value && Engine.s_Deferring > 0)) return;
                 if (value && !m_EnabledNotified) NotifyEnable(true);
                 else if (!value && m_EnabledNotified) NotifyEnable(false);
             }

@@ -22,7 +22,8 @@ namespace UnityEngine
         private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         private static readonly List<string> s_SceneOrder = new List<string>();
-        private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
+        internal static int s_Deferring;
         private static readonly Queue<Action> s_InputEvents = new Queue<Action>();
         private static string s_PendingScene;
         private static AsyncOperation s_PendingOp;
@@ -45,14 +46,14 @@ namespace UnityEngine
                 if (go.m_Destroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (Component c in go.m_Components.ToArray())
-                    if (!c.m_Destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.m_Enabled)) yield return c;
+                    if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
             }
         }
 
         // ---- messages ----
         private static MethodInfo FindMethod(Type type, string name, int argc)
         {
-            string key = type.FullName + "." + name + "/" + argc;
+            var key = (type, name, argc);
             MethodInfo m;
             if (s_Methods.TryGetValue(key, out m)) return m;
             for (Type t = type; m == null && t != null && t != typeof(object); t = t.BaseType)
@@ -264,9 +265,21 @@ namespace UnityEngine
             s_Destroys.Clear();
             SceneManager.s_Active = new Scene(name, SceneIndex(name));
             Time.s_LevelLoadTime = Time.time;
-            s_Scenes[name]();
+            Build(s_Scenes[name]);
             SendToAll("OnLevelWasLoaded", SceneIndex(name));
             op?.Complete();
+        }
+
+        // Runs a build of objects as a scene load does: Awake and OnEnable come after the whole build, once its fields are set.
+        public static void Build(Action build)
+        {
+            int before = s_Objects.Count;
+            s_Deferring++;
+            try { build(); }
+            finally { s_Deferring--; }
+            if (s_Deferring > 0) return;
+            foreach (GameObject go in AllObjects())
+                if (go.transform.m_Parent == null && go.activeInHierarchy) go.NotifyActivation(true);
         }
 
         // ---- the frame ----

@@ -47,6 +47,7 @@ namespace UnityEngine
 
         internal void NotifyActivation(bool on)
         {
+            if (on && Engine.s_Deferring > 0) return;
             if (on)
             {
                 foreach (Component c in m_Components.ToArray())
@@ -92,7 +93,7 @@ namespace UnityEngine
             c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             m_Components.Add(c);
-            if (activeInHierarchy)
+            if (activeInHierarchy && Engine.s_Deferring == 0)
             {
                 c.m_Awoken = true;
                 Engine.Send(c, "Awake");

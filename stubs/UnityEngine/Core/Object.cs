@@ -199,7 +199,7 @@ namespace UnityEngine
                     Fix(boxed);
                     return boxed;
                 }
-                if ((t.Attributes & TypeAttributes.Serializable) != 0 && t.Namespace != "System" && !(t.Namespace ?? "").StartsWith("System."))
+                if (t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace != "System" && !(t.Namespace ?? "").StartsWith("System."))
                 {
                     object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
                     m_Map[v] = copy;

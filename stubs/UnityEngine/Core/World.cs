@@ -30,7 +30,7 @@ namespace UnityEngine
                 return first;
             }
         }
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
+        public static Camera[] allCameras { get { return Array.FindAll(Object.FindObjectsOfType<Camera>(), c => c.enabled); } }
         public static int allCamerasCount { get { return allCameras.Length; } }
 
         private float Z { get { return transform.position.z; } }
@@ -181,7 +181,7 @@ namespace UnityEngine
         {
             List<Collider2D> list = new List<Collider2D>();
             foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
-                if (Shapes.Usable(c, mask) && c.Contains(p)) list.Add(c);
+                if (c.enabled && Shapes.Usable(c, mask) && c.Contains(p)) list.Add(c);
             list.Sort((a, b) => a.transform.position.z.CompareTo(b.transform.position.z));
             return list;
         }
