@@ -1,0 +1,197 @@
+// Part of the stand-in for the Unity engine: the UI event system and the host's UI input.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnRectTransformDimensionsChange() { }
+
+        public virtual bool IsActive()
+        {
+            return enabled && gameObject.activeInHierarchy;
+        }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position;
+        public Vector2 pressPosition;
+        public int pointerId;
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+    public class EventSystem : UIBehaviour
+    {
+        private static readonly List<EventSystem> s_systems = new List<EventSystem>();
+        private GameObject m_selected;
+
+        public static EventSystem current
+        {
+            get
+            {
+                s_systems.RemoveAll(x => x == null);
+                return s_systems.Count > 0 ? s_systems[0] : null;
+            }
+        }
+
+        public GameObject currentSelectedGameObject
+        {
+            get { return m_selected; }
+        }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            m_selected = selected;
+        }
+
+        protected override void OnEnable()
+        {
+            s_systems.Add(this);
+        }
+
+        protected override void OnDisable()
+        {
+            s_systems.Remove(this);
+        }
+
+        public bool IsPointerOverGameObject()
+        {
+            return UIInput.IsPointerOverUI;
+        }
+
+        // Every active raycast target whose rect holds the point and whose raycast filters (on it and its parents) let it through.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            foreach (var graphic in FindObjectsOfType<UI.Graphic>())
+            {
+                var rt = graphic.transform as RectTransform;
+                if (!graphic.raycastTarget || !graphic.IsActive() || rt == null
+                    || !RectTransformUtility.RectangleContainsScreenPoint(rt, eventData.position, null))
+                {
+                    continue;
+                }
+                bool valid = true;
+                for (Transform t = rt; t != null && valid; t = t.parent)
+                {
+                    foreach (var component in t.GetComponents<Component>())
+                    {
+                        var filter = component as ICanvasRaycastFilter;
+                        var behaviour = component as Behaviour;
+                        valid &= filter == null || (behaviour != null && !behaviour.enabled) || filter.IsRaycastLocationValid(eventData.position, null);
+                    }
+                }
+                if (valid)
+                {
+                    raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject });
+                }
+            }
+        }
+    }
+
+    // Host-facing: a UI click or long press on an object, as the pointer would give it through the event system.
+    public static class UIInput
+    {
+        private static int s_overFrom = -1;
+        private static int s_overUntil = -1;
+
+        internal static bool IsPointerOverUI
+        {
+            get { return Time.frameCount >= s_overFrom && Time.frameCount <= s_overUntil; }
+        }
+
+        public static void Click(GameObject go)
+        {
+            var data = Press(go);
+            if (data != null)
+            {
+                Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+                Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            }
+        }
+
+        public static void Hold(GameObject go)
+        {
+            var data = Press(go);
+            if (data != null)
+            {
+                s_overUntil = int.MaxValue;
+                Engine.Run(1.5f);
+                MarkOver();
+                Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            }
+        }
+
+        // Pointer down on the object; null when there is no enabled event system or the object is hidden.
+        private static PointerEventData Press(GameObject go)
+        {
+            var eventSystem = EventSystem.current;
+            if (eventSystem == null || go == null || !go.activeInHierarchy)
+            {
+                return null;
+            }
+            MarkOver();
+            var selectable = go.GetComponentInParent<UI.Selectable>();
+            eventSystem.SetSelectedGameObject(selectable != null && selectable.IsActive() && selectable.IsInteractable() ? selectable.gameObject : null);
+            var data = new PointerEventData(eventSystem);
+            data.position = data.pressPosition = go.transform.position;
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            return data;
+        }
+
+        private static void MarkOver()
+        {
+            s_overFrom = Time.frameCount;
+            s_overUntil = Time.frameCount + 1;
+        }
+
+        // The event goes to the enabled handlers on the nearest object, from this one up through its parents, that has any.
+        private static void Send<T>(GameObject go, Action<T> call) where T : class
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                var handlers = new List<T>();
+                foreach (var component in t.GetComponents<Component>())
+                {
+                    var behaviour = component as Behaviour;
+                    if (component is T && (behaviour == null || (behaviour.enabled && behaviour.gameObject.activeInHierarchy)))
+                    {
+                        handlers.Add(component as T);
+                    }
+                }
+                if (handlers.Count > 0)
+                {
+                    handlers.ForEach(call);
+                    return;
+                }
+            }
+        }
+    }
+}
