@@ -1,6 +1,7 @@
 // Part of the stand-in for the Unity engine: UnityEvent and UnityAction.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
 {
@@ -10,10 +11,10 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        // Listeners wired as in the editor's inspector (the host's scene content adds them); runtime listeners follow.
+        // Listeners wired as in the editor's inspector (the host's scene content adds them) are copied by Instantiate;
+        // runtime listeners are kept outside the object, so a copy starts without them.
+        private static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> s_calls = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
         private List<Delegate> m_persistentCalls = new List<Delegate>();
-        [NonSerialized]
-        private List<Delegate> m_calls = new List<Delegate>();
 
         public int GetPersistentEventCount()
         {
@@ -27,7 +28,7 @@ namespace UnityEngine.Events
 
         private List<Delegate> Calls
         {
-            get { return m_calls ?? (m_calls = new List<Delegate>()); }
+            get { return s_calls.GetValue(this, x => new List<Delegate>()); }
         }
 
         protected void AddCall(Delegate call, bool persistent)
