@@ -1,0 +1,30 @@
+// Part of the stand-in for the Unity engine: an axis-aligned box.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            this.size = size;
+        }
+
+        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2; } }
+        public Vector3 min { get { return center - extents; } }
+        public Vector3 max { get { return center + extents; } }
+
+        public bool Contains(Vector3 p)
+        {
+            Vector3 lo = min, hi = max;
+            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
+        }
+
+        public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
+    }
+}
