@@ -1,0 +1,37 @@
+// Part of the stand-in for the Unity engine: audio mixers keep their exposed parameters and current snapshot; no output.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> m_values = new Dictionary<string, float>();
+
+        public AudioMixerSnapshot currentSnapshot { get; internal set; }
+
+        public bool SetFloat(string name, float value)
+        {
+            m_values[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value) { return m_values.TryGetValue(name, out value); }
+        public bool ClearFloat(string name) { return m_values.Remove(name); }
+    }
+
+    public class AudioMixerSnapshot : Object
+    {
+        public AudioMixerSnapshot(AudioMixer audioMixer)
+        {
+            this.audioMixer = audioMixer;
+        }
+
+        public AudioMixer audioMixer { get; private set; }
+
+        public void TransitionTo(float timeToReach)
+        {
+            if (audioMixer != null)
+                audioMixer.currentSnapshot = this;
+        }
+    }
+}
