@@ -44,8 +44,6 @@ namespace UnityEngine
         public Ray ViewportPointToRay(Vector3 p) { return ScreenPointToRay(ViewportToScreenPoint(p)); }
     }
 
-    public class GUILayer : Behaviour { }
-
     public struct Ray
     {
         public Vector3 origin { get; set; }
