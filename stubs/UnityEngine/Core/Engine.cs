@@ -228,7 +228,7 @@ namespace UnityEngine
                 if (i.Owner.m_Destroyed) { s_Invokes.Remove(i); continue; }
                 if (Time.time < i.Time - 1e-5f || !s_Invokes.Contains(i)) continue;
                 if (i.Rate > 0) i.Time += i.Rate; else s_Invokes.Remove(i);
-                if (i.Owner.m_GameObject.activeInHierarchy && i.Owner.m_Enabled) Send(i.Owner, i.Method);
+                if (i.Owner.m_GameObject.activeInHierarchy) Send(i.Owner, i.Method);
             }
         }
 

@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public int GetInstanceID() { return m_InstanceId; }
         public override int GetHashCode() { return m_InstanceId; }
-        public override bool Equals(object other) { return other is Object o ? this == o : (other == null && m_Destroyed); }
+        public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         private static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }

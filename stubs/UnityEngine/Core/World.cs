@@ -10,7 +10,8 @@ namespace UnityEngine
     {
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float aspect { get { return (float)Screen.width / Screen.height; } set { } }
+        private float m_Aspect;
+        public float aspect { get { return m_Aspect > 0 ? m_Aspect : (float)Screen.width / Screen.height; } set { m_Aspect = value; } }
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public float fieldOfView { get; set; } = 60f;
