@@ -27,7 +27,7 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100;
 
         public Bounds bounds
         {

@@ -45,7 +45,7 @@ namespace UnityEngine
 
         protected override Bounds LocalBounds { get { return sprite != null ? sprite.bounds : new Bounds(Vector3.zero, Vector3.zero); } }
 
-        public override string DumpInfo() { return sprite != null && enabled ? sprite.name : null; }
+        public override string DumpInfo() { return sprite != null && enabled && sprite.name != "" ? sprite.name : null; }
     }
 
     public class MeshFilter : Component
