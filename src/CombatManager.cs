@@ -567,7 +567,7 @@ public class CombatManager : MonoBehaviour
 			while(--j >= 0)
 			{
 				var enemy = m_enemies.transform.GetChild(j).GetComponent<CombatEnemy>();
-				if (enemy.CurrentState != CombatEnemy.State.NoCommands)
+				if (enemy.CurrentState != CombatEnemy.State.Idle)
 				{
 					ready = false;
 					break;

@@ -204,7 +204,7 @@ public class DialogBuyGift : DialogIapAutoOffer
 
 	void SendAnalyticsShopOpen()
 	{
-		AnalyticsManager.Instance.Talrinix.ShopOpenEvent(ShopId);
+		AnalyticsManager.Instance.Herocraft.ShopOpenEvent(ShopId);
 		AnalyticsManager.Instance.GameAnalytics.ShopOpenDesignEvent(ShopId);
 	}
 

@@ -453,7 +453,7 @@ public class DialogController : MonoBehaviour
 
     private void SendAnalyticsLevelEnd(string hcEndResult, GA_Progression.GAProgressionStatus gaEndResult)
     {
-        AnalyticsManager.Instance.Talrinix.LocationEndEvent(GameManager.Instance.CurrentLocation, hcEndResult);
+        AnalyticsManager.Instance.Herocraft.LocationEndEvent(GameManager.Instance.CurrentLocation, hcEndResult);
         AnalyticsManager.Instance.GameAnalytics.LocationProgressionEvent(GameManager.Instance.CurrentLocation, gaEndResult);
     }
 }

@@ -35,7 +35,7 @@ public class DialogGameOffer : DialogBase
       {
         GamePlayer.Instance.Coins += this.OfferInfo.Reward;
 
-        AnalyticsManager.Instance.Talrinix.ResourceEvent(TalrinixProvider.ResourceFlowTypes.Source, this.OfferInfo.GameNameId, GameData.ResourceCurrencies.Coins, (int)this.OfferInfo.Reward);
+        AnalyticsManager.Instance.Herocraft.ResourceEvent(HerocraftProvider.ResourceFlowTypes.Source, this.OfferInfo.GameNameId, GameData.ResourceCurrencies.Coins, (int)this.OfferInfo.Reward);
         AnalyticsManager.Instance.GameAnalytics.ResourceEvent(
             GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSource,
             GameData.ResourceCurrencies.Coins, (int)this.OfferInfo.Reward,

@@ -33,7 +33,7 @@ public class DialogNotEnoughParams : DialogBase
       m_onClose += () =>
         {
           var dialog = DialogManager.Instance.GetDialog<DialogAddLives>();
-          dialog.UpdateData();
+          dialog.UpdateData(string.Empty);
           dialog.Open(null);
         };
 

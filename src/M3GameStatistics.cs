@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using MatchItemParams;
+using static MatchItemParams;
 
 using ZExtra.SVars;
 

@@ -1,27 +1,9 @@
 /*
- * Holds per-level match-3 data: time limit, base price and a set of loot tables giving gold, gem
- * chance, progress, resource drop chances and booster drops.
+ * Holds per-level match-3 data: time limit, base price and the loot lists (LootList components)
+ * a won level draws its found items from.
  */
 using System;
 using UnityEngine;
-
-[Serializable]
-public class LootList
-{
-
-    public int gold = 0;
-    public float gemChance = 0.01f;
-
-    [Header("Progress")]
-    public int progress = 0;
-
-    [Header("Resources")]
-    public Resource[] resources;
-    public float[] resourceChances;
-
-    [Header("DropBoosters")]
-    public BoosterDropInfo[] boosterDropInfos;
-}
 
 public class M3Level : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MatchItemParams;
+using static MatchItemParams;
 
 public class ResIconSetter : MonoBehaviour
 {

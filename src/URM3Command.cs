@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MatchItemParams;
+using static MatchItemParams;
 
 /// <summary>
 /// Base class for undoredo command.

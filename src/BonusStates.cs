@@ -1,0 +1,9 @@
+/// <summary>
+/// The state of a daily bonus day.
+/// </summary>
+public enum BonusStates
+{
+    Locked,
+    Available,
+    Recieved
+}
