@@ -167,9 +167,8 @@ public static class CameraExtensions
     public static Vector2 WorldToAnchoredPosition(this Camera camera, Vector3 worldPosition, Canvas canvas)
     {
         Vector3 screenPoint = camera.WorldToScreenPoint(worldPosition);
-        Camera canvasCamera = canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
         Vector2 localPoint;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, screenPoint, canvasCamera, out localPoint);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, screenPoint, canvas.worldCamera, out localPoint);
         return localPoint;
     }
 }
