@@ -59,7 +59,7 @@ namespace Host
                 "m_mobileAppTracking", Go("MobileAppTracking", go).Add<MobileAppTrackingProvider>(),
                 "m_herocraft", Go("Herocraft", go).Add<HerocraftProvider>(),
                 "m_gameAnalytics", Go("GameAnalytics", go).Add<GameAnalyticsProvider>()));
-            Manager<AdvertisingManager>("AdvertisingManager", go => Go("Fyber", go).Add<FyberProvider>());
+            Manager<AdvertisingManager>("AdvertisingManager", go => go.Add<FyberProvider>());
             Manager<PaymentManager>("PaymentManager", null);
             Manager<AchievementsManager>("AchievementsManager", null);
             Manager<DialogManager>("DialogManager", Dialogs.Build);

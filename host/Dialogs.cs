@@ -273,14 +273,10 @@ namespace Host
             {
                 Btn(root, "Button" + h, d, "On" + h, null, "ID_" + h.ToUpperInvariant());
             }
-            var mixer = AudioManagerMixer();
+            var mixer = AudioManager.Instance.MasterMixer;
             return d.Set("toMainMenuButton", root.Find("ButtonMainMenu").gameObject, "toMainMenuText", root.Find("ButtonMainMenu/Text").GetComponent<Text>(),
-                "m_buttonsRoot", root, "m_openMixer", mixer.FindSnapshot("Paused"), "m_normalMixer", mixer.FindSnapshot("Normal"));
-        }
-
-        static AudioMixer AudioManagerMixer()
-        {
-            return AudioManager.Instance.MasterMixer;
+                "m_buttonsRoot", root, "m_openMixer", new AudioMixerSnapshot(mixer) { name = "Paused" },
+                "m_normalMixer", new AudioMixerSnapshot(mixer) { name = "Normal" });
         }
 
         static DialogBase Popup()
