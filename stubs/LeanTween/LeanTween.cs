@@ -193,8 +193,7 @@ public static class LeanTween
     public static LTDescr rotateZ(GameObject target, float to, float time)
     {
         Transform t = target.transform;
-        Quaternion q = t.localRotation;
-        float z = 2f * Mathf.Atan2(q.z, q.w) * Mathf.Rad2Deg;
+        float z = t.localRotation.eulerAngles.z;
         return Add(target, time, null, v => t.localRotation = Quaternion.Euler(0f, 0f, v.x), new Vector3(to, 0f, 0f))
             .setFrom(new Vector3(z, 0f, 0f));
     }
