@@ -66,6 +66,14 @@ namespace UnityEngine
     {
     }
 
+    public class GUIText : Behaviour
+    {
+        public string text { get; set; } = "";
+        public Color color { get; set; } = Color.white;
+
+        public override string DumpInfo() { return text; }
+    }
+
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
