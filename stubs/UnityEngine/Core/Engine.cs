@@ -19,7 +19,6 @@ namespace UnityEngine
         private static readonly List<Behaviour> s_PendingStarts = new List<Behaviour>();
         private static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         private static readonly List<string> s_SceneOrder = new List<string>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -27,8 +26,6 @@ namespace UnityEngine
         private static readonly Queue<Action> s_InputEvents = new Queue<Action>();
         private static string s_PendingScene;
         private static AsyncOperation s_PendingOp;
-
-        private class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Time; public float Rate; }
 
         // ---- registry ----
         internal static void Register(List<GameObject> gos) { s_Objects.AddRange(gos); }
@@ -116,7 +113,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 if (c is Behaviour b && b.m_EnabledNotified) b.NotifyEnable(false);
-                if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) { StopCoroutines(mb, null); }
                 if (c.m_Awoken) Send(c, "OnDestroy");
                 c.m_GameObject.m_Components.Remove(c);
                 c.m_Destroyed = true;
@@ -131,7 +128,7 @@ namespace UnityEngine
             foreach (Transform child in go.transform.m_Children.ToArray()) DestroyGameObject(child.gameObject, false);
             foreach (Component c in go.m_Components.ToArray())
             {
-                if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) { StopCoroutines(mb, null); }
                 if (c.m_Awoken) Send(c, "OnDestroy");
                 c.m_Destroyed = true;
             }
@@ -214,24 +211,6 @@ namespace UnityEngine
                 if (!co.m_Done && Ready(co, endOfFrame)) Advance(co);
         }
 
-        // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate)
-        {
-            s_Invokes.Add(new InvokeEntry { Owner = mb, Method = method, Time = Time.time + time, Rate = rate });
-        }
-        internal static void CancelInvoke(MonoBehaviour mb, string method) { s_Invokes.RemoveAll(i => i.Owner == (object)mb && (method == null || i.Method == method)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) { return s_Invokes.Exists(i => i.Owner == (object)mb && (method == null || i.Method == method)); }
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry i in s_Invokes.ToArray())
-            {
-                if (i.Owner.m_Destroyed) { s_Invokes.Remove(i); continue; }
-                if (Time.time < i.Time - 1e-5f || !s_Invokes.Contains(i)) continue;
-                if (i.Rate > 0) i.Time += i.Rate; else s_Invokes.Remove(i);
-                if (i.Owner.m_GameObject.activeInHierarchy) Send(i.Owner, i.Method);
-            }
-        }
-
         // ---- scenes ----
         public static void RegisterScene(string name, Action build)
         {
@@ -264,7 +243,6 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy) DestroyGameObject(go, true);
             s_Destroys.Clear();
             SceneManager.s_Active = new Scene(name, SceneIndex(name));
-            Time.s_LevelLoadTime = Time.time;
             Build(s_Scenes[name]);
             SendToAll("OnLevelWasLoaded", SceneIndex(name));
             op?.Complete();
@@ -300,7 +278,6 @@ namespace UnityEngine
                 if (s_PendingStarts.TrueForAll(b => !b.m_EnabledNotified)) break;
             }
             SendStarted("Update");
-            RunInvokes();
             RunCoroutines(false);
             Tweens?.Invoke();
             SendStarted("LateUpdate");
@@ -332,7 +309,6 @@ namespace UnityEngine
             s_PendingStarts.Clear();
             s_Destroys.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_InputEvents.Clear();
             s_PendingScene = null;
             s_PendingOp = null;

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -30,10 +29,8 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); } }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
-        public bool isStatic { get; set; }
         public Scene scene { get { return m_Scene; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
 
@@ -108,14 +105,9 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components) if (c.GetType().Name == type && !c.m_Destroyed) return c;
-            return null;
-        }
         public T[] GetComponents<T>() { return Collect<T>(false, false, true); }
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) { return Array.ConvertAll(Collect<Component>(false, false, true, type), c => c); }
+        
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { T[] all = Collect<T>(true, includeInactive, false); return all.Length > 0 ? all[0] : default(T); }
         public Component GetComponentInChildren(Type type) { Component[] all = Collect<Component>(true, false, false, type); return all.Length > 0 ? all[0] : null; }
@@ -130,13 +122,6 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.m_Parent)
                 if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
             return null;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = transform; t != null; t = t.m_Parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
         }
 
         private T[] Collect<T>(bool children, bool includeInactive, bool all, Type type = null)
@@ -156,23 +141,6 @@ namespace UnityEngine
                 Collect(t.gameObject, type, true, includeInactive, all, list);
                 if (!all && list.Count > 0) return;
             }
-        }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (Component c in m_Components.ToArray())
-                if (c is MonoBehaviour) any |= value == null ? Engine.Send(c, methodName) : Engine.Send(c, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in GetComponentsInChildren<MonoBehaviour>())
-                if (value == null) Engine.Send(c, methodName); else Engine.Send(c, methodName, value);
         }
 
         public static GameObject Find(string name)

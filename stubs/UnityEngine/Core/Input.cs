@@ -5,24 +5,18 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
     }
@@ -34,13 +28,8 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
         public static bool touchPressureSupported { get { return false; } }
-        public static bool multiTouchEnabled { get; set; }
-        public static bool touchSupported { get { return false; } }
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { throw new UnityException("Index out of bounds."); }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static bool anyKey { get { return s_Keys.Count > 0 || s_Held[0]; } }
-        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_Down[0]; } }
 
         public static bool GetMouseButton(int button) { return s_Held[button]; }
         public static bool GetMouseButtonDown(int button) { return s_Down[button]; }
@@ -48,7 +37,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
-        public static float GetAxis(string axisName) { return 0f; }
 
         internal static void BeginFrame()
         {

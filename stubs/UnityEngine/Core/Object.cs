@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -16,7 +15,6 @@ namespace UnityEngine
         private string m_Name = "";
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_InstanceId; }
         public override int GetHashCode() { return m_InstanceId; }
@@ -41,7 +39,6 @@ namespace UnityEngine
         }
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -61,7 +58,6 @@ namespace UnityEngine
             foreach (Object o in Engine.FindObjects(typeof(T))) list.Add((T)o);
             return list.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.FindObjects(type)).ToArray(); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }

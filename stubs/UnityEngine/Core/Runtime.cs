@@ -8,15 +8,11 @@ namespace UnityEngine
     public static class Time
     {
         private static float s_TimeScale = 1f;
-        internal static float s_LevelLoadTime;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Math.Max(0f, value); } }
 
@@ -30,18 +26,16 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = s_LevelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             s_TimeScale = 1f;
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
         public static bool isDebugBuild { get { return Engine.IsDebugBuild; } }
-        public static bool developerConsoleVisible { get; set; }
 
         private static void Write(string prefix, object message)
         {
@@ -55,17 +49,9 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed: ", message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void Break() { }
 
         private static string FirstFrame(Exception e)
         {
@@ -77,7 +63,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, Chinese = 6, Unknown = 42 }
 
     public static class Application
     {
@@ -88,16 +73,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version { get; set; } = "1.0";
-        public static string identifier { get { return "com.game.app"; } }
-        public static string bundleIdentifier { get { return identifier; } }
-        public static string productName { get { return "Game"; } }
-        public static string unityVersion { get { return "2017.4"; } }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
         public static string persistentDataPath
         {
             get
@@ -120,25 +95,12 @@ namespace UnityEngine
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
     public static class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 320f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; } = true;
-    }
-
-    public static class SystemInfo
-    {
-        public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
-        public static string deviceModel { get { return "Stand-in"; } }
-        public static string deviceName { get { return "Stand-in"; } }
-        public static string operatingSystem { get { return "Android OS (stand-in)"; } }
-        public static int systemMemorySize { get { return 2048; } }
     }
 
     public struct LayerMask
@@ -159,7 +121,6 @@ namespace UnityEngine
             s_Names.Add(layerName);
             return s_Names.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : ""; }
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -203,16 +164,6 @@ namespace UnityEngine
             string file = FindFile(path);
             return file == null ? null : new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            List<T> list = new List<T>();
-            string dir = Path.Combine(Root, path);
-            if (typeof(T).IsAssignableFrom(typeof(TextAsset)) && Directory.Exists(dir))
-                foreach (string f in Directory.GetFiles(dir)) list.Add(new TextAsset(File.ReadAllBytes(f), Path.GetFileNameWithoutExtension(f)) as T);
-            return list.ToArray();
-        }
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
 
         private static string FindFile(string path)
         {

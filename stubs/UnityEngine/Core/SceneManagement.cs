@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int index) { m_Name = name; m_Index = index; }
         public string name { get { return m_Name ?? ""; } }
         public int buildIndex { get { return m_Name == null ? -1 : m_Index; } }
-        public bool isLoaded { get { return m_Name != null; } }
-        public bool IsValid() { return m_Name != null; }
         public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -22,12 +20,9 @@ namespace UnityEngine.SceneManagement
     {
         internal static Scene s_Active = new Scene("", -1);
         public static Scene GetActiveScene() { return s_Active; }
-        public static int sceneCount { get { return 1; } }
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }
-        public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(Engine.SceneName(sceneBuildIndex)); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.RequestScene(sceneName); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.RequestScene(sceneName); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Engine.RequestScene(Engine.SceneName(sceneBuildIndex)); }
     }
 }

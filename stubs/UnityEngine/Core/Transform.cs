@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -36,22 +35,13 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public bool hasChanged { get; set; }
 
         public Vector3 TransformPoint(Vector3 p) { return position + Vector3.Scale(lossyScale, p); }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 d = p - position, s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return Vector3.Scale(lossyScale, v); }
-        public void Translate(Vector3 v) { position = position + v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 euler) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(euler); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
@@ -105,7 +95,6 @@ namespace UnityEngine
                 m_LocalScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
             }
         }
-        public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.SetParent(null); }
 
         private List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : null; } }
         public int GetSiblingIndex() { return Siblings != null ? Siblings.IndexOf(this) : Engine.RootIndex(gameObject); }
@@ -123,7 +112,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         internal Vector2 m_SizeDelta = new Vector2(100, 100);
         internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
@@ -160,11 +148,6 @@ namespace UnityEngine
         {
             get { Vector2 a = AnchorReference; return new Vector2(m_LocalPosition.x - a.x, m_LocalPosition.y - a.y); }
             set { Vector2 a = AnchorReference; m_LocalPosition = new Vector3(a.x + value.x, a.y + value.y, m_LocalPosition.z); }
-        }
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 p = anchoredPosition; return new Vector3(p.x, p.y, m_LocalPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); m_LocalPosition.z = value.z; }
         }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { Keep(() => m_SizeDelta = value); } }
         public Vector2 anchorMin { get { return m_AnchorMin; } set { Keep(() => m_AnchorMin = value); } }
@@ -229,30 +212,13 @@ namespace UnityEngine
             else s.y = size - (m_AnchorMax.y - m_AnchorMin.y) * r.height;
             sizeDelta = s;
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool h = edge == Edge.Left || edge == Edge.Right;
-            bool end = edge == Edge.Right || edge == Edge.Top;
-            int i = h ? 0 : 1;
-            Vector2 amin = m_AnchorMin, amax = m_AnchorMax, sd = m_SizeDelta, ap = anchoredPosition;
-            amin[i] = end ? 1 : 0; amax[i] = amin[i];
-            m_AnchorMin = amin; m_AnchorMax = amax;
-            sd[i] = size;
-            sizeDelta = sd;
-            ap[i] = end ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
-            anchoredPosition = ap;
-        }
-        public void GetLocalCorners(Vector3[] corners)
+        public void GetWorldCorners(Vector3[] corners)
         {
             Rect r = rect;
             corners[0] = new Vector3(r.xMin, r.yMin, 0);
             corners[1] = new Vector3(r.xMin, r.yMax, 0);
             corners[2] = new Vector3(r.xMax, r.yMax, 0);
             corners[3] = new Vector3(r.xMax, r.yMin, 0);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
     }

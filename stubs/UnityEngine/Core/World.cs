@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
@@ -14,13 +13,7 @@ namespace UnityEngine
         public float aspect { get { return m_Aspect > 0 ? m_Aspect : (float)Screen.width / Screen.height; } set { m_Aspect = value; } }
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         public static Camera main
         {
@@ -32,17 +25,12 @@ namespace UnityEngine
             }
         }
         public static Camera[] allCameras { get { return Array.FindAll(Object.FindObjectsOfType<Camera>(), c => c.enabled); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         private float Z { get { return transform.position.z; } }
         public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3(p.x, p.y, Z + p.z); }
         public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x, p.y, p.z - Z); }
         public Vector3 WorldToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z - Z); }
-        public Vector3 ViewportToWorldPoint(Vector3 p) { return new Vector3(p.x * Screen.width, p.y * Screen.height, Z + p.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 p) { return new Vector3(p.x * Screen.width, p.y * Screen.height, p.z); }
         public Ray ScreenPointToRay(Vector3 p) { return new Ray(new Vector3(p.x, p.y, Z), Vector3.forward); }
-        public Ray ViewportPointToRay(Vector3 p) { return ScreenPointToRay(ViewportToScreenPoint(p)); }
     }
 
     public struct Ray
@@ -50,7 +38,6 @@ namespace UnityEngine
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 
     public struct RaycastHit
@@ -98,7 +85,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
         internal virtual bool Contains(Vector2 p) { return false; }
     }
@@ -111,18 +97,9 @@ namespace UnityEngine
         internal override bool Contains(Vector2 p) { return Shapes.InBox(transform, center, size, p); }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public override Bounds bounds { get { return Shapes.Box(transform, center, Vector3.one * (2 * radius)); } }
-        internal override bool Contains(Vector2 p) { return Shapes.InCircle(transform, center, radius, p); }
-    }
-
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
         internal virtual bool Contains(Vector2 p) { return false; }
         public bool OverlapPoint(Vector2 point) { return m_Enabled && Shapes.Usable(this, -1) && Contains(point); }
@@ -148,7 +125,6 @@ namespace UnityEngine
         public const int AllLayers = -1;
 
         public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -160,15 +136,6 @@ namespace UnityEngine
                     if (d <= maxDistance) hits.Add(new RaycastHit { collider = c, distance = d, point = new Vector3(ray.origin.x, ray.origin.y, at.z) });
                 }
             return hits.ToArray();
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask)
-        {
-            RaycastHit[] all = RaycastAll(ray, maxDistance, layerMask);
-            Array.Sort(all, (a, b) => a.distance.CompareTo(b.distance));
-            hit = all.Length > 0 ? all[0] : default(RaycastHit);
-            return all.Length > 0;
         }
     }
 
@@ -185,7 +152,6 @@ namespace UnityEngine
             return list;
         }
         public static RaycastHit2D[] GetRayIntersectionAll(Ray ray) { return GetRayIntersectionAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance) { return GetRayIntersectionAll(ray, distance, DefaultRaycastLayers); }
         public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance, int layerMask)
         {
             List<RaycastHit2D> hits = new List<RaycastHit2D>();
@@ -196,16 +162,10 @@ namespace UnityEngine
             }
             return hits.ToArray();
         }
-        public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit2D[] all = GetRayIntersectionAll(ray, distance, layerMask);
-            return all.Length > 0 ? all[0] : default(RaycastHit2D);
-        }
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
         {
             List<Collider2D> list = At(point, layerMask);
             return list.Count > 0 ? list[0] : null;
         }
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) { return At(point, layerMask).ToArray(); }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -50,28 +49,12 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly System.Func<bool> m_Predicate;
-        public WaitUntil(System.Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly System.Func<bool> m_Predicate;
-        public WaitWhile(System.Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool m_AllowSceneActivation = true;
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0.9f; } }
-        public int priority { get; set; }
+        internal void Complete() { isDone = true; }
         public bool allowSceneActivation { get { return m_AllowSceneActivation; } set { m_AllowSceneActivation = value; } }
-        public event System.Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
     }
 }
