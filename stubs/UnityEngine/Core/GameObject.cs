@@ -105,6 +105,11 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in m_Components) if (c.GetType().Name == type && !c.m_Destroyed) return c;
+            return null;
+        }
         public T[] GetComponents<T>() { return Collect<T>(false, false, true); }
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         
