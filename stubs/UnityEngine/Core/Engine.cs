@@ -241,7 +241,7 @@ namespace UnityEngine
             s_PendingOp = null;
             foreach (GameObject go in AllObjects())
                 if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy) DestroyGameObject(go, true);
-            s_Destroys.Clear();
+            s_Destroys.RemoveAll(d => d.Key.m_Destroyed);
             SceneManager.s_Active = new Scene(name, SceneIndex(name));
             Build(s_Scenes[name]);
             SendToAll("OnLevelWasLoaded", SceneIndex(name));

@@ -141,7 +141,7 @@ namespace UnityEngine
                 list = new List<FieldInfo>();
                 for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
                     foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.FieldType.IsPrimitive && f.FieldType != typeof(string) && !f.IsInitOnly) list.Add(f);
+                        if (!f.FieldType.IsPrimitive && f.FieldType != typeof(string)) list.Add(f);
                 s_Fields[t] = list;
                 return list;
             }

@@ -16,15 +16,15 @@ namespace UnityEngine
 
         internal override void ResetClone() { base.ResetClone(); }
 
-        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+        public virtual Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
         public Vector3 position
         {
-            get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-            set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
+            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
         public Quaternion rotation
         {
@@ -113,6 +113,7 @@ namespace UnityEngine
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
 
+        internal Vector2 m_AnchoredPosition;
         internal Vector2 m_SizeDelta = new Vector2(100, 100);
         internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -123,13 +124,13 @@ namespace UnityEngine
             m_GameObject = old.m_GameObject;
             m_Parent = old.m_Parent;
             m_Children = old.m_Children;
-            m_LocalPosition = old.m_LocalPosition;
             m_LocalRotation = old.m_LocalRotation;
             m_LocalScale = old.m_LocalScale;
             m_Awoken = true;
             if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(old)] = this;
             foreach (Transform c in m_Children) c.m_Parent = this;
             m_GameObject.m_Components[0] = this;
+            localPosition = old.m_LocalPosition;
             old.m_Destroyed = true;
         }
 
@@ -144,10 +145,12 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 anchoredPosition
+        // anchoredPosition is kept; localPosition follows from it and the parent's rect.
+        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+        public override Vector3 localPosition
         {
-            get { Vector2 a = AnchorReference; return new Vector2(m_LocalPosition.x - a.x, m_LocalPosition.y - a.y); }
-            set { Vector2 a = AnchorReference; m_LocalPosition = new Vector3(a.x + value.x, a.y + value.y, m_LocalPosition.z); }
+            get { Vector2 a = AnchorReference; return new Vector3(a.x + m_AnchoredPosition.x, a.y + m_AnchoredPosition.y, m_LocalPosition.z); }
+            set { Vector2 a = AnchorReference; m_AnchoredPosition = new Vector2(value.x - a.x, value.y - a.y); m_LocalPosition.z = value.z; }
         }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { Keep(() => m_SizeDelta = value); } }
         public Vector2 anchorMin { get { return m_AnchorMin; } set { Keep(() => m_AnchorMin = value); } }
@@ -188,13 +191,11 @@ namespace UnityEngine
             }
         }
 
-        // Changes a layout value keeping anchoredPosition, then tells this object and its children.
+        // Changes a layout value, then tells this object and its children when the size changed.
         private void Keep(Action change)
         {
-            Vector2 ap = anchoredPosition;
             Rect before = rect;
             change();
-            anchoredPosition = ap;
             if (before.width != rect.width || before.height != rect.height) DimensionsChanged(this);
         }
         private static void DimensionsChanged(Transform t)
