@@ -279,7 +279,8 @@ namespace UnityEngine
             }
             SendStarted("Update");
             RunCoroutines(false);
-            Tweens?.Invoke();
+            try { Tweens?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
             SendStarted("LateUpdate");
             RunCoroutines(true);
             foreach (var d in s_Destroys.ToArray())
