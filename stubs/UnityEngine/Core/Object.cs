@@ -91,7 +91,9 @@ namespace UnityEngine
             GameObject root = (GameObject)map[srcGo];
             root.name = srcGo.name + "(Clone)";
             Transform t = root.transform;
+            Vector3 world = srcGo.transform.position;
             t.m_Parent = null;
+            if (parent == null || worldStays) t.position = world;
             Engine.Register(gos);
             if (parent != null) t.SetParentNoNotify(parent, worldStays);
             if (posRot != null) { t.position = (Vector3)posRot[0]; t.rotation = (Quaternion)posRot[1]; }
