@@ -30,7 +30,6 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position;
         public Vector2 pressPosition;
-        public int pointerId;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
