@@ -333,13 +333,6 @@ namespace UnityEngine
         public static void KeyUp(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, false)); }
 
         // ---- host queries ----
-        public static string PathOf(GameObject go)
-        {
-            string path = go.name;
-            for (Transform t = go.transform.m_Parent; t != null; t = t.m_Parent) path = t.name + "/" + path;
-            return path;
-        }
-
         // The active object at a hierarchy path "Root/Child/Grandchild" (inactive objects are not found).
         public static GameObject Find(string path)
         {
