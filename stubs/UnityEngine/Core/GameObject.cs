@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-
     public sealed class GameObject : Object
     {
         internal List<Component> m_Components = new List<Component>();
@@ -49,7 +48,8 @@ namespace UnityEngine
             {
                 foreach (Component c in m_Components.ToArray())
                 {
-                    if (c.m_Destroyed || !m_ActiveSelf || !activeInHierarchy) return;
+                    if (!activeInHierarchy) return;
+                    if (c.m_Destroyed) continue;
                     if (!c.m_Awoken) { c.m_Awoken = true; Engine.Send(c, "Awake"); }
                     if (c is Behaviour b && b.m_Enabled && !b.m_EnabledNotified && activeInHierarchy) b.NotifyEnable(true);
                 }
