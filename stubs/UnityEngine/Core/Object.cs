@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -16,7 +15,6 @@ namespace UnityEngine
         private string m_Name = "";
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_InstanceId; }
         public override int GetHashCode() { return m_InstanceId; }
@@ -41,7 +39,6 @@ namespace UnityEngine
         }
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -61,7 +58,6 @@ namespace UnityEngine
             foreach (Object o in Engine.FindObjects(typeof(T))) list.Add((T)o);
             return list.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.FindObjects(type)).ToArray(); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
@@ -95,7 +91,9 @@ namespace UnityEngine
             GameObject root = (GameObject)map[srcGo];
             root.name = srcGo.name + "(Clone)";
             Transform t = root.transform;
+            Vector3 world = srcGo.transform.position;
             t.m_Parent = null;
+            if (parent == null || worldStays) t.position = world;
             Engine.Register(gos);
             if (parent != null) t.SetParentNoNotify(parent, worldStays);
             if (posRot != null) { t.position = (Vector3)posRot[0]; t.rotation = (Quaternion)posRot[1]; }
@@ -145,7 +143,7 @@ namespace UnityEngine
                 list = new List<FieldInfo>();
                 for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
                     foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.FieldType.IsPrimitive && f.FieldType != typeof(string) && !f.IsInitOnly) list.Add(f);
+                        if (!f.FieldType.IsPrimitive && f.FieldType != typeof(string)) list.Add(f);
                 s_Fields[t] = list;
                 return list;
             }
