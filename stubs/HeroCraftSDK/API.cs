@@ -58,6 +58,11 @@ namespace HeroCraftSDK
             {
                 Debug.Log(string.Format("[HeroCraftSDK] scores {0} {1} {2} {3}", table, profiler, from, count));
             }
+
+            public static void ReportAchievement(object profiler, string achievementId, double percent, Action<bool> callback)
+            {
+                Debug.Log(string.Format("[HeroCraftSDK] achievement {0} {1} {2}%", profiler, achievementId, percent));
+            }
         }
     }
 }

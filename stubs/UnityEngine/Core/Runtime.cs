@@ -73,6 +73,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version { get; set; } = "1.0";
+        public static string identifier { get; set; } = "com.company.game";
         public static string persistentDataPath
         {
             get

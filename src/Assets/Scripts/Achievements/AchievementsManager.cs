@@ -47,7 +47,7 @@ namespace Assets.Scripts.Achievements
 
         public void SyncAchievement(Achievements id)
         {
-            HeroCraftSDK.API.SocialNetwork.UnlockAchievement(PlatformSpecific.SocialNetworkProfiler, id.ToString(), null);
+            HeroCraftSDK.API.SocialNetwork.ReportAchievement(PlatformSpecific.SocialNetworkProfiler, id.ToString(), 100, null);
         }
 
         // With a prefs key the manager counts: the increment adds to the kept count; without one
@@ -65,7 +65,7 @@ namespace Assets.Scripts.Achievements
                 count = Math.Min(kept + increment, target);
                 PlayerPrefs.SetInt(prefsKey, count);
             }
-            HeroCraftSDK.API.SocialNetwork.SetAchievementProgress(PlatformSpecific.SocialNetworkProfiler, id.ToString(), count, target, null);
+            HeroCraftSDK.API.SocialNetwork.ReportAchievement(PlatformSpecific.SocialNetworkProfiler, id.ToString(), 100.0 * count / target, null);
         }
     }
 }
