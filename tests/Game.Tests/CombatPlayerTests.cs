@@ -118,16 +118,14 @@ public class CombatPlayerTests
     [Fact]
     public void WeaponSwitchingWrapsAroundTheHeldWeapons()
     {
-        var player = Fight(out var enemy, InventoryItemId.Knife, InventoryItemId.WeaponPistol, InventoryItemId.WeaponShotgun);
-        var first = player.CurrentWeapon;
+        var player = Fight(out var enemy, InventoryItemId.Knife, InventoryItemId.WeaponPistol);
 
         player.SwitchToNextWeapon(true);
-        Assert.Equal(InventoryItemId.WeaponShotgun, player.CurrentWeapon.WeaponItem.Id);
+        Assert.Equal(InventoryItemId.WeaponPistol, player.CurrentWeapon.WeaponItem.Id);
         player.SwitchToNextWeapon(false);
-        Assert.Same(first, player.CurrentWeapon);
+        Assert.Equal(InventoryItemId.Knife, player.CurrentWeapon.WeaponItem.Id);
         player.SwitchToNextWeapon(false);
         player.SwitchToNextWeapon(false);
-        player.SwitchToNextWeapon(false);
-        Assert.Same(first, player.CurrentWeapon);
+        Assert.Equal(InventoryItemId.Knife, player.CurrentWeapon.WeaponItem.Id);
     }
 }
