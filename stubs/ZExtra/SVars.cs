@@ -25,6 +25,11 @@ namespace ZExtra.SVars
         {
             return m_value.ToString(CultureInfo.InvariantCulture);
         }
+
+        public string ToString(IFormatProvider provider)
+        {
+            return m_value.ToString(provider);
+        }
     }
 
     [Serializable]
