@@ -29,11 +29,9 @@ namespace UnityEngine.UI.Extensions
         {
             RectTransform content = Content;
             m_currentScreen = Mathf.Clamp(screenIndex, 0, Mathf.Max(0, content.childCount - 1));
-            if (content.childCount > 0)
-            {
-                var page = (RectTransform)content.GetChild(m_currentScreen);
+            var page = content.childCount > 0 ? content.GetChild(m_currentScreen) as RectTransform : null;
+            if (page != null)
                 content.anchoredPosition = new Vector2(-page.anchoredPosition.x, content.anchoredPosition.y);
-            }
         }
     }
 }
