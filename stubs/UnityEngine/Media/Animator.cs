@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public float normalizedTime { get; }
         public float length { get; }
-        public int shortNameHash { get { return Animator.StringToHash(m_name); } }
 
         // A state named after the trigger that leads to it also answers to its longer name ("Unlock" -> "Unlocking").
         public bool IsName(string name)
@@ -64,8 +63,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value) { m_parameters[id] = value; }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { return m_parameters.TryGetValue(id, out object v) && v is float f ? f : 0; }
-        public void SetInteger(string name, int value) { m_parameters[StringToHash(name)] = value; }
-        public int GetInteger(string name) { return m_parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

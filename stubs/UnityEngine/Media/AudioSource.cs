@@ -10,7 +10,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         public bool isPlaying
         {
@@ -32,7 +31,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static bool pause { get; set; }
-        public static float volume { get; set; } = 1;
     }
 
     public class ParticleSystem : Component

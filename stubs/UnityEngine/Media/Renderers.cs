@@ -6,15 +6,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get; set; } = new Material[0];
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingOrder { get; set; }
-
-        public Material sharedMaterial
-        {
-            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-            set { sharedMaterials = new[] { value }; }
-        }
-
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
         // The local box (a unit box, or the sprite's) at the transform, scaled by its world scale.
         public Bounds bounds
@@ -40,8 +31,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         protected override Bounds LocalBounds { get { return sprite != null ? sprite.bounds : new Bounds(Vector3.zero, Vector3.zero); } }
 
@@ -51,7 +40,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public class TextMesh : Component

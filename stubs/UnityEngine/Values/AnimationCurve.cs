@@ -32,14 +32,6 @@ namespace UnityEngine
             this.keys = keys ?? new Keyframe[0];
         }
 
-        public int length { get { return keys.Length; } }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, t), new Keyframe(timeEnd, valueEnd, t, 0));
-        }
-
         public float Evaluate(float time)
         {
             if (keys.Length == 0)

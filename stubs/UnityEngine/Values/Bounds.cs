@@ -19,12 +19,6 @@ namespace UnityEngine
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
 
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
         public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
     }
 }
