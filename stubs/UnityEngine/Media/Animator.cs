@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         public const float StateLength = 0.5f;
 
-        private static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();
         private readonly Dictionary<int, object> m_parameters = new Dictionary<int, object>();
         private string m_state = "";
         private float m_stateStart;
@@ -42,7 +41,6 @@ namespace UnityEngine
             int hash = 5381;
             foreach (char c in name ?? "")
                 hash = hash * 33 + c;
-            s_names[hash] = name;
             return hash;
         }
 
@@ -53,16 +51,12 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { Play(name); }
-        public void SetTrigger(int id) { Play(s_names.TryGetValue(id, out string name) ? name : ""); }
 
         public void SetBool(string name, bool value) { m_parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { m_parameters[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { return m_parameters.TryGetValue(id, out object v) && v is bool b && b; }
+        public bool GetBool(string name) { return m_parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b; }
         public void SetFloat(string name, float value) { m_parameters[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { m_parameters[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { return m_parameters.TryGetValue(id, out object v) && v is float f ? f : 0; }
+        public float GetFloat(string name) { return m_parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
