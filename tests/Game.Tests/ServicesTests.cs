@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using Assets.Scripts.Achievements;
+using DeviceNotifications;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The services jobs rest on: an achievement counter and the notifications switch, kept across a restart.
+public class ServicesTests
+{
+    private static void Start()
+    {
+        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-services.prefs.json");
+        Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
+        File.Delete(prefs);
+        Game.Boot();
+    }
+
+    private static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    [Fact]
+    public void KnifeKillsCountUpToTheAchievementAcrossARestartAndUnlockIt()
+    {
+        Start();
+        int target = AchievementsManager.Instance.AchievementsValues.Ach11ZombieKilled;
+        for (int i = 1; i < target; i++)
+        {
+            GamePlayer.Instance.AddEnemyKilled(CombatManager.EnemyId.Zombie, InventoryItemId.Knife);
+        }
+        Run("quit");
+        Game.Boot();
+
+        var output = new StringWriter();
+        var stdout = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            GamePlayer.Instance.AddEnemyKilled(CombatManager.EnemyId.Zombie, InventoryItemId.Knife);
+            GamePlayer.Instance.AddEnemyKilled(CombatManager.EnemyId.Zombie, InventoryItemId.Knife);
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        Assert.Equal(target, PlayerPrefs.GetInt("Achievement11ZombieKilled"));
+        Assert.Contains(Achievements.Achievement11KnifeFight + " 100%", output.ToString());
+    }
+
+    [Fact]
+    public void TheNotificationsSwitchIsKeptAcrossARestartAndObeyedOnPause()
+    {
+        Start();
+        for (int i = 0; i < 2; i++)
+        {
+            var settings = DialogManager.Instance.GetDialog<DialogPauseAndSettings>();
+            settings.UpdateData(DialogPauseAndSettings.ConfigMapSettings);
+            settings.Open();
+            Run("click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonNotifications", "quit");
+            Game.Boot();
+            Run("pause");
+            Assert.Equal(i == 1, LocalNotifications.Scheduled.Count > 0);
+            Run("resume");
+        }
+    }
+}
