@@ -111,10 +111,6 @@ namespace Host
             var items = new Dictionary<string, InventoryItemBase>();
             Action<string, string, bool, Func<GameObject, InventoryItemBase>> item = (id, group, auto, add) =>
             {
-                if (!Enum.IsDefined(typeof(InventoryItemId), id))
-                {
-                    return;
-                }
                 var go = Prefab(id);
                 var it = add(go).Set("m_id", Id(id), "m_group", Enum.Parse(typeof(InventoryItemGroup), group), "m_autoConsume", auto,
                     "m_icon", Art("item_" + id), "m_nameId", "ID_ITEM_" + id.ToUpperInvariant(), "m_descriptionId", "ID_ITEM_" + id.ToUpperInvariant() + "_DESC");
@@ -124,20 +120,15 @@ namespace Host
             item("Coins", "Premium", true, go => go.Add<CoinsItem>("m_count", 1));
             item("Ammo", "Ammo", true, go => go.Add<AmmoItem>("m_count", 1));
             item("Spam", "Food", false, food(30, 10, 0));
-            item("Water", "Food", false, food(10, 20, 0));
-            item("Medkit", "Drugs", false, food(0, 0, 50));
-            item("Vitamins", "Vitamins", false, food(0, 30, 10));
             Func<float, float, float, int, int, int, Func<GameObject, InventoryItemBase>> weapon = (dmg, hit, crit, ammo, ap, range) => go =>
             {
                 var w = go.Add<WeaponItem>();
-                go.Add<CombatWeapon>("Damage", dmg, "HitProbability", hit, "CritHit", crit, "ShotAmmoCost", ammo, "ActionPoints", ap, "Range", range,
-                    "Icon", Art("weapon_" + go.name));
+                go.Add<CombatWeapon>("Damage", dmg, "HitProbability", hit, "CritHit", crit, "ShotAmmoCost", ammo, "ActionPoints", ap, "Range", range);
                 Go("Muzzle", go);
                 return w;
             };
             item("Knife", "Weapon", false, weapon(15, 0.9f, 0.1f, 0, 2, 1));
             item("WeaponPistol", "Weapon", false, weapon(20, 0.7f, 0.1f, 1, 3, 3));
-            item("WeaponShotgun", "Weapon", false, weapon(40, 0.6f, 0.15f, 2, 4, 2));
             return items;
         }
 
@@ -148,15 +139,15 @@ namespace Host
             packs.SetActive(false);
             var staticGifts = new[]
             {
-                Go("GiftFood", packs).Add<GiftItemsList>("m_items", new[] { gift("Spam", 3), gift("Water", 3) }, "m_productId", "gift_food", "m_basePricePremium", 30),
-                Go("GiftAmmo", packs).Add<GiftItemsList>("m_items", new[] { gift("Ammo", 20), gift("WeaponPistol", 1) }, "m_productId", "gift_ammo", "m_basePricePremium", 60),
+                Go("GiftFood", packs).Add<GiftItemsList>("m_items", new[] { gift("Spam", 5) }, "m_productId", "gift_food", "m_basePricePremium", 30),
+                Go("GiftAmmo", packs).Add<GiftItemsList>("m_items", new[] { gift("Ammo", 20), gift("Knife", 1) }, "m_productId", "gift_ammo", "m_basePricePremium", 60),
             };
             var randomGifts = new[]
             {
                 Go("RandomGiftSmall", packs).Add<GiftRandomItemsList>("m_productId", "random_gift_small", "m_price", 10, "m_pricePremium", 10,
                     "m_lootList", Loot(packs, "LootSmall", items, "Coins", 10, 20, "Spam", 1, 2, "Ammo", 5, 10)),
                 Go("RandomGiftBig", packs).Add<GiftRandomItemsList>("m_productId", "random_gift_big", "m_price", 40, "m_pricePremium", 40,
-                    "m_lootList", Loot(packs, "LootBig", items, "Coins", 30, 60, "Medkit", 1, 2, "WeaponShotgun", 1, 0)),
+                    "m_lootList", Loot(packs, "LootBig", items, "Coins", 30, 60, "Spam", 3, 5, "Knife", 1, 0)),
             };
             var enemies = Enumerable.Range(0, (int)CombatManager.EnemyId.Count).Select(i => Enemy((CombatManager.EnemyId)i)).ToArray();
             var episode = Go("Episode1", go).Add<EpisodeParams>("m_nameTextId", "ID_EPISODE_1", "m_shortDescriptionTextId", "ID_EPISODE_1_DESC",

@@ -191,7 +191,7 @@ namespace Host
             var calendar = Go("Calendar", d.gameObject);
             calendar.SetActive(false);
             var days = new List<BaseDailyBonusItems>();
-            var rewards = new[] { "Coins", "Spam", "Ammo", "Coins", "Water", "Coins" };
+            var rewards = new[] { "Coins", "Spam", "Ammo", "Coins", "Spam", "Coins" };
             var counts = new[] { 10, 2, 10, 20, 3, 30 };
             for (int i = 0; i < rewards.Length; i++)
             {
@@ -268,10 +268,11 @@ namespace Host
         {
             var d = Dialog<DialogPauseAndSettings>();
             var root = Go("Buttons", P(d)).transform;
-            var handlers = new[] { "Language", "Help", "Sound", "Sfx", "MainMenu", "Notifications", "Surrender" };
-            foreach (var h in handlers)
+            var buttons = new[] { "Language", "ID_LANGUAGE", "Help", "ID_HELP", "Sound", "ID_SOUND_ON", "Sfx", "ID_SFX_ON", "MainMenu", "ID_EXIT",
+                "Notifications", "ID_NOTIFICATIONS_ON", "Surrender", "ID_SURRENDER" };
+            for (int i = 0; i < buttons.Length; i += 2)
             {
-                Btn(root, "Button" + h, d, "On" + h, null, "ID_" + h.ToUpperInvariant());
+                Btn(root, "Button" + buttons[i], d, "On" + buttons[i], null, buttons[i + 1]);
             }
             var mixer = AudioManager.Instance.MasterMixer;
             return d.Set("toMainMenuButton", root.Find("ButtonMainMenu").gameObject, "toMainMenuText", root.Find("ButtonMainMenu/Text").GetComponent<Text>(),

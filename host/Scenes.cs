@@ -18,7 +18,6 @@ namespace Host
             Go("EventSystem", (Transform)null, false).Add<EventSystem>();
             var canvas = Root("Canvas").Rect(1080, 1920).gameObject;
             canvas.Add<Canvas>();
-            canvas.Add<GraphicRaycaster>();
             return canvas;
         }
 
@@ -37,7 +36,7 @@ namespace Host
             var button = Go("EpisodeButton", prefabs).Rect(700, 1100).gameObject;
             button.Add<Image>("sprite", Art("episode_frame"));
             button.Add<Button>();
-            Label(Go("Title", button).transform, "Text");
+            Loc(Go("Title", button).transform, "Text");
             Go("Frame", button).Add<RectMask2D>();
             Img(button.transform, "ItemIcon");
             var lockGo = Go("Lock", button);

@@ -68,7 +68,7 @@ public class EpisodeSelection : MonoBehaviour
             var isUnlocked = isOpen && episodeIndex <= (!m_isEpisodeUnlocked ? lastEpisodeIndex : lastEpisodeIndex - 1);
 
             var title = item.FindChild("Title/Text").GetComponent<Text>();
-            title.text = episodeParams.NameTextId;
+            title.GetComponent<TextLocalization>().TextID = episodeParams.NameTextId;
 
             var itemIcon = item.FindChild("ItemIcon").GetComponent<Image>();
             itemIcon.sprite = isUnlocked ? episodeParams.SelectionSprite : m_lockedEpisodeIcon;
