@@ -279,7 +279,8 @@ namespace UnityEngine
             }
             SendStarted("Update");
             RunCoroutines(false);
-            Tweens?.Invoke();
+            try { Tweens?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
             SendStarted("LateUpdate");
             RunCoroutines(true);
             foreach (var d in s_Destroys.ToArray())
@@ -332,13 +333,6 @@ namespace UnityEngine
         public static void KeyUp(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, false)); }
 
         // ---- host queries ----
-        public static string PathOf(GameObject go)
-        {
-            string path = go.name;
-            for (Transform t = go.transform.m_Parent; t != null; t = t.m_Parent) path = t.name + "/" + path;
-            return path;
-        }
-
         // The active object at a hierarchy path "Root/Child/Grandchild" (inactive objects are not found).
         public static GameObject Find(string path)
         {
