@@ -69,4 +69,24 @@ public class ServicesTests
             Run("resume");
         }
     }
+
+    [Fact]
+    public void TheStoreAnswersUnpaidAndOnlyAPaidPurchaseDeliversThePack()
+    {
+        Start();
+        DialogManager.Instance.GetDialog<DialogBuyStarterPack>().Open();
+        const string buy = "click DialogManager/DialogBuyStarterPack(Clone)/Panel/ButtonBuy";
+        Run(buy);
+        Assert.Equal(0, GameProgress.Instance.GiftCount);
+        Store.Billing.Paid = true;
+        try
+        {
+            Run(buy);
+        }
+        finally
+        {
+            Store.Billing.Paid = false;
+        }
+        Assert.True(GameProgress.Instance.GiftCount > 0);
+    }
 }
