@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using UI.Dialogs;
 using Assets.Scripts.Achievements;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using TextUtils;
 using UnityEngine;
-using UI.Dialogs;
 
 public class DialogEpisodeComplete : DialogBase
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Assets.Scripts.Common.Managers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
