@@ -205,7 +205,7 @@ namespace Host
                 episodeIndex = 0,
                 m_triggers = new[] { new UnlockRuleTrigger { m_location = Locations[i - 1], m_level = 0, m_funcParams = new string[0] } },
                 m_actions = new[] { new UnlockRuleAction { m_location = Locations[i], m_state = MapLocation.State.Open } },
-            }).ToArray();
+            }).Prepend(new UnlockRule { m_triggers = new UnlockRuleTrigger[0], m_actions = new[] { new UnlockRuleAction { m_location = Locations[0], m_state = MapLocation.State.Open } } }).ToArray();
         }
     }
 }

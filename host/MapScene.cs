@@ -1,0 +1,274 @@
+// The map scene's content (episode 1's map): graph, locations with their levels, path, HUD, gifts and the map tutorial.
+using System;
+using System.Linq;
+using TextUtils;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using static Host.Ui;
+
+namespace Host
+{
+    public static class MapScene
+    {
+        // Map points in world units (id, x, y); links between them by id.
+        static readonly float[,] s_points = { { 0, 0, 0 }, { 1, 2, 1 }, { 2, 4, 0 }, { 3, 3, 3 }, { 4, 6, 2 } };
+        static readonly int[,] s_links = { { 0, 1 }, { 1, 2 }, { 1, 3 }, { 2, 4 }, { 3, 4 } };
+
+        public static void Build()
+        {
+            var canvas = Scenes.Canvas();
+            var prefabs = Go("Prefabs", canvas);
+            prefabs.SetActive(false);
+            var map = Go("Map", canvas);
+
+            var graph = Go("MapGraph", map, false).Add<MapGraph>();
+            var points = Enumerable.Range(0, s_points.GetLength(0)).Select(i =>
+            {
+                var p = Go("Point" + i, graph.gameObject, false).Add<MapPoint>("m_pointId", (int)s_points[i, 0]);
+                p.transform.position = new Vector3(s_points[i, 1], s_points[i, 2], 0);
+                return p;
+            }).ToArray();
+            graph.Set("m_lastPointId", points.Length - 1, "m_links", Enumerable.Range(0, s_links.GetLength(0))
+                .Select(i => new MapGraph.Link { start = points[s_links[i, 0]], end = points[s_links[i, 1]] }).ToList());
+
+            // Sibling order is the save index: a match-3 level, a match-3 level with tasks, a text quest, a combat level.
+            var locations = Go("Locations", map, false);
+            var buttons = Go("Buttons", map);
+            Location(locations, buttons, 0, points[0], "m_m3LevelParams", new[] { M3("E1_L1_M3", false) });
+            Location(locations, buttons, 1, points[2], "m_m3LevelParams", new[] { M3("E1_L2_M3", true) });
+            Location(locations, buttons, 2, points[3], "m_textQuestParams", new[] { Quest("E1_L3_Quest") });
+            Location(locations, buttons, 3, points[4], "m_combatLevelParams", new[] { Combat("E1_L4_Combat") });
+
+            var dot = Img(prefabs.transform, "PathDot", "path_dot").gameObject;
+            var arrow = Img(prefabs.transform, "PathEnd", "path_end").gameObject;
+            var path = Go("Path", map).Add<MapPathRenderer>("m_pointPrefab", dot, "m_endPointPrefab", arrow);
+            var avatar = Img(map.transform, "Avatar", "avatar").gameObject;
+            avatar.Rect(1, 1);
+
+            var popup = Go("PathPopup", canvas).Rect(300, 200).gameObject;
+            Img(popup.transform, "Background", "popup_background");
+            popup.Add<MapPathPopup>("m_textEnergyPrice", Label(popup.transform, "Energy"), "m_textFullnessPrice", Label(popup.transform, "Fullness"),
+                "m_textStartEnergyPrice", Label(popup.transform, "StartEnergy"), "m_textStartFullnessPrice", Label(popup.transform, "StartFullness"),
+                "m_openClip", Dialogs.Clip("popup_open"));
+            popup.SetActive(false);
+
+            map.Add<MapManager>("m_graph", graph, "m_pathRenderer", path, "m_pathPopup", popup, "m_playerAvatar", avatar);
+
+            var items = Hud(canvas, prefabs, avatar);
+            Tutorial(buttons.transform, canvas.transform.Find("Hud/Params"), items);
+            canvas.SetActive(true);
+        }
+
+        // A location with its level data, and its button over the location's point.
+        static void Location(GameObject parent, GameObject buttons, int index, MapPoint point, string levels, object levelData)
+        {
+            var location = Go("Location" + index, parent, false).Add<MapLocation>("m_point", point, "m_locationName", Boot.Locations[index],
+                "m_icon", Art("location_" + index), levels, levelData);
+            location.transform.position = point.transform.position;
+            var b = Btn(buttons.transform, "Location" + index, null, null).gameObject;
+            b.Add<OnClickCall>("target", b.Add<MapButton>(), "method", "HandleInput", "arg", "0");
+            b.transform.position = point.transform.position;
+            b.GetComponent<MapButton>().Set("m_building", location, "m_textLevelsCount", Label(b.transform, "Count"), "m_textLevelsCompleted", Label(b.transform, "Completed"),
+                "m_imageLevelsProgress", Img(b.transform, "Progress", "progress"), "m_imageCompletedMark", Img(b.transform, "CompletedMark", "completed"),
+                "m_imageLockMark", Img(b.transform, "Lock", "lock"));
+        }
+
+        // Level data lives in prefabs: the level scene keeps a reference to it after the map is gone.
+        static GameObject LevelPrefab(string name, Action<GameObject> fill)
+        {
+            var t = Boot.Prefabs.Find(name);
+            if (t != null)
+            {
+                return t.gameObject;
+            }
+            var go = Boot.Prefab(name);
+            fill(go);
+            return go;
+        }
+
+        static M3Level M3(string name, bool tasks)
+        {
+            return LevelPrefab(name, go =>
+            {
+                var loot = Boot.Loot(go, "Loot", Boot.ItemPrefabs, "Spam", 1, 2, "Water", 1, 2, "Coins", 5, 10);
+                go.Add<M3Level>("levelName", "matchthemup", "timeLimit", tasks ? 0f : 180f, "lootLists", new[] { loot }, "basePrice", tasks ? 15 : 10);
+                if (tasks)
+                {
+                    var collect = new int[Enum.GetNames(typeof(MatchItemParams.MatchBranches)).Length];
+                    collect[(int)MatchItemParams.MatchBranches.Food] = 3;
+                    collect[(int)MatchItemParams.MatchBranches.Ammunition] = 2;
+                    go.Add<M3Tasks>("itemsToCollectArray", collect);
+                }
+            }).GetComponent<M3Level>();
+        }
+
+        static CombatSettings Combat(string name)
+        {
+            return LevelPrefab(name, go =>
+            {
+                Func<int, int, CombatSettings.EnemiesCount> enemies = (id, n) => new CombatSettings.EnemiesCount { m_enemiesPrefab = GameData.Instance.m_enemyPrefabs[id].GetComponent<CombatEnemy>(), count = n };
+                go.Add<CombatSettings>("m_basePrice", 20, "m_enemyColumns", new[]
+                {
+                    new CombatSettings.EnemiesColumn { m_enemiesCounts = new[] { enemies(0, 2) } },
+                    new CombatSettings.EnemiesColumn { m_enemiesCounts = new[] { enemies(2, 1) } },
+                });
+            }).GetComponent<CombatSettings>();
+        }
+
+        static TextQuestActorSettings Quest(string name)
+        {
+            return LevelPrefab(name, go =>
+            {
+                var tree = go.Add<DialogueTreeContainer>();
+                tree.nodes.Add(new SpeechNode("Trader", new Statement("ID_QUEST_TRADER_HELLO"), 1));
+                var choice = new ChoiceNode();
+                choice.choices.Add(new DialogueChoice(new Statement("ID_QUEST_ANSWER_TRADE"), 2));
+                choice.choices.Add(new DialogueChoice(new Statement("ID_QUEST_ANSWER_LEAVE"), -1));
+                tree.nodes.Add(choice);
+                tree.nodes.Add(new SpeechNode("MainHero", new Statement("ID_QUEST_HERO_THANKS"), -1));
+                go.Add<TextQuestActorSettings>("m_actors", new[] { new TextQuestActorSettings.ActorDescriptor { m_actorId = "Trader", m_actorNameId = "ID_Opponent_01", m_avatar = Art("trader") } },
+                    "m_heroNameId", "ID_HERO_NAME", "m_heroAvatar", Art("hero"), "m_basePrice", 5);
+            }).GetComponent<TextQuestActorSettings>();
+        }
+
+        static MapParamBar Bar(Transform parent, string name, DictionaryDataSource source)
+        {
+            var go = Go(name, parent).Rect(300, 40).gameObject;
+            return go.Add<MapParamBar>("m_icon", Img(go.transform, "Icon", name.ToLowerInvariant()), "m_bar", Img(go.transform, "Bar", "bar"),
+                "m_fill", Img(go.transform, "Fill", "bar_fill"), "m_fillImmediate", Img(go.transform, "FillImmediate", "bar_fill"), "m_text", Label(go.transform, "Text"),
+                "m_dataSource", source, "dataSourceName", name, "dataSourceNameNormalized", name + "Norm");
+        }
+
+        // The HUD; returns the item panels (the tutorial opens the food panel).
+        static MapHudItemsPanel Hud(GameObject canvas, GameObject prefabs, GameObject avatar)
+        {
+            var hud = Go("Hud", canvas).Rect(1080, 1920).transform;
+
+            var lives = Go("Lives", hud).Add<MapLivesPanel>();
+            lives.Set("m_textCount", Label(lives.transform, "Count"), "m_textTimer", Label(lives.transform, "Timer"));
+            Btn(lives.transform, "ButtonPlus", lives, "PlusButton");
+
+            var coins = Go("Coins", hud).Add<MapCoinsPanel>();
+            coins.m_textCounter = Label(coins.transform, "Text");
+            Btn(coins.transform, "ButtonPlus", coins, "OnButtonClick");
+
+            var ammo = Go("Ammo", hud).Add<MapAmmoPanel>();
+            ammo.m_textAmmoCounter = Label(ammo.transform, "Text");
+            Btn(ammo.transform, "Button", ammo, "OpenWeaponInventory");
+
+            var paramsPanel = Go("Params", hud).Rect(300, 150).gameObject;
+            paramsPanel.Add<MapPlayerParamsPanel>();
+            var source = paramsPanel.Add<MapParamsDataSource>();
+            Bar(paramsPanel.transform, "Health", source);
+            Bar(paramsPanel.transform, "Fullness", source);
+            Bar(paramsPanel.transform, "Energy", source);
+
+            // Item panels: food, then medicine; each slides out with a ScrollView/Content list.
+            var item = Go("HudItem", prefabs).Rect(100, 100).gameObject;
+            item.Add<Image>("sprite", Art("cell"));
+            item.Add<LongPressEventTrigger>();
+            Img(item.transform, "Icon");
+            Label(Go("TextPanel", item).transform, "Text");
+            var itemsGo = Go("Items", hud).Rect(600, 200).gameObject;
+            var panels = new[] { "Food", "Drugs" }.Select(n =>
+            {
+                var panel = Go("Panel" + n, itemsGo).Rect(0, 120);
+                Go("Content", Go("ScrollView", panel).gameObject).Rect(480, 120);
+                return panel;
+            }).ToArray();
+            var items = itemsGo.Add<MapHudItemsPanel>();
+            var counters = new[] { "Food", "Drugs" }.Select((n, i) => Label(Btn(itemsGo.transform, "Button" + n, items, "TogglePanel", i).transform, "Counter")).ToArray();
+            items.Set("m_panelsGroup", panels.Select(p => p.transform).ToArray(), "m_itemPrefab", item, "m_panelCounters", counters, "m_itemsPanelOpenCloseClip", Dialogs.Clip("panel"),
+                "m_panelsInventoryGroups", new[] { New<MapHudItemsPanel.PanelGroups>("groups", new[] { InventoryItemGroup.Food }),
+                    New<MapHudItemsPanel.PanelGroups>("groups", new[] { InventoryItemGroup.Drugs, InventoryItemGroup.Vitamins }) });
+            Btn(hud, "ButtonSettings", items, "OpenSettings");
+
+            var weapon = Cell(prefabs.transform, "WeaponRow");
+            var param = Go("Params", weapon);
+            foreach (var s in new[] { "Damage", "HitProb", "CritHit", "Bullet", "AP", "Range" })
+            {
+                Label(Go(s, param).transform, "Text");
+            }
+            var weaponPopup = Go("WeaponPopup", hud).Rect(0, 0).gameObject;
+            var popup = weaponPopup.Add<MapHudWeaponPopup>("m_itemPrefab", weapon, "m_content", Go("Content", weaponPopup).Rect(600, 400), "m_targetSize", new Vector2(600, 400),
+                "m_audioSource", weaponPopup.Add<AudioSource>());
+            Btn(hud, "ButtonWeapons", popup, "Toggle");
+
+            Btn(hud, "ButtonInventory", Go("Inventory", hud).Add<MapInventoryButton>(), "OnClick");
+
+            var watch = Go("Watch", hud).Rect(100, 100).gameObject;
+            var overlay = Go("TimeOverlay", canvas).Rect(1080, 1920).gameObject.Add<Animator>();
+            var watchButton = watch.Add<MapWatchButton>();
+            watch.Add<Animator>();
+            watchButton.Set("m_hoursArrow", Img(watch.transform, "HoursArrow", "hours_arrow").transform, "m_timeOverlay", overlay, "m_clickClip", Dialogs.Clip("watch"));
+            Btn(watch.transform, "Button", watchButton, "OnClick");
+
+            var shop = Go("GiftShop", hud).Add<GiftButton>();
+            shop.Set("m_freeGiftImage", Img(shop.transform, "FreeGift", "free_gift"));
+            Btn(shop.transform, "Button", shop, "OnClick");
+
+            // Gifts: the pickup button starts active (it hides itself when nothing is pending), the helicopter drops them.
+            var pickup = Btn(hud, "GiftPickup", null, null).gameObject;
+            var pickupButton = pickup.Add<GiftPickupButton>();
+            pickup.Add<OnClickCall>("target", pickupButton, "method", "PickupGift");
+            pickupButton.Set("m_text", Label(pickup.transform, "Count"), "m_backSmall", Img(pickup.transform, "BackSmall", "gift_small").gameObject,
+                "m_backBig", Img(pickup.transform, "BackBig", "gift_big").gameObject, "m_avatar", avatar);
+            var gifts = Go("Gifts", canvas);
+            Func<string, float, RectTransform> flyer = (name, seconds) =>
+            {
+                var go = Img(gifts.transform, name, name.ToLowerInvariant()).gameObject;
+                var clip = AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
+                go.Add<AudioSource>().clip = clip;
+                go.Add<AudioPlayRepeat>();
+                return go.Rect(100, 100);
+            };
+            gifts.Add<GiftController>("m_pickupGiftIcon", pickup, "m_helicopter", flyer("Helicopter", 2f), "m_parachute", flyer("Parachute", 3f));
+            return items;
+        }
+
+        // The map tutorial on its own canvas (a finished tutorial destroys its root).
+        static void Tutorial(Transform buttons, Transform paramsPanel, MapHudItemsPanel items)
+        {
+            var root = Root("TutorialCanvas").Rect(1080, 1920).gameObject;
+            root.Add<Canvas>();
+            var go = Go("TutorialMap", root).Rect(1080, 1920).gameObject;
+            go.Add<Image>("sprite", Art("tutorial_shade"));
+            var tutorial = go.Add<TutorialMap>("mapHudItemsPanel", items);
+            var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
+            arrow.gameObject.SetActive(false);
+
+            // A step: its dialog, the rect that lets input through (over target), and the logic that runs it.
+            Func<int, string, Transform, Action<TutorialMap>, bool, object> step = (i, textId, target, logic, wait) =>
+            {
+                var dialog = Go("Dialog" + i, go).Rect(800, 300);
+                Img(dialog, "Background", "tutorial_dialog");
+                Loc(dialog, "Text", textId);
+                dialog.gameObject.SetActive(false);
+                var rect = Go("ClickRect" + i, go).Rect(200, 200);
+                rect.position = target.position;
+                rect.gameObject.Add<TutorialRaycastRect>();
+                Go("ArrowAnchor", rect);
+                rect.gameObject.SetActive(false);
+                var custom = new UnityEvent();
+                if (logic != null)
+                {
+                    custom.AddPersistentListener(() => logic(tutorial));
+                }
+                return New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom, "m_waitForEvent", wait,
+                    "m_saveStepIndex", i != 2);
+            };
+            // Step 2 (start the first level) is not saved: the won level moves the tutorial on.
+            tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
+            {
+                step(0, "ID_TUTORIAL_MAP_PARAMS", paramsPanel, t => t.LookAtParams(), false),
+                step(1, "ID_TUTORIAL_MAP_LOCATION", buttons.Find("Location0"), null, true),
+                step(2, "ID_TUTORIAL_MAP_START", buttons.Find("Location0"), t => t.ClickStartLevel(), true),
+                step(3, "ID_TUTORIAL_MAP_ENERGY", paramsPanel, t => t.CheckEnergy(), false),
+                step(4, "ID_TUTORIAL_MAP_FOOD", items.transform, t => t.ToogleFoodPanel(), true),
+                step(5, "ID_TUTORIAL_MAP_NEXT", buttons.Find("Location1"), t => t.GoToSecondLevel(), true),
+            });
+            root.SetActive(true);
+        }
+    }
+}
