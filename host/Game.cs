@@ -33,7 +33,7 @@ namespace Host
 
         static void Frames(int n)
         {
-            for (int i = 0; i < n; i++)
+            for (int i = 0; i < n && !Engine.QuitRequested; i++)
             {
                 Engine.Step();
             }

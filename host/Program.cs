@@ -36,7 +36,7 @@ namespace Host
                 {
                     Console.WriteLine(output);
                 }
-                if (line.Trim() == "quit")
+                if (line.Trim() == "quit" || UnityEngine.Engine.QuitRequested)
                 {
                     break;
                 }
