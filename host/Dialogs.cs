@@ -185,7 +185,7 @@ namespace Host
             var button = day.Add<Image>("sprite", Art("day_cell")).gameObject.Add<Button>();
             day.Add<DailyBonusButton>("m_giftImagesPanel", Go("Gifts", day).transform, "m_itemInfoPrefab", itemInfo, "m_markImage", Img(day.transform, "Mark", "received_mark"),
                 "m_button", button, "m_cellImage", Img(day.transform, "Cell", "day_cell"), "m_endWeekGiftSprite", Art("end_week_gift"),
-                "m_endWeekGiftImage", Img(day.transform, "EndWeekGift"));
+                "m_endWeekGiftImage", Img(day.transform, "EndWeekGift"), "m_grayScale", new Material((Material)null) { name = "GrayScale" });
 
             // One week: six days of fixed rewards, a random reward at the week's end.
             var calendar = Go("Calendar", d.gameObject);

@@ -86,7 +86,8 @@ namespace Host
                 {
                     return "usage: " + cmd + (cmd == "drag" ? " PATH PATH" : " PATH");
                 }
-                a = Find(words[1]);
+                // A path may hold spaces, but for drag's two paths.
+                a = Find(cmd == "drag" ? words[1] : string.Join(" ", words.Skip(1)));
                 b = cmd == "drag" ? Find(words[2]) : a;
                 if (a == null || b == null)
                 {

@@ -57,7 +57,7 @@ public class StartTests
         Start(() => PlayerPrefs.SetInt("PlayerCoins", 77));
 
         Assert.Equal("EpisodeSelection", SceneManager.GetActiveScene().name);
-        Assert.Contains("Canvas/EpisodeSelection/ScrollSnap/Content/Item0", Game.Execute("show"));
+        Assert.Contains("Canvas/EpisodeSelection/ScrollSnap/Content/Item0/Title/Text | " + Text("ID_EPISODE_1"), Game.Execute("show"));
         Assert.Equal(77, (int)GamePlayer.Instance.Coins);
         Assert.Empty(DialogManager.Instance.OpenedDialogs);
     }
