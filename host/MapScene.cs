@@ -91,7 +91,7 @@ namespace Host
         {
             return LevelPrefab(name, go =>
             {
-                var loot = Boot.Loot(go, "Loot", Boot.ItemPrefabs, "Spam", 1, 2, "Water", 1, 2, "Coins", 5, 10);
+                var loot = Boot.Loot(go, "Loot", Boot.ItemPrefabs, "Spam", 1, 2, "Ammo", 5, 10, "Coins", 5, 10);
                 go.Add<M3Level>("levelName", "matchthemup", "timeLimit", tasks ? 0f : 180f, "lootLists", new[] { loot }, "basePrice", tasks ? 15 : 10);
                 if (tasks)
                 {
@@ -195,7 +195,8 @@ namespace Host
                 "m_audioSource", weaponPopup.Add<AudioSource>());
             Btn(hud, "ButtonWeapons", popup, "Toggle");
 
-            Btn(hud, "ButtonInventory", Go("Inventory", hud).Add<MapInventoryButton>(), "OnClick");
+            var inventory = Btn(hud, "ButtonInventory", null, null).gameObject;
+            inventory.Add<OnClickCall>("target", inventory.Add<MapInventoryButton>(), "method", "OnClick");
 
             var watch = Go("Watch", hud).Rect(100, 100).gameObject;
             var overlay = Go("TimeOverlay", canvas).Rect(1080, 1920).gameObject.Add<Animator>();
@@ -263,7 +264,7 @@ namespace Host
             {
                 step(0, "ID_TUTORIAL_MAP_PARAMS", paramsPanel, t => t.LookAtParams(), false),
                 step(1, "ID_TUTORIAL_MAP_LOCATION", buttons.Find("Location0"), null, true),
-                step(2, "ID_TUTORIAL_MAP_START", buttons.Find("Location0"), t => t.ClickStartLevel(), true),
+                step(2, "ID_TUTORIAL_MAP_START", DialogManager.Instance.GetDialog<DialogM3LevelStart>().transform.Find("Panel/ButtonStart"), t => t.ClickStartLevel(), true),
                 step(3, "ID_TUTORIAL_MAP_ENERGY", paramsPanel, t => t.CheckEnergy(), false),
                 step(4, "ID_TUTORIAL_MAP_FOOD", items.transform, t => t.ToogleFoodPanel(), true),
                 step(5, "ID_TUTORIAL_MAP_NEXT", buttons.Find("Location1"), t => t.GoToSecondLevel(), true),
