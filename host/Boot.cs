@@ -50,7 +50,8 @@ namespace Host
 
             Manager<GameManager>("GameManager", go => go.Add<TextTokenManager>("globalInstance", true));
             Manager<GameData>("GameData", go => GameDataContent(go, items));
-            Manager<GamePlayer>("GamePlayer", go => go.GetComponent<GamePlayer>().Set("m_characterParams", new[] { Character(go) }));
+            Manager<GamePlayer>("GamePlayer", go => go.GetComponent<GamePlayer>().Set("m_characterParams", new[]
+                { New<CharacterParams>("MaxFullness", 100, "MaxEnergy", 100, "MaxHealth", 100, "InitialAmmo", 20, "InitialCoins", 50) }));
             Manager<GameProgress>("GameProgress", go => go.GetComponent<GameProgress>().Set("m_unlockRules", UnlockRules()));
             Manager<Inventory>("Inventory", go => go.GetComponent<Inventory>().Set("m_allItems", items.Values.ToArray()));
             Manager<AudioManager>("AudioManager", go => go.GetComponent<AudioManager>().Set(
@@ -75,29 +76,6 @@ namespace Host
                 content(go);
             }
             go.SetActive(true);
-        }
-
-        static object Character(GameObject owner)
-        {
-            return Make(typeof(CharacterParams), owner, "MaxFullness", 100, "MaxEnergy", 100, "MaxHealth", 100, "InitialAmmo", 20, "InitialCoins", 50);
-        }
-
-        // A serialized object of a type that may be a component, an asset or a plain serializable class.
-        static object Make(Type type, GameObject owner, params object[] fields)
-        {
-            if (typeof(Component).IsAssignableFrom(type))
-            {
-                var c = Go(type.Name, owner).AddComponent(type);
-                Defaults(c);
-                return c.Set(fields);
-            }
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
-            {
-                var so = ScriptableObject.CreateInstance(type);
-                Defaults(so);
-                return so.Set(fields);
-            }
-            return New(type, fields);
         }
 
         static InventoryItemId Id(string name)
@@ -155,8 +133,8 @@ namespace Host
             go.GetComponent<GameData>().Set("m_enemyPrefabs", enemies, "m_staticGifts", staticGifts, "m_randomGifts", randomGifts,
                 "m_coinsPackSettings", new[]
                 {
-                    Make(typeof(CoinsPack), go, "PackId", "coins_small", "CoinsCount", 100),
-                    Make(typeof(CoinsPack), go, "PackId", "coins_big", "CoinsCount", 500),
+                    New<CoinsPack>("PackId", "coins_small", "CoinsCount", 100),
+                    New<CoinsPack>("PackId", "coins_big", "CoinsCount", 500),
                 },
                 "m_episodes", new[] { episode });
         }
