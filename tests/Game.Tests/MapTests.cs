@@ -13,7 +13,7 @@ public class MapTests
     private const string Hud = "Canvas/Hud/";
 
     // Starts the game on a fresh save holding what savedData writes (by default past the map tutorial), then opens the map.
-    private static void Map(Action savedData = null, bool tutorialDone = true)
+    public static void Map(Action savedData = null, bool tutorialDone = true)
     {
         Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
         File.Delete(s_prefs);
@@ -171,5 +171,113 @@ public class MapTests
         Run("click " + Buttons + "Location1");
         Assert.True(IsOpen<DialogAddLives>());
         Assert.False(IsOpen<DialogM3LevelStart>());
+    }
+}
+
+public class MapHudTests
+{
+    private const string Hud = "Canvas/Hud/";
+    private const string Food = Hud + "Items/PanelFood/ScrollView/Content/Spam";
+
+    private static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    private static bool IsOpen<T>() where T : DialogBase
+    {
+        return DialogManager.Instance.GetDialog<T>().IsOpen;
+    }
+
+    // Three cans of meat, a pistol and a knife, half the energy.
+    private static void Supplies()
+    {
+        ZPlayerPrefs.SetInt("PlayerEnergy", 50, true);
+        ZPlayerPrefs.SetString("Inventory", "{\"Inventory\":[{\"ItemId\":\"Spam\",\"Count\":3},{\"ItemId\":\"WeaponPistol\",\"Count\":1},{\"ItemId\":\"Knife\",\"Count\":1}]}");
+    }
+
+    [Fact]
+    public void TheItemPanelFeedsThePlayerAndTheHudShowsItemsAndWeapons()
+    {
+        MapTests.Map(Supplies);
+
+        Run("click " + Hud + "Items/ButtonFood", "click " + Food);
+        Assert.Equal(60, (int)GamePlayer.Instance.Energy);
+        Assert.Equal(2, Inventory.Instance.GetCount(InventoryItemId.Spam));
+        Assert.Contains(Hud + "Items/ButtonFood/Counter | 2", Game.Execute("show"));
+
+        Run("hold " + Food);
+        Assert.Contains("DialogItemInfo(Clone)/Panel/Energy/Text | +10", Game.Execute("show"));
+        Run("click DialogManager/DialogItemInfo(Clone)/Panel/ButtonClose", "click " + Hud + "ButtonWeapons");
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "WeaponPopup/Content/Item0/Params/Damage/Text | 20", show);
+        Assert.Contains(Hud + "WeaponPopup/Content/Item1/Params/HitProb/Text | 90", show);
+
+        Run("click " + Hud + "ButtonInventory");
+        Assert.True(IsOpen<DialogInventory>());
+    }
+
+    [Fact]
+    public void ABoughtGiftIsDroppedOnTheMapAndPickedUpIntoTheInventory()
+    {
+        MapTests.Map();
+
+        Run("click " + Hud + "GiftShop/Button", "click DialogManager/DialogBuyGift(Clone)/Panel/ButtonStaticGift0",
+            "click DialogManager/DialogBuyGift(Clone)/GiftInfoDialog/Panel/ButtonBuy", "wait 1");
+        Assert.NotNull(Game.Find("Canvas/Gifts/Helicopter"));
+        Assert.Null(Game.Find(Hud + "GiftPickup"));
+
+        Run("wait 5", "click " + Hud + "GiftPickup");
+        Assert.Equal(20, (int)GamePlayer.Instance.Coins);
+        Assert.Equal(5, Inventory.Instance.GetCount(InventoryItemId.Spam));
+        Assert.Equal(0, GameProgress.Instance.GiftCount);
+    }
+
+    [Fact]
+    public void TheMapShowsTheNextLifeTimerAndLivesAreRefilledForCoins()
+    {
+        MapTests.Map(() => ZPlayerPrefs.SetInt("LivesCount", 1, true));
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "Lives/Count | 1", show);
+        Assert.DoesNotContain(Hud + "Lives/Timer | --:--", show);
+
+        Run("click " + Hud + "Lives/ButtonPlus");
+        Assert.Null(Game.Find("DialogManager/DialogAddLives(Clone)/Panel/ButtonFreeLife"));
+        Run("click DialogManager/DialogAddLives(Clone)/Panel/ButtonRefill");
+
+        Assert.Equal(3, GamePlayer.Instance.GetLivesCount());
+        Assert.Equal(0, (int)GamePlayer.Instance.Coins);
+        Assert.Contains(Hud + "Lives/Timer | --:--", Game.Execute("show"));
+    }
+
+    [Fact]
+    public void TheCoinShopDoesNotOpenInThePremiumBuild()
+    {
+        MapTests.Map();
+
+        Run("click " + Hud + "Coins/ButtonPlus");
+
+        Assert.False(IsOpen<DialogBuyCoins>());
+    }
+
+    [Fact]
+    public void EscapeOpensTheSettingsWhoseTogglesLanguageHelpAndExitWork()
+    {
+        MapTests.Map();
+        const string Buttons = "DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/";
+
+        Run("key Escape", "click " + Buttons + "ButtonSound", "click " + Buttons + "ButtonLanguage");
+        float volume;
+        Assert.True(AudioManager.Instance.MasterMixer.GetFloat("MusicVolume", out volume));
+        Assert.Equal(-80f, volume);
+        Assert.Contains(Buttons + "ButtonSound/Text | Музыка: выкл.", Game.Execute("show"));
+
+        Run("click " + Buttons + "ButtonHelp");
+        Assert.True(IsOpen<DialogHelp>());
+        Run("click DialogManager/DialogHelp(Clone)/Panel/ButtonClose", "click " + Buttons + "ButtonMainMenu");
+        Assert.Equal("ID_EXIT_GAME_CONFIRMATION", DialogManager.Instance.GetDialog<DialogActionConfirm>().MessageID);
     }
 }
