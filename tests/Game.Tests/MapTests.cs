@@ -1,0 +1,283 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The map's jobs, driven as a player does through host's typed commands.
+public class MapTests
+{
+    private static readonly string s_prefs = Path.Combine(Path.GetTempPath(), "game-map-tests.prefs.json");
+    private const string Buttons = "Canvas/Map/Buttons/";
+    private const string Hud = "Canvas/Hud/";
+
+    // Starts the game on a fresh save holding what savedData writes (by default past the map tutorial), then opens the map.
+    public static void Map(Action savedData = null, bool tutorialDone = true)
+    {
+        Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
+        File.Delete(s_prefs);
+        Engine.Reset();
+        if (tutorialDone)
+        {
+            PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
+        }
+        savedData?.Invoke();
+        PlayerPrefs.Save();
+        Restart();
+    }
+
+    private static void Restart()
+    {
+        Game.Boot();
+        Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0");
+    }
+
+    private static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    private static string Show()
+    {
+        return Game.Execute("show");
+    }
+
+    private static bool IsOpen<T>() where T : DialogBase
+    {
+        return DialogManager.Instance.GetDialog<T>().IsOpen;
+    }
+
+    private static Vector3 Point(int i)
+    {
+        return Game.Find("Canvas/Map/MapGraph/Point" + i).transform.position;
+    }
+
+    // The first location done: the rules open the second one.
+    private static void FirstLocationDone()
+    {
+        ZPlayerPrefs.SetInt("Location:0:0", 1);
+    }
+
+    [Fact]
+    public void AClickShowsThePathAndItsPricesASecondWalksThereAndCharges()
+    {
+        Map(FirstLocationDone);
+        Assert.Equal("Work_ep1", GameManager.Instance.CurrentMapLevelName);
+        Assert.Equal(Point(0), Game.Find("Canvas/Map/Avatar").transform.position);
+
+        Run("click " + Buttons + "Location1");
+        var show = Show();
+        Assert.Contains("Canvas/PathPopup/Energy | -4", show);
+        Assert.Contains("Canvas/PathPopup/StartEnergy | -15", show);
+        Assert.Contains("Canvas/Map/Path/PathEnd(Clone)", show);
+
+        Run("click " + Buttons + "Location1", "wait 3");
+        Assert.Equal(Point(2), Game.Find("Canvas/Map/Avatar").transform.position);
+        Assert.Equal(96, (int)GamePlayer.Instance.Energy);
+        Assert.Equal(96, (int)GamePlayer.Instance.Fullness);
+        Assert.Equal(2, GameProgress.Instance.GetPlayerPointId());
+        Assert.True(GameProgress.Instance.IsLocationVisited(0, 1));
+        Assert.Null(Game.Find("Canvas/PathPopup"));
+        Assert.True(IsOpen<DialogM3LevelStart>());
+    }
+
+    [Fact]
+    public void TravelIsRefusedWhenThePathCostsTooMuch()
+    {
+        Map(() =>
+        {
+            FirstLocationDone();
+            ZPlayerPrefs.SetInt("PlayerEnergy", 4, true);
+        });
+
+        Run("click " + Buttons + "Location1", "click " + Buttons + "Location1", "wait 3");
+
+        Assert.True(IsOpen<DialogNotEnoughParams>());
+        Assert.Equal(Point(0), Game.Find("Canvas/Map/Avatar").transform.position);
+        Assert.Equal(4, (int)GamePlayer.Instance.Energy);
+        Assert.Equal(0, GameProgress.Instance.GetPlayerPointId());
+    }
+
+    [Fact]
+    public void AnUnlockRuleOpensALocationOnlyAfterTheRequiredLevel()
+    {
+        Map();
+        Assert.NotNull(Game.Find(Buttons + "Location0"));
+        Assert.Null(Game.Find(Buttons + "Location1"));
+
+        FirstLocationDone();
+        PlayerPrefs.Save();
+        Restart();
+
+        Assert.NotNull(Game.Find(Buttons + "Location1"));
+        Assert.Null(Game.Find(Buttons + "Location2"));
+    }
+
+    [Fact]
+    public void TheMatch3StartDialogShowsThePricesAndStartPaysAndLoadsTheLevel()
+    {
+        Map();
+
+        Run("click " + Buttons + "Location0");
+        var show = Show();
+        Assert.Contains("DialogM3LevelStart(Clone)/Panel/PriceEnergy | -10", show);
+        Assert.Contains("DialogM3LevelStart(Clone)/Panel/Progress | Lv. 0/1", show);
+        Run("click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart");
+
+        Assert.Equal(90, (int)GamePlayer.Instance.Energy);
+        Assert.Equal(90, (int)GamePlayer.Instance.Fullness);
+        Assert.Equal("matchthemup", GameManager.Instance.M3LevelParams.levelName);
+        Assert.Equal("ID_E1_LOC_01", GameManager.Instance.CurrentLocation.Id);
+    }
+
+    [Fact]
+    public void TheCombatStartDialogListsTheEnemiesAndStartPays()
+    {
+        Map(() =>
+        {
+            ZPlayerPrefs.SetInt("Location:0:0", 1);
+            ZPlayerPrefs.SetInt("Location:0:1", 1);
+            ZPlayerPrefs.SetInt("Location:0:2", 1);
+            ZPlayerPrefs.SetInt("PlayerLevel:0", 4);
+        });
+
+        Run("click " + Buttons + "Location3");
+        Assert.True(IsOpen<DialogCombatLevelStart>());
+        Assert.Contains("DialogCombatLevelStart(Clone)/Panel/Tasks/Content/Item0/TextPanel/Text | 2", Show());
+        Run("click DialogManager/DialogCombatLevelStart(Clone)/Panel/ButtonStart");
+
+        Assert.Equal(80, (int)GamePlayer.Instance.Energy);
+        Assert.NotNull(GameManager.Instance.CombatSettings);
+    }
+
+    [Fact]
+    public void WithTooLittleEnergyOrNoLivesTheLocationOffersHelpInstead()
+    {
+        Map(() => ZPlayerPrefs.SetInt("PlayerEnergy", 10, true));
+        Run("click " + Buttons + "Location0");
+        Assert.True(IsOpen<DialogNotEnoughParams>());
+
+        // A level with tasks needs a life.
+        Map(() =>
+        {
+            FirstLocationDone();
+            ZPlayerPrefs.SetInt("PlayerLevel:0", 2);
+            ZPlayerPrefs.SetInt("LivesCount", 0, true);
+        });
+        Run("click " + Buttons + "Location1");
+        Assert.True(IsOpen<DialogAddLives>());
+        Assert.False(IsOpen<DialogM3LevelStart>());
+    }
+}
+
+public class MapHudTests
+{
+    private const string Hud = "Canvas/Hud/";
+    private const string Food = Hud + "Items/PanelFood/ScrollView/Content/Spam";
+
+    private static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    private static bool IsOpen<T>() where T : DialogBase
+    {
+        return DialogManager.Instance.GetDialog<T>().IsOpen;
+    }
+
+    // Three cans of meat, a pistol and a knife, half the energy.
+    private static void Supplies()
+    {
+        ZPlayerPrefs.SetInt("PlayerEnergy", 50, true);
+        ZPlayerPrefs.SetString("Inventory", "{\"Inventory\":[{\"ItemId\":\"Spam\",\"Count\":3},{\"ItemId\":\"WeaponPistol\",\"Count\":1},{\"ItemId\":\"Knife\",\"Count\":1}]}");
+    }
+
+    [Fact]
+    public void TheItemPanelFeedsThePlayerAndTheHudShowsItemsAndWeapons()
+    {
+        MapTests.Map(Supplies);
+
+        Run("click " + Hud + "Items/ButtonFood", "click " + Food);
+        Assert.Equal(60, (int)GamePlayer.Instance.Energy);
+        Assert.Equal(2, Inventory.Instance.GetCount(InventoryItemId.Spam));
+        Assert.Contains(Hud + "Items/ButtonFood/Counter | 2", Game.Execute("show"));
+
+        Run("hold " + Food);
+        Assert.Contains("DialogItemInfo(Clone)/Panel/Energy/Text | +10", Game.Execute("show"));
+        Run("click DialogManager/DialogItemInfo(Clone)/Panel/ButtonClose", "click " + Hud + "ButtonWeapons");
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "WeaponPopup/Content/Item0/Params/Damage/Text | 20", show);
+        Assert.Contains(Hud + "WeaponPopup/Content/Item1/Params/HitProb/Text | 90", show);
+
+        Run("click " + Hud + "ButtonInventory");
+        Assert.True(IsOpen<DialogInventory>());
+    }
+
+    [Fact]
+    public void ABoughtGiftIsDroppedOnTheMapAndPickedUpIntoTheInventory()
+    {
+        MapTests.Map();
+
+        Run("click " + Hud + "GiftShop/Button", "click DialogManager/DialogBuyGift(Clone)/Panel/ButtonStaticGift0",
+            "click DialogManager/DialogBuyGift(Clone)/GiftInfoDialog/Panel/ButtonBuy", "wait 1");
+        Assert.NotNull(Game.Find("Canvas/Gifts/Helicopter"));
+        Assert.Null(Game.Find(Hud + "GiftPickup"));
+
+        Run("wait 5", "click " + Hud + "GiftPickup");
+        Assert.Equal(20, (int)GamePlayer.Instance.Coins);
+        Assert.Equal(5, Inventory.Instance.GetCount(InventoryItemId.Spam));
+        Assert.Equal(0, GameProgress.Instance.GiftCount);
+    }
+
+    [Fact]
+    public void TheMapShowsTheNextLifeTimerAndLivesAreRefilledForCoins()
+    {
+        MapTests.Map(() => ZPlayerPrefs.SetInt("LivesCount", 1, true));
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "Lives/Count | 1", show);
+        Assert.DoesNotContain(Hud + "Lives/Timer | --:--", show);
+
+        Run("click " + Hud + "Lives/ButtonPlus");
+        Assert.Null(Game.Find("DialogManager/DialogAddLives(Clone)/Panel/ButtonFreeLife"));
+        Run("click DialogManager/DialogAddLives(Clone)/Panel/ButtonRefill");
+
+        Assert.Equal(3, GamePlayer.Instance.GetLivesCount());
+        Assert.Equal(0, (int)GamePlayer.Instance.Coins);
+        Assert.Contains(Hud + "Lives/Timer | --:--", Game.Execute("show"));
+    }
+
+    [Fact]
+    public void TheCoinShopDoesNotOpenInThePremiumBuild()
+    {
+        MapTests.Map();
+
+        Run("click " + Hud + "Coins/ButtonPlus");
+
+        Assert.False(IsOpen<DialogBuyCoins>());
+    }
+
+    [Fact]
+    public void EscapeOpensTheSettingsWhoseTogglesLanguageHelpAndExitWork()
+    {
+        MapTests.Map();
+        const string Buttons = "DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/";
+
+        Run("key Escape", "click " + Buttons + "ButtonSound", "click " + Buttons + "ButtonLanguage");
+        float volume;
+        Assert.True(AudioManager.Instance.MasterMixer.GetFloat("MusicVolume", out volume));
+        Assert.Equal(-80f, volume);
+        Assert.Contains(Buttons + "ButtonSound/Text | Музыка: выкл.", Game.Execute("show"));
+
+        Run("click " + Buttons + "ButtonHelp");
+        Assert.True(IsOpen<DialogHelp>());
+        Run("click DialogManager/DialogHelp(Clone)/Panel/ButtonClose", "click " + Buttons + "ButtonMainMenu");
+        Assert.Equal("ID_EXIT_GAME_CONFIRMATION", DialogManager.Instance.GetDialog<DialogActionConfirm>().MessageID);
+    }
+}
