@@ -1,0 +1,320 @@
+// The match-3 level scene's content ("matchthemup"): the board, the items' prefabs and tree, the HUD, the bonus wheel and the tutorials.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using static Host.Ui;
+using Branch = MatchItemParams.MatchBranches;
+using Id = MatchThemUpCommon.MatchPrefabs;
+
+namespace Host
+{
+    public static class M3Scene
+    {
+        // The board: a hex grid of Columns x Rows cells; the listed cells have no ground (a mat can be laid there).
+        public const int Columns = 5, Rows = 4;
+        static readonly int[,] s_holes = { { 4, 0 }, { 4, 3 }, { 0, 3 } };
+
+        // The next items: a fixed opening, then it repeats.
+        static readonly Id[] s_sequence = { Id.Base, Id.Food1, Id.Food1, Id.Food0, Id.Food0, Id.Food0, Id.Base, Id.Base, Id.Ammunition0, Id.Universal, Id.Money0, Id.Fuel0 };
+
+        // Energy each bonus costs, by M3BonusType.BonusType (Bomb, Clock, CrowBar, Mat, Retort, Telekinesis).
+        static readonly float[] s_bonusPrices = { 350, 100, 50, 50, 300, 150 };
+
+        static Transform Prefab(string name, Action<GameObject> fill)
+        {
+            var t = Boot.Prefabs.Find(name);
+            if (t == null)
+            {
+                t = Boot.Prefab(name).transform;
+                fill(t.gameObject);
+            }
+            return t;
+        }
+
+        static GameObject Sprite(string name, Transform parent, float x = 0, float y = 0, float z = 0, bool collider = false)
+        {
+            var go = Go(name, parent, false);
+            go.transform.localPosition = new Vector3(x, y, z);
+            go.Add<SpriteRenderer>("sprite", Art(name.ToLowerInvariant()));
+            if (collider)
+            {
+                go.Add<BoxCollider2D>();
+            }
+            return go;
+        }
+
+        // An InputHandler whose events send the given simple events: (InputEvent, SimpleEvents) pairs.
+        static InputHandler Handler(GameObject go, params object[] events)
+        {
+            var h = go.Add<InputHandler>();
+            for (int i = 0; i + 1 < events.Length; i += 2)
+            {
+                h.m_handlers.Add(New<InputHandler.EventHandler>("m_event", events[i], "m_sendEvent", true, "m_simpleEvent", events[i + 1]));
+            }
+            return h;
+        }
+
+        static GameObject Ground(string name, string tag)
+        {
+            return Prefab(name, go =>
+            {
+                go.AddComponent<SpriteRenderer>().sprite = Art(name.ToLowerInvariant());
+                go.Add<BoxCollider2D>();
+                go.Add<Tile>();
+                go.tag = tag;
+                if (tag == "Ground")
+                {
+                    Handler(go, InputHandler.InputEvent.DragDrop, SimpleEvents.M3AcceptDragNDrop);
+                }
+            }).gameObject;
+        }
+
+        // Item prefabs by MatchPrefabs: three levels a branch (the third is collected), each with its HUD icon.
+        static GameObject[] Items()
+        {
+            var clip = Dialogs.Clip("item");
+            return Enum.GetValues(typeof(Id)).Cast<Id>().Select(id =>
+            {
+                var name = id.ToString();
+                var branch = Enum.GetNames(typeof(Branch)).FirstOrDefault(b => name.StartsWith(b));
+                int level = char.IsDigit(name[name.Length - 1]) ? name[name.Length - 1] - '0' : 0;
+                if (branch == null || level > 2)
+                {
+                    return null;
+                }
+                var type = id == Id.Base ? MatchItemParams.ItemTypes.Basic : id == Id.Universal ? MatchItemParams.ItemTypes.Universal : MatchItemParams.ItemTypes.Default;
+                return Prefab("M3Item" + name, go =>
+                {
+                    var icon = Prefab("M3Icon" + name, i =>
+                    {
+                        i.AddComponent<SpriteRenderer>().sprite = Art("item_" + name.ToLowerInvariant());
+                        i.Add<BoxCollider2D>();
+                        Handler(i);
+                    }).gameObject;
+                    go.AddComponent<SpriteRenderer>().sprite = Art("item_" + name.ToLowerInvariant());
+                    go.Add<BoxCollider2D>();
+                    go.Add<Tile>();
+                    go.tag = "M3Item";
+                    go.Add<MatchItemParams>("icon", icon, "itemType", type, "itemId", new MatchItemParams.MatchItemID((Branch)Enum.Parse(typeof(Branch), branch), level),
+                        "m_placeClips", new[] { clip }, "m_takeClips", new[] { clip });
+                    Handler(go, InputHandler.InputEvent.DragDrop, SimpleEvents.M3AcceptDragNDrop);
+                }).gameObject;
+            }).ToArray();
+        }
+
+        // The level's items tree (M3Level.settings): the kinds that come next, with their chances; a merge of
+        // base items gives food; a branch node holds its levels.
+        public static GameObject Tree()
+        {
+            return Prefab("M3Tree", go =>
+            {
+                go.Add<M3ResourcesSettings>("ressourceTypes", new[] { Branch.Food, Branch.Ammunition, Branch.Money, Branch.Fuel });
+                var data = typeof(MatchSequenceParams).GetNestedType("ObjectData", System.Reflection.BindingFlags.NonPublic);
+                go.Add<MatchSequenceParams>("m_objects", s_sequence.Select(id => New(data, "m_matchPrefabId", id)).ToArray());
+                Func<GameObject, string, Id, float, float, GameObject> node = (parent, name, id, next, conversion) =>
+                    Go(name, parent, false).Add<MatchProbabilityParams>("elementPrefabId", id, "nextTurnProbability", next, "conversionProbability", conversion).gameObject;
+                node(go, "Base", Id.Base, 50, 0);
+                node(go, "Universal", Id.Universal, 5, 0);
+                foreach (var b in new[] { "Food", "Ammunition", "Money", "Fuel" })
+                {
+                    var n = node(go, b, (Id)Enum.Parse(typeof(Id), b + "0"), 10, b == "Food" ? 1 : 0);
+                    for (int level = 0; level < 3; level++)
+                    {
+                        node(n, b + "_" + level, (Id)Enum.Parse(typeof(Id), b + level), level == 0 ? 1 : 0, 0);
+                    }
+                }
+            }).gameObject;
+        }
+
+        // A tutorial's overlay: Image, raycast filter, arrow, and steps (dialog text id, click rect position, wait for event or click, custom logic).
+        static T Tutorial<T>(GameObject root, string name, params object[] steps) where T : TutorialBase
+        {
+            var go = Go(name, root).Rect(1080, 1920).gameObject;
+            go.Add<UnityEngine.UI.Image>("sprite", Art("tutorial_shade"));
+            var t = go.Add<T>();
+            var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
+            arrow.gameObject.SetActive(false);
+            var list = new object[steps.Length / 4];
+            for (int i = 0; i < list.Length; i++)
+            {
+                var dialog = Go("Dialog" + i, go).Rect(800, 300);
+                Img(dialog, "Background", "tutorial_dialog");
+                Loc(dialog, "Text", (string)steps[4 * i]);
+                dialog.gameObject.SetActive(false);
+                var rect = Go("ClickRect" + i, go).Rect(200, 200);
+                rect.position = (Vector3)steps[4 * i + 1];
+                rect.gameObject.Add<TutorialRaycastRect>();
+                Go("ArrowAnchor", rect);
+                rect.gameObject.SetActive(false);
+                var custom = new UnityEvent();
+                var logic = (Action<T>)steps[4 * i + 3];
+                if (logic != null)
+                {
+                    custom.AddPersistentListener(() => logic(t));
+                }
+                var wait = steps[4 * i + 2];
+                list[i] = New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom,
+                    "m_waitForEvent", wait != null, "m_event", wait ?? SimpleEvents.Tutorial1);
+            }
+            return t.Set("m_arrow", arrow, "m_tutorialSteps", list);
+        }
+
+        // A tutorial prefab the level instantiates: its own canvas with one step that waits for a click.
+        static GameObject TutorialPrefab<T>(string name, string textId) where T : TutorialBase
+        {
+            return Prefab(name, go =>
+            {
+                go.Rect(1080, 1920);
+                go.Add<Canvas>();
+                Tutorial<T>(go, "Tutorial", textId, Vector3.zero, null, null);
+            }).gameObject;
+        }
+
+        public static void Build()
+        {
+            var level = GameManager.Instance.M3LevelParams;
+            if (level != null && level.settings == null)
+            {
+                level.settings = Tree();
+            }
+            var items = Items();
+            var canvas = Scenes.Canvas();
+            Camera.main.gameObject.Add<InputCamera>();
+            var root = Root("M3", false);
+            Go("InputManager", root, false).Add<InputManager>();
+
+            // The board: the ground, the cells a mat may cover (behind), and the items' map.
+            var tile = Ground("M3GroundTile", "Ground");
+            var back = Ground("M3BackTile", "Untagged");
+            var map = Go("M3Map", root, false);
+            map.tag = "M3MapRoot";
+            Func<string, float, TileMapBase> tileMap = (name, z) =>
+            {
+                var m = Go(name, map, false).Add<TileMapHex>("rows", Rows, "columns", Columns, "tilePrefab", tile);
+                m.transform.localPosition = new Vector3(0, 0, z);
+                return m;
+            };
+            var ground = tileMap("MapGround", 0);
+            var behind = tileMap("MapGroundBack", 1);
+            tileMap("MapItems", 0);
+            for (int c = 0; c < Columns; c++)
+            {
+                for (int r = 0; r < Rows; r++)
+                {
+                    bool hole = Enumerable.Range(0, s_holes.GetLength(0)).Any(i => s_holes[i, 0] == c && s_holes[i, 1] == r);
+                    foreach (var m in hole ? new[] { behind } : new[] { behind, ground })
+                    {
+                        var cell = UnityEngine.Object.Instantiate(m == ground ? tile : back, m.transform);
+                        cell.GetComponent<Tile>().Init(c, r, m);
+                        m.UpdateTilePosition(cell);
+                    }
+                }
+            }
+
+            // The HUD: next item, pocket, resources with their tasks, energy, timer.
+            var gui = Go("M3GUI", root, false);
+            gui.tag = "M3GUI";
+            var next = Sprite("NextItem", gui.transform, -3, 3);
+            var pocket = Sprite("Pocket", gui.transform, -3, 1.5f, 0, true);
+            Handler(pocket, InputHandler.InputEvent.Press, SimpleEvents.M3ActivatePocket);
+            var resources = Go("Resources", gui, false);
+            for (int i = 0; i < 4; i++)
+            {
+                var res = Go("Res" + i, resources, false);
+                res.transform.localPosition = new Vector3(i * 1.5f, 5, 0);
+                res.Add<M3ResTextUpdater>("resourceNumber", i, "textMeshRes", Go("Count", res, false).Add<TextMesh>(),
+                    "textMeshTask", Go("Task", res, false).Add<TextMesh>(), "taskInProgressColor", Color.white, "taskAccomplishedColor", Color.green);
+                Go("Icon", res, false).Add<ResIconSetter>("resourceNumber", i);
+            }
+            gui.Add<MatchMenu>("m_resourcesPanel", resources);
+            var energy = Go("Energy", gui, false);
+            energy.transform.localPosition = new Vector3(-3, -1, 0);
+            Go("Value", energy, false).Add<TextMesh>().gameObject.Add<M3EnergyValueUpdater>();
+            var bar = Go("Bar", energy, false);
+            bar.Add<GUIProgressBar>("mSourceMaterial", new Material(null));
+            bar.Add<M3EnergyProgressUpdater>();
+            var buy = Sprite("ButtonBuy", energy.transform, 0, 0, 0, true);
+            Handler(buy, InputHandler.InputEvent.Click, SimpleEvents.M3BuyEnergyPressed);
+            Go("Timer", gui, false).Add<MatchTimer>().gameObject.tag = "M3Timer";
+            var hudTimer = Go("HudTimer", gui, false);
+            hudTimer.transform.localPosition = new Vector3(3, 5, 0);
+            Go("Text", hudTimer, false).Add<TextMesh>().gameObject.Add<M3HudTimerDisplay>();
+
+            // The bonus wheel: a button for each bonus; bonuses used on a cell stay selected after a tap.
+            var bonuses = Go("Bonuses", root, false);
+            bonuses.transform.localPosition = new Vector3(8, 2, 0);
+            var wheel = Go("Wheel", bonuses, false).Add<RotatingElements>("radius", 1.5f);
+            var clip = Dialogs.Clip("bonus");
+            foreach (M3BonusType.BonusType type in Enum.GetValues(typeof(M3BonusType.BonusType)))
+            {
+                var b = Sprite(type.ToString(), wheel.transform, 0, 0, 0, true);
+                b.Add<M3BonusType>("bonusType", type, "bonusPriceObject", Go("Price", b, false).Add<TextMesh>(), "m_applyClips", new[] { clip });
+                var icon = Sprite("M3BonusIcon", b.transform);
+                b.Add<BonusButtonActiveState>("stayActiveAfterClick", type != M3BonusType.BonusType.Clock && type != M3BonusType.BonusType.Retort,
+                    "pressEvent", SimpleEvents.M3BonusPress, "releaseEvent", SimpleEvents.M3BonusRelease,
+                    "dragStartEvent", SimpleEvents.M3BonusWheelDragStart, "dragStopEvent", SimpleEvents.M3BonusWheelDragStop, "m_bonusIcon", icon);
+                Handler(b, InputHandler.InputEvent.Press, SimpleEvents.M3BonusPress, InputHandler.InputEvent.Release, SimpleEvents.M3BonusRelease,
+                    InputHandler.InputEvent.Click, SimpleEvents.M3BonusClickActivate);
+            }
+            bonuses.Add<Bonuses>("m_rotatingElements", wheel);
+
+            // Effects play once and go; the looped one stays until the swap.
+            Func<string, bool, GameObject> effect = (name, once) => Prefab(name, go =>
+            {
+                go.AddComponent<SpriteRenderer>().sprite = Art(name.ToLowerInvariant());
+                if (once)
+                {
+                    go.Add<DestroyAfterAnimation>();
+                }
+            }).gameObject;
+            var collectable = Prefab("M3Collectable", go => go.Add<CollectableM3ItemEffect>("m_jumpCurve", new AnimationCurve()));
+            var clockTutorial = Prefab("M3TutorialBonusClock", go =>
+            {
+                go.Rect(1080, 1920);
+                go.Add<Canvas>();
+                Tutorial<TutorialM3BonusClock>(go, "Tutorial", "ID_TUTORIAL_M3_CLOCK", new Vector3(8, 2, 0), SimpleEvents.M3BonusApplied, (Action<TutorialM3BonusClock>)(t => t.ClickBonusStep()));
+            });
+            Func<Id, GameObject, object> elementTutorial = (id, prefab) => New<TutorialM3Element.TutorialM3ElementData>("m_prefabId", id, "m_prefab", prefab,
+                "m_tutorialM3Element", prefab.GetComponentInChildren<TutorialM3Element>(true));
+
+            // The tutorials on the scene's canvas: the first location is the tutorial level; the crowbar is taught on every level until done.
+            TutorialM3 tutorial = null;
+            if (GameManager.Instance.CurrentLocation != null && GameManager.Instance.CurrentLocation.Index == 0)
+            {
+                tutorial = Tutorial<TutorialM3>(canvas, "TutorialM3", "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
+                    "ID_TUTORIAL_M3_COLLECT", new Vector3(1, 1, 0), SimpleEvents.Tutorial2, null);
+            }
+            Tutorial<TutorialM3BonusCrowbar>(canvas, "TutorialM3BonusCrowbar", "ID_TUTORIAL_M3_CROWBAR", Vector3.zero, SimpleEvents.M3BonusApplied,
+                (Action<TutorialM3BonusCrowbar>)(t => t.ClickBonusStep()));
+            var pause = Btn(canvas.transform, "ButtonPause", null, null);
+            pause.gameObject.tag = "PauseButton";
+            var pauseButton = pause.gameObject.Add<M3PauseButton>("m_lifeIcon", Art("life"));
+            pause.gameObject.Add<OnClickCall>("target", pauseButton, "method", "OnClick");
+            Btn(canvas.transform, "ButtonHelp", gui.GetComponent<MatchMenu>(), "ShowHelp");
+
+            var perItem = new float[6];
+            var icons = new GameObject[6];
+            foreach (var b in new[] { Branch.Food, Branch.Ammunition, Branch.Money, Branch.Fuel })
+            {
+                perItem[(int)b] = 5;
+                icons[(int)b] = effect("M3Res" + b, false);
+            }
+            root.Add<MatchThemUp>("itemPrefabs", items, "itemAlternativeSprites", items.Select(i => i == null ? null : i.GetComponent<SpriteRenderer>().sprite).ToArray(),
+                "resourcesPerItem", perItem, "resourcesItemIcons", icons, "bonusPrices", s_bonusPrices.ToArray(), "energyBarMaxLevel", 500f,
+                "nextItemIcon", next, "pocketItemIcon", pocket, "m_startClips", new[] { Dialogs.Clip("m3_start") }, "m_victoryClip", Dialogs.Clip("victory"),
+                "m_defeatClip", Dialogs.Clip("defeat"), "tutorial", tutorial, "m_collectableM3ItemEffectPrefab", collectable,
+                "m_tutorialFinalElementPrefab", TutorialPrefab<TutorialM3FinalElement>("M3TutorialFinalElement", "ID_TUTORIAL_M3_FINAL_ELEMENT"),
+                "m_tutorialM3ElementsData", new[]
+                {
+                    elementTutorial(Id.Base, TutorialPrefab<TutorialM3BaseElement>("M3TutorialBaseElement", "ID_TUTORIAL_M3_BASE_ELEMENT")),
+                    elementTutorial(Id.Universal, TutorialPrefab<TutorialM3UniversalElement>("M3TutorialUniversalElement", "ID_TUTORIAL_M3_UNIVERSAL_ELEMENT")),
+                },
+                "m_tutorialM3BonusClockPrefab", clockTutorial, "effectBoom", effect("M3EffectBoom", true), "effectUp", effect("M3EffectUp", true),
+                "effectPshhh", effect("M3EffectPshhh", true), "effectTelekinesisLooped", effect("M3EffectTelekinesisLooped", false),
+                "effectTelekinesisOnce", effect("M3EffectTelekinesisOnce", true));
+            root.SetActive(true);
+            canvas.SetActive(true);
+        }
+    }
+}
