@@ -17,9 +17,9 @@ public abstract class BaseTutorialM3Bonus : TutorialBase
 
     protected override void Start()
     {
+        m_initialBonusCost = MatchThemUp.Instance.GetBonusCost(BonusType);
         if (!IsComplete)
         {
-            m_initialBonusCost = MatchThemUp.Instance.GetBonusCost(BonusType);
             m_bonuses = FindObjectOfType<Bonuses>();
             m_m3BonusType = m_bonuses.M3BonusesTypes.Find(b => b.Bonus == BonusType);
             m_bonuses.RotateToBonusType(m_m3BonusType);

@@ -1,13 +1,12 @@
+using System;
 using Host;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // The match-3 level's jobs, driven as a player does through host's typed commands.
 public class M3Tests
 {
-    private readonly ITestOutputHelper m_out;
-    public M3Tests(ITestOutputHelper o) { m_out = o; }
+    private const string Items = "M3/M3Map/MapItems/";
 
     private static void Run(params string[] commands)
     {
@@ -17,11 +16,71 @@ public class M3Tests
         }
     }
 
-    [Fact]
-    public void Explore()
+    // Starts the first level on a save past the map tutorial (and, unless asked for, past the match-3 tutorials); closes the merge help.
+    public static void Level(bool tutorials = false, Action savedData = null)
     {
-        MapTests.Map();
-        Run("click Canvas/Map/Buttons/Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart");
-        m_out.WriteLine(Game.Execute("show"));
+        MapTests.Map(() =>
+        {
+            if (!tutorials)
+            {
+                foreach (var key in new[] { "TutorialM3.TutorialStepIndex", "TutorialM3BonusCrowbar.TutorialStepIndex", "TutorialM3FinalElementPassed", "TutorialM3BaseElementPassed", "TutorialM3UniversalElementPassed" })
+                {
+                    PlayerPrefs.SetInt(key, 2);
+                }
+            }
+            savedData?.Invoke();
+        });
+        Run("click Canvas/Map/Buttons/Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart", "click DialogManager/DialogM3ConvertHelp(Clone)/Panel/ButtonClose");
+    }
+
+    private static void Tap(params int[] cells)
+    {
+        for (int i = 0; i + 1 < cells.Length; i += 2)
+        {
+            Run("tap M3/M3Map/MapGround/Tile_" + cells[i] + "_" + cells[i + 1]);
+        }
+    }
+
+    private static MatchItemParams Item(int c, int r)
+    {
+        var go = Game.Find(Items + "Tile_" + c + "_" + r);
+        return go == null ? null : go.GetComponent<MatchItemParams>();
+    }
+
+    private static string Id(int c, int r)
+    {
+        var item = Item(c, r);
+        return item == null ? "-" : item.Branch + "" + item.ItemLevel;
+    }
+
+    // The opening items: base, food 1, food 1, food 0 x3, base, base, ...; the last food 0 merges three into a food 1,
+    // which merges with the other two into a food 2, the top level.
+    private static void MergeToTopFood()
+    {
+        Tap(0, 1, 0, 2, 2, 1, 2, 2, 1, 1);
+    }
+
+    [Fact]
+    public void ItemsArePlacedMergedInCascadeAndTopItemsCollectedWhileTheTimerRuns()
+    {
+        Level();
+        Run("tap M3/M3GUI/Pocket");
+        MergeToTopFood();
+        Assert.Equal("Food2", Id(1, 1));
+        Assert.Equal("-", Id(2, 1));
+        Assert.Equal("-", Id(0, 2));
+        Assert.Equal(9, (int)MatchThemUp.Instance.EnergyLevel);
+
+        Run("tap M3/M3GUI/Pocket/M3IconBase(Clone)", "tap M3/M3Map/MapGround/Tile_3_0", "tap " + Items + "Tile_1_1");
+        Assert.Equal("Base0", Id(3, 0));
+        Assert.Null(Game.Find("M3/M3GUI/Pocket/M3IconBase(Clone)"));
+        Assert.NotNull(Game.Find("M3/M3GUI/NextItem/M3IconBase(Clone)"));
+        Assert.Equal("-", Id(1, 1));
+        Assert.Equal(5, MatchThemUp.Instance.ResourceCount(MatchItemParams.MatchBranches.Food));
+        var show = Game.Execute("show");
+        Assert.Contains("M3/M3GUI/Resources/Res0/Count | 5", show);
+        Assert.Contains("M3/M3GUI/Energy/Value | 9", show);
+        Run("wait 15");
+        Assert.Contains("M3/M3GUI/HudTimer/Text | 02:3", Game.Execute("show"));
     }
 }
