@@ -83,4 +83,47 @@ public class M3Tests
         Run("wait 15");
         Assert.Contains("M3/M3GUI/HudTimer/Text | 02:3", Game.Execute("show"));
     }
+
+    private static void Bonus(string bonus, string target = null)
+    {
+        Run("tap M3/Bonuses/Wheel/" + bonus);
+        if (target != null)
+        {
+            Run("tap " + target);
+        }
+    }
+
+    [Fact]
+    public void EachBonusDoesItsEffectForEnergyBoughtWithCoins()
+    {
+        Level(false, () => ZPlayerPrefs.SetInt("PlayerCoins", 10, true));
+        Tap(0, 0, 0, 1, 0, 2, 2, 1, 2, 2);
+        const string Confirm = "click DialogManager/DialogActionConfirm(Clone)/Panel/ButtonConfirm";
+
+        // Too little energy: the dialog sells 1000 for 10 coins.
+        Bonus("CrowBar", Items + "Tile_0_0");
+        Run(Confirm);
+        Assert.Equal(0, (int)GamePlayer.Instance.Coins);
+        Assert.Equal(1000, (int)MatchThemUp.Instance.EnergyLevel);
+
+        Run("tap " + Items + "Tile_0_0");
+        Assert.Equal("-", Id(0, 0));
+        Bonus("Mat", "M3/M3Map/MapGroundBack/Tile_4_0");
+        Assert.NotNull(Game.Find("M3/M3Map/MapGround/Tile_4_0"));
+        Bonus("Telekinesis", Items + "Tile_0_1");
+        Run("tap " + Items + "Tile_2_1");
+        Assert.Equal("Food0 Food1", Id(0, 1) + " " + Id(2, 1));
+        var timer = Game.Find("M3/M3GUI/Timer").GetComponent<MatchTimer>();
+        var left = timer.TimeToEnd;
+        Bonus("Clock");
+        Assert.InRange(timer.TimeToEnd, left + 28, left + 30);
+        Bonus("Retort");
+        Assert.Equal("Food1 Food2 Food2 Food1", Id(0, 1) + " " + Id(0, 2) + " " + Id(2, 1) + " " + Id(2, 2));
+        Bonus("Bomb", Items + "Tile_2_2");
+        Assert.Equal("- - Food1", Id(2, 2) + " " + Id(2, 1) + " " + Id(0, 1));
+        Assert.Equal(0, (int)MatchThemUp.Instance.EnergyLevel);
+
+        Run("tap M3/M3GUI/Energy/ButtonBuy", Confirm);
+        Assert.True(DialogManager.Instance.GetDialog<DialogNotEnoughCoins>().IsOpen);
+    }
 }
