@@ -160,6 +160,16 @@ namespace Host
             return t.Set("m_arrow", arrow, "m_tutorialSteps", list);
         }
 
+        // A tutorial on its own canvas (a finished tutorial destroys its root).
+        static T SceneTutorial<T>(string name, params object[] steps) where T : TutorialBase
+        {
+            var root = Root(name + "Canvas").Rect(1080, 1920).gameObject;
+            root.Add<Canvas>();
+            var t = Tutorial<T>(root, name, steps);
+            root.SetActive(true);
+            return t;
+        }
+
         // A tutorial prefab the level instantiates: its own canvas with one step that waits for a click.
         static GameObject TutorialPrefab<T>(string name, string textId) where T : TutorialBase
         {
@@ -278,20 +288,22 @@ namespace Host
             Func<Id, GameObject, object> elementTutorial = (id, prefab) => New<TutorialM3Element.TutorialM3ElementData>("m_prefabId", id, "m_prefab", prefab,
                 "m_tutorialM3Element", prefab.GetComponentInChildren<TutorialM3Element>(true));
 
-            // The tutorials on the scene's canvas: the first location is the tutorial level; the crowbar is taught on every level until done.
+            // The tutorials: the first location is the tutorial level; the crowbar is taught on every level until done.
             TutorialM3 tutorial = null;
             if (GameManager.Instance.CurrentLocation != null && GameManager.Instance.CurrentLocation.Index == 0)
             {
-                tutorial = Tutorial<TutorialM3>(canvas, "TutorialM3", "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
+                tutorial = SceneTutorial<TutorialM3>("TutorialM3", "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
                     "ID_TUTORIAL_M3_COLLECT", new Vector3(1, 1, 0), SimpleEvents.Tutorial2, null);
             }
-            Tutorial<TutorialM3BonusCrowbar>(canvas, "TutorialM3BonusCrowbar", "ID_TUTORIAL_M3_CROWBAR", Vector3.zero, SimpleEvents.M3BonusApplied,
+            SceneTutorial<TutorialM3BonusCrowbar>("TutorialM3BonusCrowbar", "ID_TUTORIAL_M3_CROWBAR", Vector3.zero, SimpleEvents.M3BonusApplied,
                 (Action<TutorialM3BonusCrowbar>)(t => t.ClickBonusStep()));
+            // The buttons sit in the top corners, clear of the board.
             var pause = Btn(canvas.transform, "ButtonPause", null, null);
+            pause.gameObject.Rect(160, 80, 400, 900);
             pause.gameObject.tag = "PauseButton";
             var pauseButton = pause.gameObject.Add<M3PauseButton>("m_lifeIcon", Art("life"));
             pause.gameObject.Add<OnClickCall>("target", pauseButton, "method", "OnClick");
-            Btn(canvas.transform, "ButtonHelp", gui.GetComponent<MatchMenu>(), "ShowHelp");
+            Btn(canvas.transform, "ButtonHelp", gui.GetComponent<MatchMenu>(), "ShowHelp").gameObject.Rect(160, 80, -400, 900);
 
             var perItem = new float[6];
             var icons = new GameObject[6];

@@ -17,7 +17,7 @@ public class M3Tests
     }
 
     // Starts the first level on a save past the map tutorial (and, unless asked for, past the match-3 tutorials); closes the merge help.
-    public static void Level(bool tutorials = false, Action savedData = null)
+    public static void Level(bool tutorials = false, Action savedData = null, int location = 0)
     {
         MapTests.Map(() =>
         {
@@ -30,7 +30,9 @@ public class M3Tests
             }
             savedData?.Invoke();
         });
-        Run("click Canvas/Map/Buttons/Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart", "click DialogManager/DialogM3ConvertHelp(Clone)/Panel/ButtonClose");
+        var button = "click Canvas/Map/Buttons/Location" + location;
+        Run(location == 0 ? new[] { button } : new[] { button, button, "wait 3" });
+        Run("click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart", "click DialogManager/DialogM3ConvertHelp(Clone)/Panel/ButtonClose");
     }
 
     private static void Tap(params int[] cells)
@@ -53,10 +55,11 @@ public class M3Tests
         return item == null ? "-" : item.Branch + "" + item.ItemLevel;
     }
 
-    // The opening items: base, food 1, food 1, food 0 x3, base, base, ...; the last food 0 merges three into a food 1,
-    // which merges with the other two into a food 2, the top level.
+    // The opening items: base, food 1, food 1, food 0 x3, base, base, ...; the base goes to the pocket; the last food 0 merges
+    // three into a food 1, which merges with the other two into a food 2, the top level.
     private static void MergeToTopFood()
     {
+        Run("tap M3/M3GUI/Pocket");
         Tap(0, 1, 0, 2, 2, 1, 2, 2, 1, 1);
     }
 
@@ -64,7 +67,6 @@ public class M3Tests
     public void ItemsArePlacedMergedInCascadeAndTopItemsCollectedWhileTheTimerRuns()
     {
         Level();
-        Run("tap M3/M3GUI/Pocket");
         MergeToTopFood();
         Assert.Equal("Food2", Id(1, 1));
         Assert.Equal("-", Id(2, 1));
@@ -125,5 +127,28 @@ public class M3Tests
 
         Run("tap M3/M3GUI/Energy/ButtonBuy", Confirm);
         Assert.True(DialogManager.Instance.GetDialog<DialogNotEnoughCoins>().IsOpen);
+    }
+
+    [Fact]
+    public void AWinPaysTheCollectedResourcesAndLootAndAFailOrSurrenderCostsALife()
+    {
+        Level();
+        MergeToTopFood();
+        Run("tap " + Items + "Tile_1_1", "wait 181");
+        Assert.True(DialogManager.Instance.GetDialog<DialogM3LevelComplete>().IsOpen);
+        Assert.InRange(Inventory.Instance.GetCount(InventoryItemId.Spam), 5, 7);
+        Assert.Equal(1, GameProgress.Instance.GetLocationProgress(0, 0));
+        Assert.Contains("Collected/Content/Item0/TextPanel/Text | 5", Game.Execute("show"));
+        Run("click DialogManager/DialogM3LevelComplete(Clone)/Panel/ButtonClose");
+        Assert.NotNull(Game.Find("Canvas/Map"));
+
+        // The second level has tasks: giving up before they are done spends a life (this premium build keeps the count and refills the stats).
+        Level(false, () => ZPlayerPrefs.SetInt("Location:0:0", 1), 1);
+        Run("click Canvas/ButtonPause", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonSurrender",
+            "click DialogManager/DialogActionConfirm(Clone)/Panel/ButtonConfirm");
+        Assert.True(DialogManager.Instance.GetDialog<DialogLostLife>().IsOpen);
+        Assert.Equal(100, (int)GamePlayer.Instance.Energy);
+        Run("click DialogManager/DialogLostLife(Clone)/Panel/ButtonClose");
+        Assert.NotNull(Game.Find("Canvas/Map"));
     }
 }
