@@ -191,8 +191,9 @@ namespace Host
             var items = Items();
             var canvas = Scenes.Canvas();
             Camera.main.gameObject.Add<InputCamera>();
+            // Input is read before the level acts on it in each frame.
+            Go("InputManager", (Transform)null, false).Add<InputManager>();
             var root = Root("M3", false);
-            Go("InputManager", root, false).Add<InputManager>();
 
             // The board: the ground, the cells a mat may cover (behind), and the items' map.
             var tile = Ground("M3GroundTile", "Ground");
@@ -292,7 +293,8 @@ namespace Host
             TutorialM3 tutorial = null;
             if (GameManager.Instance.CurrentLocation != null && GameManager.Instance.CurrentLocation.Index == 0)
             {
-                tutorial = SceneTutorial<TutorialM3>("TutorialM3", "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
+                tutorial = SceneTutorial<TutorialM3>("TutorialM3", "ID_TUTORIAL_M3_HELLO", new Vector3(1, 1, 0), null, null,
+                    "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
                     "ID_TUTORIAL_M3_COLLECT", new Vector3(1, 1, 0), SimpleEvents.Tutorial2, null);
             }
             SceneTutorial<TutorialM3BonusCrowbar>("TutorialM3BonusCrowbar", "ID_TUTORIAL_M3_CROWBAR", Vector3.zero, SimpleEvents.M3BonusApplied,

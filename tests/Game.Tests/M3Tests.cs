@@ -25,7 +25,7 @@ public class M3Tests
             {
                 foreach (var key in new[] { "TutorialM3.TutorialStepIndex", "TutorialM3BonusCrowbar.TutorialStepIndex", "TutorialM3FinalElementPassed", "TutorialM3BaseElementPassed", "TutorialM3UniversalElementPassed" })
                 {
-                    PlayerPrefs.SetInt(key, 2);
+                    PlayerPrefs.SetInt(key, 3);
                 }
             }
             savedData?.Invoke();
@@ -59,7 +59,7 @@ public class M3Tests
     // three into a food 1, which merges with the other two into a food 2, the top level.
     private static void MergeToTopFood()
     {
-        Run("tap M3/M3GUI/Pocket");
+        Run("tap M3/M3GUI/Pocket", "wait 1");
         Tap(0, 1, 0, 2, 2, 1, 2, 2, 1, 1);
     }
 
@@ -150,5 +150,37 @@ public class M3Tests
         Assert.Equal(100, (int)GamePlayer.Instance.Energy);
         Run("click DialogManager/DialogLostLife(Clone)/Panel/ButtonClose");
         Assert.NotNull(Game.Find("Canvas/Map"));
+    }
+
+    [Fact]
+    public void TheTutorialsShowTheirStepsAdvanceOnTheExpectedInputAndRememberWhereTheyStopped()
+    {
+        Level(true);
+        Assert.NotNull(Game.Find("TutorialM3Canvas/TutorialM3/Dialog0"));
+        Assert.Equal("0", Game.Execute("show").Split("CrowBar/Price | ")[1].Substring(0, 1));
+
+        Run("click TutorialM3Canvas/TutorialM3", "wait 1");
+        Assert.NotNull(Game.Find("TutorialM3Canvas/TutorialM3/Dialog1"));
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialM3.TutorialStepIndex"));
+
+        // Placing an item is the next step's input; the first top item and the first base item bring their own tutorials.
+        MergeToTopFood();
+        Assert.NotNull(Game.Find("TutorialM3Canvas/TutorialM3/Dialog2"));
+        Run("click M3TutorialFinalElement(Clone)/Tutorial", "click M3TutorialBaseElement(Clone)/Tutorial");
+        Assert.Null(Game.Find("M3TutorialFinalElement(Clone)"));
+        Assert.Null(Game.Find("M3TutorialBaseElement(Clone)"));
+        Run("tap " + Items + "Tile_1_1");
+        Assert.Null(Game.Find("TutorialM3Canvas"));
+
+        // The crowbar is free while it is taught.
+        Tap(3, 0);
+        Bonus("CrowBar", Items + "Tile_3_0");
+        Assert.Null(Game.Find("TutorialM3BonusCrowbarCanvas"));
+        Assert.Equal(9, (int)MatchThemUp.Instance.EnergyLevel);
+        Assert.Contains("CrowBar/Price | 50", Game.Execute("show"));
+        foreach (var key in new[] { "TutorialM3.TutorialStepIndex", "TutorialM3BonusCrowbar.TutorialStepIndex", "TutorialM3FinalElementPassed", "TutorialM3BaseElementPassed" })
+        {
+            Assert.NotEqual(0, PlayerPrefs.GetInt(key));
+        }
     }
 }
