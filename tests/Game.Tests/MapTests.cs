@@ -86,6 +86,66 @@ public class MapTests
     }
 
     [Fact]
+    public void ThePlayersPointStatsAndVisitedLocationsAreKeptAfterARestart()
+    {
+        Map(FirstLocationDone);
+        Run("click " + Buttons + "Location1", "click " + Buttons + "Location1", "wait 3", "quit");
+
+        Restart();
+
+        Assert.Equal(Point(2), Game.Find("Canvas/Map/Avatar").transform.position);
+        Assert.Equal(96, (int)GamePlayer.Instance.Energy);
+        Assert.True(GameProgress.Instance.IsLocationVisited(0, 1));
+        Assert.Same(Game.Find("Canvas/Map/Locations/Location1").GetComponent<MapLocation>(), MapManager.Instance.GetPlayerMapLocation());
+    }
+
+    [Fact]
+    public void StartingALocationReachesAnalyticsAndEatingCountsTowardAnAchievement()
+    {
+        Map(MapHudTests.Supplies);
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            Run("click Canvas/Hud/Items/ButtonFood", "click Canvas/Hud/Items/PanelFood/ScrollView/Content/Spam",
+                "click " + Buttons + "Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart");
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        Assert.Contains("[HeroCraftSDK] track location_start", output.ToString());
+        Assert.Contains("[GameAnalytics] progression GAProgressionStatusStart ID_EPISODE_1:ID_E1_LOC_01:0", output.ToString());
+        Assert.Contains("Achievement10FoodStocks 5%", output.ToString());
+        Assert.Equal(1, PlayerPrefs.GetInt("Achievement10SpamUsed"));
+    }
+
+    [Fact]
+    public void TheMapTutorialShowsItsStepsAdvancesOnInputAndResumesAfterARestart()
+    {
+        Map(null, false);
+        const string Tutorial = "TutorialCanvas/TutorialMap/";
+        Assert.NotNull(Game.Find(Tutorial + "Dialog0"));
+        Assert.True(TutorialBase.IsAnyTutorialsEnable);
+
+        Run("wait 1", "click TutorialCanvas/TutorialMap", "wait 1");
+        Assert.NotNull(Game.Find(Tutorial + "Dialog1"));
+        Assert.NotNull(Game.Find(Tutorial + "ClickRect1/ArrowAnchor/Arrow"));
+        Run("click " + Buttons + "Location0", "wait 2");
+        Assert.NotNull(Game.Find(Tutorial + "Dialog2"));
+        Assert.True(IsOpen<DialogM3LevelStart>());
+        Run("quit");
+
+        Restart();
+        Run("wait 2");
+        Assert.Null(Game.Find(Tutorial + "Dialog0"));
+        Assert.NotNull(Game.Find(Tutorial + "Dialog2"));
+        Assert.True(IsOpen<DialogM3LevelStart>());
+    }
+
+    [Fact]
     public void TravelIsRefusedWhenThePathCostsTooMuch()
     {
         Map(() =>
@@ -193,7 +253,7 @@ public class MapHudTests
     }
 
     // Three cans of meat, a pistol and a knife, half the energy.
-    private static void Supplies()
+    internal static void Supplies()
     {
         ZPlayerPrefs.SetInt("PlayerEnergy", 50, true);
         ZPlayerPrefs.SetString("Inventory", "{\"Inventory\":[{\"ItemId\":\"Spam\",\"Count\":3},{\"ItemId\":\"WeaponPistol\",\"Count\":1},{\"ItemId\":\"Knife\",\"Count\":1}]}");
