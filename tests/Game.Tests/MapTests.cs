@@ -13,7 +13,7 @@ public class MapTests
     private const string Hud = "Canvas/Hud/";
 
     // Starts the game on a fresh save holding what savedData writes (by default past the map tutorial), then opens the map.
-    private static void Map(Action savedData = null, bool tutorialDone = true)
+    public static void Map(Action savedData = null, bool tutorialDone = true)
     {
         Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
         File.Delete(s_prefs);
@@ -82,6 +82,66 @@ public class MapTests
         Assert.Equal(2, GameProgress.Instance.GetPlayerPointId());
         Assert.True(GameProgress.Instance.IsLocationVisited(0, 1));
         Assert.Null(Game.Find("Canvas/PathPopup"));
+        Assert.True(IsOpen<DialogM3LevelStart>());
+    }
+
+    [Fact]
+    public void ThePlayersPointStatsAndVisitedLocationsAreKeptAfterARestart()
+    {
+        Map(FirstLocationDone);
+        Run("click " + Buttons + "Location1", "click " + Buttons + "Location1", "wait 3", "quit");
+
+        Restart();
+
+        Assert.Equal(Point(2), Game.Find("Canvas/Map/Avatar").transform.position);
+        Assert.Equal(96, (int)GamePlayer.Instance.Energy);
+        Assert.True(GameProgress.Instance.IsLocationVisited(0, 1));
+        Assert.Same(Game.Find("Canvas/Map/Locations/Location1").GetComponent<MapLocation>(), MapManager.Instance.GetPlayerMapLocation());
+    }
+
+    [Fact]
+    public void StartingALocationReachesAnalyticsAndEatingCountsTowardAnAchievement()
+    {
+        Map(MapHudTests.Supplies);
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            Run("click Canvas/Hud/Items/ButtonFood", "click Canvas/Hud/Items/PanelFood/ScrollView/Content/Spam",
+                "click " + Buttons + "Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart");
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        Assert.Contains("[HeroCraftSDK] track location_start", output.ToString());
+        Assert.Contains("[GameAnalytics] progression GAProgressionStatusStart ID_EPISODE_1:ID_E1_LOC_01:0", output.ToString());
+        Assert.Contains("Achievement10FoodStocks 5%", output.ToString());
+        Assert.Equal(1, PlayerPrefs.GetInt("Achievement10SpamUsed"));
+    }
+
+    [Fact]
+    public void TheMapTutorialShowsItsStepsAdvancesOnInputAndResumesAfterARestart()
+    {
+        Map(null, false);
+        const string Tutorial = "TutorialCanvas/TutorialMap/";
+        Assert.NotNull(Game.Find(Tutorial + "Dialog0"));
+        Assert.True(TutorialBase.IsAnyTutorialsEnable);
+
+        Run("wait 1", "click TutorialCanvas/TutorialMap", "wait 1");
+        Assert.NotNull(Game.Find(Tutorial + "Dialog1"));
+        Assert.NotNull(Game.Find(Tutorial + "ClickRect1/ArrowAnchor/Arrow"));
+        Run("click " + Buttons + "Location0", "wait 2");
+        Assert.NotNull(Game.Find(Tutorial + "Dialog2"));
+        Assert.True(IsOpen<DialogM3LevelStart>());
+        Run("quit");
+
+        Restart();
+        Run("wait 2");
+        Assert.Null(Game.Find(Tutorial + "Dialog0"));
+        Assert.NotNull(Game.Find(Tutorial + "Dialog2"));
         Assert.True(IsOpen<DialogM3LevelStart>());
     }
 
@@ -171,5 +231,113 @@ public class MapTests
         Run("click " + Buttons + "Location1");
         Assert.True(IsOpen<DialogAddLives>());
         Assert.False(IsOpen<DialogM3LevelStart>());
+    }
+}
+
+public class MapHudTests
+{
+    private const string Hud = "Canvas/Hud/";
+    private const string Food = Hud + "Items/PanelFood/ScrollView/Content/Spam";
+
+    private static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    private static bool IsOpen<T>() where T : DialogBase
+    {
+        return DialogManager.Instance.GetDialog<T>().IsOpen;
+    }
+
+    // Three cans of meat, a pistol and a knife, half the energy.
+    internal static void Supplies()
+    {
+        ZPlayerPrefs.SetInt("PlayerEnergy", 50, true);
+        ZPlayerPrefs.SetString("Inventory", "{\"Inventory\":[{\"ItemId\":\"Spam\",\"Count\":3},{\"ItemId\":\"WeaponPistol\",\"Count\":1},{\"ItemId\":\"Knife\",\"Count\":1}]}");
+    }
+
+    [Fact]
+    public void TheItemPanelFeedsThePlayerAndTheHudShowsItemsAndWeapons()
+    {
+        MapTests.Map(Supplies);
+
+        Run("click " + Hud + "Items/ButtonFood", "click " + Food);
+        Assert.Equal(60, (int)GamePlayer.Instance.Energy);
+        Assert.Equal(2, Inventory.Instance.GetCount(InventoryItemId.Spam));
+        Assert.Contains(Hud + "Items/ButtonFood/Counter | 2", Game.Execute("show"));
+
+        Run("hold " + Food);
+        Assert.Contains("DialogItemInfo(Clone)/Panel/Energy/Text | +10", Game.Execute("show"));
+        Run("click DialogManager/DialogItemInfo(Clone)/Panel/ButtonClose", "click " + Hud + "ButtonWeapons");
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "WeaponPopup/Content/Item0/Params/Damage/Text | 20", show);
+        Assert.Contains(Hud + "WeaponPopup/Content/Item1/Params/HitProb/Text | 90", show);
+
+        Run("click " + Hud + "ButtonInventory");
+        Assert.True(IsOpen<DialogInventory>());
+    }
+
+    [Fact]
+    public void ABoughtGiftIsDroppedOnTheMapAndPickedUpIntoTheInventory()
+    {
+        MapTests.Map();
+
+        Run("click " + Hud + "GiftShop/Button", "click DialogManager/DialogBuyGift(Clone)/Panel/ButtonStaticGift0",
+            "click DialogManager/DialogBuyGift(Clone)/GiftInfoDialog/Panel/ButtonBuy", "wait 1");
+        Assert.NotNull(Game.Find("Canvas/Gifts/Helicopter"));
+        Assert.Null(Game.Find(Hud + "GiftPickup"));
+
+        Run("wait 5", "click " + Hud + "GiftPickup");
+        Assert.Equal(20, (int)GamePlayer.Instance.Coins);
+        Assert.Equal(5, Inventory.Instance.GetCount(InventoryItemId.Spam));
+        Assert.Equal(0, GameProgress.Instance.GiftCount);
+    }
+
+    [Fact]
+    public void TheMapShowsTheNextLifeTimerAndLivesAreRefilledForCoins()
+    {
+        MapTests.Map(() => ZPlayerPrefs.SetInt("LivesCount", 1, true));
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "Lives/Count | 1", show);
+        Assert.DoesNotContain(Hud + "Lives/Timer | --:--", show);
+
+        Run("click " + Hud + "Lives/ButtonPlus");
+        Assert.Null(Game.Find("DialogManager/DialogAddLives(Clone)/Panel/ButtonFreeLife"));
+        Run("click DialogManager/DialogAddLives(Clone)/Panel/ButtonRefill");
+
+        Assert.Equal(3, GamePlayer.Instance.GetLivesCount());
+        Assert.Equal(0, (int)GamePlayer.Instance.Coins);
+        Assert.Contains(Hud + "Lives/Timer | --:--", Game.Execute("show"));
+    }
+
+    [Fact]
+    public void TheCoinShopDoesNotOpenInThePremiumBuild()
+    {
+        MapTests.Map();
+
+        Run("click " + Hud + "Coins/ButtonPlus");
+
+        Assert.False(IsOpen<DialogBuyCoins>());
+    }
+
+    [Fact]
+    public void EscapeOpensTheSettingsWhoseTogglesLanguageHelpAndExitWork()
+    {
+        MapTests.Map();
+        const string Buttons = "DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/";
+
+        Run("key Escape", "click " + Buttons + "ButtonSound", "click " + Buttons + "ButtonLanguage");
+        float volume;
+        Assert.True(AudioManager.Instance.MasterMixer.GetFloat("MusicVolume", out volume));
+        Assert.Equal(-80f, volume);
+        Assert.Contains(Buttons + "ButtonSound/Text | Музыка: выкл.", Game.Execute("show"));
+
+        Run("click " + Buttons + "ButtonHelp");
+        Assert.True(IsOpen<DialogHelp>());
+        Run("click DialogManager/DialogHelp(Clone)/Panel/ButtonClose", "click " + Buttons + "ButtonMainMenu");
+        Assert.Equal("ID_EXIT_GAME_CONFIRMATION", DialogManager.Instance.GetDialog<DialogActionConfirm>().MessageID);
     }
 }
