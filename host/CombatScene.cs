@@ -112,24 +112,25 @@ namespace Host
                 "m_headShotAnim", anim("Headshot"), "m_missAnim", anim("Miss"), "m_victoryAnim", anim("Victory"), "m_defeatAnim", anim("Defeat"), "m_infectedAnim", anim("Infected"));
         }
 
-        // The combat tutorial on its own canvas: tap a zombie, fire, end the turn (a finished tutorial destroys its root).
+        // The combat tutorial on its own canvas, whose reference resolution is the screen's: aim at a zombie, fire, end the turn.
+        // Only taps inside the step's click rect reach the field; a finished tutorial destroys its root.
         static void Tutorial()
         {
-            var root = Root("TutorialCanvas").Rect(1080, 1920).gameObject;
+            var root = Root("TutorialCanvas").Rect(1280, 720).gameObject;
             root.Add<Canvas>();
-            root.Add<CanvasScaler>("referenceResolution", new Vector2(1080, 1920));
-            var go = Go("TutorialCombat", root).Rect(1080, 1920).gameObject;
+            root.Add<CanvasScaler>("referenceResolution", new Vector2(1280, 720));
+            var go = Go("TutorialCombat", root).Rect(1280, 720).gameObject;
             go.Add<Image>("sprite", Art("tutorial_shade"));
             var tutorial = go.Add<TutorialCombat>();
             var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
             arrow.gameObject.SetActive(false);
-            Func<int, string, bool, object> step = (i, textId, zombie) =>
+            Func<int, string, float, float, float, float, bool, object> step = (i, textId, x, y, w, h, zombie) =>
             {
-                var dialog = Go("Dialog" + i, go).Rect(800, 300);
+                var dialog = Go("Dialog" + i, go).Rect(6, 2, 0, 2.5f);
                 Img(dialog, "Background", "tutorial_dialog");
                 Loc(dialog, "Text", textId);
                 dialog.gameObject.SetActive(false);
-                var rect = Go("ClickRect" + i, go).Rect(200, 200);
+                var rect = Go("ClickRect" + i, go).Rect(w, h, x, y);
                 rect.gameObject.Add<TutorialRaycastRect>();
                 Go("ArrowAnchor", rect);
                 rect.gameObject.SetActive(false);
@@ -142,7 +143,8 @@ namespace Host
             };
             tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
             {
-                step(0, "ID_TUTORIAL_COMBAT_AIM", true), step(1, "ID_TUTORIAL_COMBAT_FIRE", false), step(2, "ID_TUTORIAL_COMBAT_END_TURN", false),
+                step(0, "ID_TUTORIAL_COMBAT_AIM", 0, 0, 3, 3, true), step(1, "ID_TUTORIAL_COMBAT_FIRE", 0, -1.5f, 16, 4, false),
+                step(2, "ID_TUTORIAL_COMBAT_END_TURN", 3, -4.5f, 2, 1.5f, false),
             });
             root.SetActive(true);
         }

@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The combat jobs, driven as a player does through host's typed commands: map, the combat location's start dialog, the fight.
+public class CombatSceneTests
+{
+    private static readonly string s_prefs = Path.Combine(Path.GetTempPath(), "game-combat-scene-tests.prefs.json");
+    private const string Hud = "Combat/Hud/";
+
+    // A save past the map tutorial with the combat location open (the combat tutorial done unless asked for); boots as host
+    // does, gives the player a knife and a pistol and starts the combat location from the map.
+    private static CombatPlayer Combat(bool tutorial = false, bool fresh = true)
+    {
+        Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
+        if (fresh)
+        {
+            File.Delete(s_prefs);
+            Engine.Reset();
+            PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
+            PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", tutorial ? 0 : 3);
+            for (int i = 0; i < 3; i++)
+            {
+                ZPlayerPrefs.SetInt("Location:0:" + i, 1);
+            }
+            ZPlayerPrefs.SetInt("PlayerLevel:0", 4);
+            PlayerPrefs.Save();
+        }
+        Game.Boot();
+        Inventory.Instance.AddItem(InventoryItemId.Knife, 1);
+        Inventory.Instance.AddItem(InventoryItemId.WeaponPistol, 1);
+        Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0", "click Canvas/Map/Buttons/Location3", "click DialogManager/DialogCombatLevelStart(Clone)/Panel/ButtonStart");
+        Assert.Equal("Combat", SceneManager.GetActiveScene().name);
+        return CombatManager.Instance.Player;
+    }
+
+    private static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    private static bool IsOpen<T>() where T : DialogBase
+    {
+        return DialogManager.Instance.GetDialog<T>().IsOpen;
+    }
+
+    // The typed path of an enemy: enemies share names, "#n" picks the nth of a name.
+    private static string PathOf(CombatEnemy enemy)
+    {
+        var t = enemy.transform;
+        return "tap Combat/Field/Enemies/" + t.name + "#" + (1 + Enumerable.Range(0, t.GetSiblingIndex()).Count(i => t.parent.GetChild(i).name == t.name));
+    }
+
+    [Fact]
+    public void EnemiesArePlacedAndAimFireRetreatAndEndTurnCostAndHurt()
+    {
+        var player = Combat();
+        Assert.Equal(new[] { 1, 1, 2 }, CombatManager.Instance.Enemies.Select(e => e.Column).OrderBy(c => c));
+
+        Run("tap " + Hud + "NextWeapon", "tap Combat/Field/Enemies/Enemy0");
+        Assert.Equal(InventoryItemId.WeaponPistol, player.CurrentWeapon.WeaponItem.Id);
+        var show = Game.Execute("show");
+        Assert.Contains("Combat/Hud/ColumnFrames/RangeMarker | number_red_3", show);
+        Assert.Contains("Combat/AttackPanel/Hit | 70%", show);
+        Assert.Contains("Combat/AttackPanel/Crit | 10%", show);
+
+        Run("tap Combat/AttackPanel");
+        Assert.Equal(7, player.ActionPoints);
+        Assert.Equal(19, player.Ammo);
+        Assert.Contains("Combat/Field/Enemies/Enemy1/HealthText | 33", Game.Execute("show"));
+
+        Run("tap " + Hud + "MoveLeft");
+        Assert.Equal(2, player.ActionPoints);
+        Assert.Equal(0, player.Column);
+        Run("tap " + Hud + "MoveRight");
+        Assert.Equal(2, player.ActionPoints);
+
+        Run("tap " + Hud + "EndTurn", "wait 5");
+        Assert.Equal(79, player.Health);
+        Assert.Equal(10, player.ActionPoints);
+    }
+
+    [Fact]
+    public void KillingEveryEnemyShowsTheKilledAndGoesBackToTheMap()
+    {
+        var player = Combat();
+        // Knife in hand: fire at the nearest enemy while it is in reach, else walk right, else end the turn.
+        for (int i = 0; i < 40 && CombatManager.Instance.Enemies.Any(e => e.Health > 0); i++)
+        {
+            var enemy = CombatManager.Instance.Enemies.Where(e => e.Health > 0).OrderBy(e => e.Column).First();
+            if (!player.IsOutOfWeaponRange(enemy) && player.ActionPoints >= player.CurrentWeapon.ActionPoints)
+            {
+                Run(PathOf(enemy), "tap Combat/AttackPanel");
+            }
+            else if (enemy.Column > player.Column + 1 && player.ActionPoints >= 3)
+            {
+                var ap = player.ActionPoints;
+                Run("tap " + Hud + "MoveRight");
+                Assert.Equal(ap - 3, player.ActionPoints);
+            }
+            else
+            {
+                Run("tap " + Hud + "EndTurn", "wait 5");
+            }
+        }
+        Assert.Equal(1, player.Column);
+        Run("wait 2");
+        Assert.True(IsOpen<DialogCombatLevelComplete>());
+        var show = Game.Execute("show");
+        Assert.Contains("KilledEnemies/Content/Item0/ItemIcon | enemy_Zombie", show);
+        Assert.Contains("KilledEnemies/Content/Item0/TextPanel/Text | 2", show);
+        Assert.Contains("KilledEnemies/Content/Item1/ItemIcon | enemy_Marauder", show);
+
+        Run("click DialogManager/DialogCombatLevelComplete(Clone)/Panel/ButtonClose", "wait 2");
+        Assert.Equal(Game.MapSceneName, SceneManager.GetActiveScene().name);
+        Assert.Equal(1, GameProgress.Instance.GetLocationProgress(3));
+    }
+
+    [Fact]
+    public void ASurrenderOrADefeatShowsDialogLostLife()
+    {
+        Combat();
+        Run("tap " + Hud + "Pause", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonSurrender",
+            "click DialogManager/DialogActionConfirm(Clone)/Panel/ButtonConfirm", "wait 2");
+        Assert.True(IsOpen<DialogLostLife>());
+        Assert.Equal(100, (int)GamePlayer.Instance.Energy);
+        Run("click DialogManager/DialogLostLife(Clone)/Panel/ButtonClose", "wait 2");
+        Assert.Equal(Game.MapSceneName, SceneManager.GetActiveScene().name);
+
+        // Back in the fight with little health: the enemies' turn kills.
+        GamePlayer.Instance.Health = 5;
+        Run("click Canvas/Map/Buttons/Location3", "click DialogManager/DialogCombatLevelStart(Clone)/Panel/ButtonStart", "tap " + Hud + "EndTurn", "wait 5");
+        Assert.True(IsOpen<DialogLostLife>());
+        Assert.Equal(100, (int)GamePlayer.Instance.Energy);
+    }
+
+    [Fact]
+    public void TheCombatTutorialAdvancesOnTheExpectedTapsAndRemembersItsStep()
+    {
+        var player = Combat(true);
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog0/Text | ", Game.Execute("show"));
+        Run("tap " + Hud + "EndTurn");
+        Assert.True(player.IsTurn);
+        Run("tap Combat/Field/Enemies/Enemy0", "wait 1");
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | ", Game.Execute("show"));
+        Run("quit");
+
+        player = Combat(true, false);
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | ", Game.Execute("show"));
+        Run("tap Combat/Field/Enemies/Enemy0", "tap Combat/AttackPanel", "wait 1", "tap " + Hud + "EndTurn", "wait 1");
+        Assert.Null(Game.Find("TutorialCanvas"));
+        Assert.False(player.IsTurn);
+    }
+}
