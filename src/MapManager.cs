@@ -142,7 +142,10 @@ public class MapManager : MonoBehaviour
         int energyPrice = GamePlayer.Instance.CharacterParams.GetPathEnergyPrice(length);
         int fullnessPrice = GamePlayer.Instance.CharacterParams.GetPathFullnessPrice(length);
 
-        if (path.Count == 0 || energyPrice >= GamePlayer.Instance.Energy || fullnessPrice >= GamePlayer.Instance.Fullness)
+        if (path.Count == 0)
+            return;
+
+        if (energyPrice >= GamePlayer.Instance.Energy || fullnessPrice >= GamePlayer.Instance.Fullness)
         {
             DialogNotEnoughParams dialog = DialogManager.Instance.GetDialog<DialogNotEnoughParams>();
             dialog.UpdateData();
