@@ -128,8 +128,28 @@ namespace UnityEngine.UI
     {
     }
 
+    // Stacks the active children from the top down, each frame while enabled.
     public class VerticalLayoutGroup : LayoutGroup
     {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            float y = m_Padding.top;
+            foreach (Transform child in transform)
+            {
+                var rect = child as RectTransform;
+                if (rect == null || !child.gameObject.activeSelf)
+                {
+                    continue;
+                }
+                float height = rect.rect.height;
+                rect.anchorMin = new Vector2(rect.anchorMin.x, 1f);
+                rect.anchorMax = new Vector2(rect.anchorMax.x, 1f);
+                rect.anchoredPosition = new Vector2(rect.anchoredPosition.x, -y - height * (1f - rect.pivot.y));
+                y += height + spacing;
+            }
+        }
     }
 
     public class GridLayoutGroup : LayoutGroup
