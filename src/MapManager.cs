@@ -172,7 +172,10 @@ public class MapManager : MonoBehaviour
 
             while (m_playerAvatar.position != target)
             {
-                m_playerAvatar.position = Vector3.MoveTowards(m_playerAvatar.position, target, m_avatarSpeed * Time.deltaTime);
+                Vector3 delta = target - m_playerAvatar.position;
+                float step = m_avatarSpeed * Time.deltaTime;
+
+                m_playerAvatar.position = delta.magnitude <= step ? target : m_playerAvatar.position + delta.normalized * step;
                 yield return null;
             }
         }
