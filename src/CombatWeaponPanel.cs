@@ -29,7 +29,7 @@ public class CombatWeaponPanel : MonoBehaviour
 			var weapon = CombatManager.Instance.Player.CurrentWeapon;
 
 			m_textApCost.text = weapon.ActionPoints.ToString();
-			m_textWeaponName.text = weapon.name;
+			m_textWeaponName.text = Singleton<TextUtils.LocalizationManager, SingletoPolicyCreate>.Instance.GetString(weapon.WeaponItem.NameId).stringValue;
 			m_weaponIcon.sprite = weapon.Icon;
 			
 			yield return new WaitForSeconds(0.1f);

@@ -65,8 +65,8 @@ public class CombatSceneTests
         Assert.Equal(new[] { 1, 1, 2 }, CombatManager.Instance.Enemies.Select(e => e.Column).OrderBy(c => c));
 
         Run("tap " + Hud + "NextWeapon", "tap Combat/Field/Enemies/Enemy0");
-        Assert.Equal(InventoryItemId.WeaponPistol, player.CurrentWeapon.WeaponItem.Id);
         var show = Game.Execute("show");
+        Assert.Contains("Combat/Hud/Weapon/Name | Pistol", show);
         Assert.Contains("Combat/Hud/ColumnFrames/RangeMarker | number_red_3", show);
         Assert.Contains("Combat/AttackPanel/Hit | 70%", show);
         Assert.Contains("Combat/AttackPanel/Crit | 10%", show);
@@ -149,7 +149,7 @@ public class CombatSceneTests
         Run("tap " + Hud + "EndTurn");
         Assert.True(player.IsTurn);
         Run("tap Combat/Field/Enemies/Enemy0", "wait 1");
-        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | ", Game.Execute("show"));
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | Tap the panel to fire", Game.Execute("show"));
         Run("quit");
 
         player = Combat(true, false);
