@@ -534,7 +534,7 @@ public class CombatManager : MonoBehaviour
 			for(int j = 0; j < enemies.Length; j++)
 			{
 				CombatEnemy cur = enemies[j];
-				if (cur.Health > 0f && cur.Column == col)
+				if (cur.Health > 0f && cur.Column == col && m_curState != State.CombatOver)
 				{
 					cur.StartTurn();
 					delay += 0.01f;

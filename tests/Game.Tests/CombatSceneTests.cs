@@ -134,11 +134,12 @@ public class CombatSceneTests
         Run("click DialogManager/DialogLostLife(Clone)/Panel/ButtonClose", "wait 2");
         Assert.Equal(Game.MapSceneName, SceneManager.GetActiveScene().name);
 
-        // Back in the fight with little health: the enemies' turn kills.
+        // Back in the fight with little health: the first enemy's hit kills.
         GamePlayer.Instance.Health = 5;
         Run("click Canvas/Map/Buttons/Location3", "click DialogManager/DialogCombatLevelStart(Clone)/Panel/ButtonStart", "tap " + Hud + "EndTurn", "wait 5");
         Assert.True(IsOpen<DialogLostLife>());
-        Assert.Equal(100, (int)GamePlayer.Instance.Energy);
+        // The lost life restores the player's stats, and the fight is over: no enemy hits after that.
+        Assert.Equal(100, (int)GamePlayer.Instance.Health);
     }
 
     [Fact]
