@@ -43,7 +43,7 @@ namespace Host
             panel.SetActive(false);
 
             var manager = Go("CombatManager", root, false);
-            manager.Add<CombatManager>("m_fieldSize", new Vector2(24, 3), "m_columns", 12, "m_rows", 3, "m_field", field, "m_fieldInitPosition", World("FieldInit", root, -6, -3).transform,
+            manager.Add<CombatManager>("m_fieldSize", new Vector2(24, 3), "m_columns", 12, "m_rows", 3, "m_field", field, "m_fieldInitPosition", World("FieldInit", root, -6, -3, null).transform,
                 "m_fieldFarLayer", far, "m_enemies", enemies, "m_player", player, "m_enemyAttackPanel", attack, "m_audioSource", manager.Add<AudioSource>(),
                 "m_startZombieScream", Dialogs.Clip("zombie_scream"), "m_backGenerators", new[] { back });
 
@@ -112,7 +112,8 @@ namespace Host
                 "m_headShotAnim", anim("Headshot"), "m_missAnim", anim("Miss"), "m_victoryAnim", anim("Victory"), "m_defeatAnim", anim("Defeat"), "m_infectedAnim", anim("Infected"));
         }
 
-        // The combat tutorial on its own canvas, whose reference resolution is the screen's: aim at a zombie, fire, end the turn.
+        // The combat tutorial on its own canvas, whose reference resolution is the screen's: aim at a zombie, fire (the
+        // attack panel shows at the zombie), end the turn.
         // Only taps inside the step's click rect reach the field; a finished tutorial destroys its root.
         static void Tutorial()
         {
@@ -143,7 +144,7 @@ namespace Host
             };
             tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
             {
-                step(0, "ID_TUTORIAL_COMBAT_AIM", 0, 0, 3, 3, true), step(1, "ID_TUTORIAL_COMBAT_FIRE", 0, -1.5f, 16, 4, false),
+                step(0, "ID_TUTORIAL_COMBAT_AIM", 0, 0, 3, 3, true), step(1, "ID_TUTORIAL_COMBAT_FIRE", 0, 0, 3, 3, true),
                 step(2, "ID_TUTORIAL_COMBAT_END_TURN", 3, -4.5f, 2, 1.5f, false),
             });
             root.SetActive(true);

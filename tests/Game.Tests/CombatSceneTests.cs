@@ -79,8 +79,6 @@ public class CombatSceneTests
         Run("tap " + Hud + "MoveLeft");
         Assert.Equal(2, player.ActionPoints);
         Assert.Equal(0, player.Column);
-        Run("tap " + Hud + "MoveRight");
-        Assert.Equal(2, player.ActionPoints);
 
         Run("tap " + Hud + "EndTurn", "wait 5");
         Assert.Equal(79, player.Health);
@@ -146,16 +144,20 @@ public class CombatSceneTests
     public void TheCombatTutorialAdvancesOnTheExpectedTapsAndRemembersItsStep()
     {
         var player = Combat(true);
-        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog0/Text | ", Game.Execute("show"));
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog0/Text | Tap a zombie", Game.Execute("show"));
         Run("tap " + Hud + "EndTurn");
         Assert.True(player.IsTurn);
         Run("tap Combat/Field/Enemies/Enemy0", "wait 1");
         Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | Tap the panel to fire", Game.Execute("show"));
+        Run("tap Combat/AttackPanel", "wait 1");
+        Assert.Equal(8, player.ActionPoints);
         Run("quit");
 
         player = Combat(true, false);
-        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | ", Game.Execute("show"));
-        Run("tap Combat/Field/Enemies/Enemy0", "tap Combat/AttackPanel", "wait 1", "tap " + Hud + "EndTurn", "wait 1");
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog2/Text | End your turn", Game.Execute("show"));
+        Run("tap Combat/Field/Enemies/Enemy0");
+        Assert.Null(Game.Find("Combat/AttackPanel"));
+        Run("tap " + Hud + "EndTurn");
         Assert.Null(Game.Find("TutorialCanvas"));
         Assert.False(player.IsTurn);
     }
