@@ -13,7 +13,7 @@ public class MapTests
     private const string Hud = "Canvas/Hud/";
 
     // Starts the game on a fresh save holding what savedData writes (by default past the map tutorial), then opens the map.
-    public static void Map(Action savedData = null, bool tutorialDone = true)
+    internal static void Map(Action savedData = null, bool tutorialDone = true)
     {
         Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
         File.Delete(s_prefs);
