@@ -1,7 +1,7 @@
 /*
  * The combat stats of a weapon, beside the WeaponItem on the weapon's inventory object: damage,
- * base hit and crit chances, ammo and action points per shot, range in columns, the weapon's
- * picture with its animator trigger and the shot and hit sounds.
+ * base hit and crit chances, ammo and action points per shot, range in columns, the icon's
+ * animator trigger and the shot and hit sounds.
  */
 using UnityEngine;
 
@@ -14,7 +14,6 @@ public class CombatWeapon : MonoBehaviour
     [SerializeField] private int m_shotAmmoCost = 1;
     [SerializeField] private int m_actionPoints = 4;
     public int m_range = 1;
-    [SerializeField] private Sprite m_icon;
     [SerializeField] private string m_iconAnimTrigger;
     [SerializeField] private AudioClip[] m_shotAudioClips = new AudioClip[0];
     [SerializeField] private AudioClip[] m_hitAudioClips = new AudioClip[0];
@@ -26,7 +25,7 @@ public class CombatWeapon : MonoBehaviour
     public int ShotAmmoCost { get { return m_shotAmmoCost; } }
     public int ActionPoints { get { return m_actionPoints; } }
     public int Range { get { return m_range; } }
-    public Sprite Icon { get { return m_icon; } }
+    public Sprite Icon { get { return WeaponItem.Icon; } }
     public string IconAnimTrigger { get { return m_iconAnimTrigger; } }
     public AudioClip ShotAudioClipRandom { get { return RandomClip(m_shotAudioClips); } }
     public AudioClip HitAudioClipRandom { get { return RandomClip(m_hitAudioClips); } }
