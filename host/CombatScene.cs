@@ -47,6 +47,14 @@ namespace Host
                 "m_fieldFarLayer", far, "m_enemies", enemies, "m_player", player, "m_enemyAttackPanel", attack, "m_audioSource", manager.Add<AudioSource>(),
                 "m_startZombieScream", Dialogs.Clip("zombie_scream"), "m_backGenerators", new[] { back });
 
+            // The level of a start without the map (the developer menu), found by its tag: a zombie, then a soldier, and a doctor.
+            var test = Go("CombatSettings", root, false);
+            test.tag = "CombatSettings";
+            Func<CombatManager.EnemyId, object> column = id => New<CombatSettings.EnemiesColumn>("m_enemiesCounts",
+                new[] { New<CombatSettings.EnemiesCount>("m_enemiesPrefab", GameData.Instance.m_enemyPrefabs[(int)id], "count", 1) });
+            test.Add<CombatSettings>("m_enemyColumns", new[] { column(CombatManager.EnemyId.Zombie), column(CombatManager.EnemyId.Soldier) },
+                "m_extraEnemies", new[] { New<CombatSettings.ExtraEnemies>("m_enemyId", CombatManager.EnemyId.Doctor, "count", 1) });
+
             Hud(root);
             Messages(canvas);
             root.SetActive(true);

@@ -161,4 +161,5 @@ public class CombatSceneTests
         Assert.Null(Game.Find("TutorialCanvas"));
         Assert.False(player.IsTurn);
     }
+
 }
