@@ -161,5 +161,4 @@ public class CombatSceneTests
         Assert.Null(Game.Find("TutorialCanvas"));
         Assert.False(player.IsTurn);
     }
-
 }
