@@ -114,9 +114,15 @@ namespace Host
             prefabs.SetActive(false);
             var hud = Go("Messages", canvas);
             Func<string, Animator> anim = name => Go(name, hud).Add<Animator>();
-            // Messages let taps through to the field.
-            hud.Add<HudMessenger>("m_hudMessagePrefab", Label(prefabs.transform, "Message").Set("raycastTarget", false),
-                "m_healthLostMessagePrefab", Label(prefabs.transform, "HealthLost").Set("raycastTarget", false),
+            // Messages fade out (health lost ones rising) and let taps through to the field.
+            Func<string, float, Text> message = (name, rise) =>
+            {
+                var text = Label(prefabs.transform, name).Set("raycastTarget", false);
+                text.gameObject.Add<Outline>();
+                text.gameObject.Add<MessageFader>("m_velocity", new Vector2(0, rise));
+                return text;
+            };
+            hud.Add<HudMessenger>("m_hudMessagePrefab", message("Message", 0), "m_healthLostMessagePrefab", message("HealthLost", 1),
                 "m_headShotAnim", anim("Headshot"), "m_missAnim", anim("Miss"), "m_victoryAnim", anim("Victory"), "m_defeatAnim", anim("Defeat"), "m_infectedAnim", anim("Infected"));
         }
 

@@ -78,7 +78,7 @@ public class CombatSceneTests
 
         Run("tap " + Hud + "MoveLeft");
         Assert.Equal(2, player.ActionPoints);
-        Assert.Equal(0, player.Column);
+        Assert.Contains("Message(Clone) | The retreat failed!", Game.Execute("show"));
 
         Run("tap " + Hud + "EndTurn", "wait 5");
         Assert.Equal(79, player.Health);
