@@ -12,7 +12,7 @@ public class LocalizationTests
     [Fact]
     public void AMessageFollowsItsTokenAndTheChosenLanguageAfterARestart()
     {
-        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-localization.prefs.json");
+        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-localization-" + Environment.ProcessId + ".prefs.json");
         Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
         File.Delete(prefs);
         Engine.Reset();
