@@ -27,6 +27,7 @@ namespace Host
             var map = typeof(Game).Assembly.GetType("Host.MapScene")?.GetMethod("Build", BindingFlags.Public | BindingFlags.Static);
             Engine.RegisterScene(MapSceneName, map != null ? (Action)Delegate.CreateDelegate(typeof(Action), map) : Scenes.Blank);
             Engine.RegisterScene("matchthemup", M3Scene.Build);
+            Engine.RegisterScene("Combat", CombatScene.Build);
             Host.Boot.Run();
             SceneManager.LoadScene("EpisodeSelection");
             Frames(FramesAfterCommand);

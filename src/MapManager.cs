@@ -142,7 +142,10 @@ public class MapManager : MonoBehaviour
         int energyPrice = GamePlayer.Instance.CharacterParams.GetPathEnergyPrice(length);
         int fullnessPrice = GamePlayer.Instance.CharacterParams.GetPathFullnessPrice(length);
 
-        if (path.Count == 0 || energyPrice >= GamePlayer.Instance.Energy || fullnessPrice >= GamePlayer.Instance.Fullness)
+        if (path.Count == 0)
+            return;
+
+        if (energyPrice >= GamePlayer.Instance.Energy || fullnessPrice >= GamePlayer.Instance.Fullness)
         {
             DialogNotEnoughParams dialog = DialogManager.Instance.GetDialog<DialogNotEnoughParams>();
             dialog.UpdateData();
@@ -169,7 +172,10 @@ public class MapManager : MonoBehaviour
 
             while (m_playerAvatar.position != target)
             {
-                m_playerAvatar.position = Vector3.MoveTowards(m_playerAvatar.position, target, m_avatarSpeed * Time.deltaTime);
+                Vector3 delta = target - m_playerAvatar.position;
+                float step = m_avatarSpeed * Time.deltaTime;
+
+                m_playerAvatar.position = delta.magnitude <= step ? target : m_playerAvatar.position + delta.normalized * step;
                 yield return null;
             }
         }
