@@ -194,6 +194,8 @@ namespace Host
             // Input is read before the level acts on it in each frame.
             Go("InputManager", (Transform)null, false).Add<InputManager>();
             var root = Root("M3", false);
+            // The scene's own items tree, for a level started without level data (the developer menu).
+            UnityEngine.Object.Instantiate(Tree(), root.transform).tag = "M3ItemsRoot";
 
             // The board: the ground, the cells a mat may cover (behind), and the items' map.
             var tile = Ground("M3GroundTile", "Ground");

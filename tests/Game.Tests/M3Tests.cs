@@ -17,7 +17,7 @@ public class M3Tests
     }
 
     // Starts the first level on a save past the map tutorial (and, unless asked for, past the match-3 tutorials); closes the merge help.
-    public static void Level(bool tutorials = false, Action savedData = null, int location = 0)
+    private static void Level(bool tutorials = false, Action savedData = null, int location = 0)
     {
         MapTests.Map(() =>
         {
@@ -142,8 +142,12 @@ public class M3Tests
         Run("click DialogManager/DialogM3LevelComplete(Clone)/Panel/ButtonClose");
         Assert.NotNull(Game.Find("Canvas/Map"));
 
-        // The second level has tasks: giving up before they are done spends a life (this premium build keeps the count and refills the stats).
+        // The second level has tasks: food is collected toward its task; giving up before all are done spends a life (this premium build keeps the count and refills the stats).
         Level(false, () => ZPlayerPrefs.SetInt("Location:0:0", 1), 1);
+        MergeToTopFood();
+        Run("tap " + Items + "Tile_1_1");
+        Assert.Contains("M3/M3GUI/Resources/Res0/Task | 3", Game.Execute("show"));
+        Assert.Equal(5, MatchThemUp.Instance.ResourceCount(MatchItemParams.MatchBranches.Food));
         Run("click Canvas/ButtonPause", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonSurrender",
             "click DialogManager/DialogActionConfirm(Clone)/Panel/ButtonConfirm");
         Assert.True(DialogManager.Instance.GetDialog<DialogLostLife>().IsOpen);
