@@ -183,6 +183,7 @@ namespace Host
 
         public static void Build()
         {
+            // A level whose data names no items tree plays this one.
             var level = GameManager.Instance.M3LevelParams;
             if (level != null && level.settings == null)
             {
