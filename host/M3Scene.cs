@@ -231,7 +231,7 @@ namespace Host
             gui.tag = "M3GUI";
             var next = Sprite("NextItem", gui.transform, -3, 3);
             var pocket = Sprite("Pocket", gui.transform, -3, 1.5f, 0, true);
-            Handler(pocket, InputHandler.InputEvent.Press, SimpleEvents.M3ActivatePocket);
+            Handler(pocket, InputHandler.InputEvent.Press, SimpleEvents.M3ActivatePocket, InputHandler.InputEvent.DragDrop, SimpleEvents.M3DropToPocket);
             var resources = Go("Resources", gui, false);
             for (int i = 0; i < 4; i++)
             {
