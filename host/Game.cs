@@ -108,6 +108,12 @@ namespace Host
                 case "drag":
                     Engine.PointerDown(Screen(a));
                     Frames(cmd == "drag" ? 3 : 1);
+                    if (cmd == "drag")
+                    {
+                        // The held pointer moves onto the target before it is released.
+                        Engine.PointerDown(Screen(b));
+                        Frames(3);
+                    }
                     Engine.PointerUp(Screen(b));
                     break;
                 case "key":
