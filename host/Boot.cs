@@ -123,9 +123,9 @@ namespace Host
             var randomGifts = new[]
             {
                 Go("RandomGiftSmall", packs).Add<GiftRandomItemsList>("m_productId", "random_gift_small", "m_price", 10, "m_pricePremium", 10,
-                    "m_lootList", Loot(packs, "LootSmall", items, "Coins", 10, 20, "Spam", 1, 2, "Ammo", 5, 10)),
+                    "m_lootList", Loot(packs, "LootSmall", items, "Coins", 10, 20, "Spam", 1, 2, "Ammo", 5, 10, "Coins", 20, 30, "Ammo", 10, 20)),
                 Go("RandomGiftBig", packs).Add<GiftRandomItemsList>("m_productId", "random_gift_big", "m_price", 40, "m_pricePremium", 40,
-                    "m_lootList", Loot(packs, "LootBig", items, "Coins", 30, 60, "Spam", 3, 5, "Knife", 1, 0)),
+                    "m_lootList", Loot(packs, "LootBig", items, "Coins", 30, 60, "Spam", 3, 5, "Knife", 1, 0, "Ammo", 20, 30, "WeaponPistol", 1, 1)),
             };
             var enemies = Enumerable.Range(0, (int)CombatManager.EnemyId.Count).Select(i => Enemy((CombatManager.EnemyId)i)).ToArray();
             var episode = Go("Episode1", go).Add<EpisodeParams>("m_nameTextId", "ID_EPISODE_1", "m_shortDescriptionTextId", "ID_EPISODE_1_DESC",

@@ -101,14 +101,14 @@ namespace Host
 
         static GiftItemInfo GiftItemInfo(string name)
         {
-            var go = Boot.Prefab(name).Rect(200, 200).gameObject;
+            var go = Boot.Prefab(name).Rect(200, 100).gameObject;
             return go.Add<GiftItemInfo>("m_itemImage", Img(go.transform, "Icon"), "m_itemCount", Label(Go("CountPanel", go).transform, "Count"),
                 "m_itemDescription", Loc(go.transform, "Description"));
         }
 
         static GiftGunInfo GiftGunInfo(string name)
         {
-            var go = Boot.Prefab(name).Rect(200, 200).gameObject;
+            var go = Boot.Prefab(name).Rect(200, 100).gameObject;
             Img(go.transform, "GunImage");
             var stats = Go("GunStatsPanel", go);
             foreach (var s in new[] { "Damage", "HitProb", "CritHit", "Bullet", "AP", "Range" })
@@ -138,7 +138,7 @@ namespace Host
             content.gameObject.Add<VerticalLayoutGroup>();
             var buy = Go("BuyPanel", sp);
             Btn(buy.transform, "ButtonBuy", scroll, "BuyGift");
-            scroll.Set("m_itemInfoPrefab", itemInfo, "m_gunInfoPrefab", gunInfo, "m_content", content, "m_selection", Go("Selection", sp).Rect(600, 100),
+            scroll.Set("m_itemInfoPrefab", itemInfo, "m_scrollSpeed", 2000f, "m_gunInfoPrefab", gunInfo, "m_content", content, "m_selection", Go("Selection", sp).Rect(600, 100),
                 "m_scrollOverlay", Img(sp, "ScrollOverlay"), "m_buyPanel", buy.transform, "m_priceText", Label(buy.transform, "Price"),
                 "m_inventoryItemInfoPrefab", ItemInfoPrefab("SelectedItemInfo"), "m_scrollArea", area, "m_selectedItemViewPanel", Go("SelectedItem", sp).transform,
                 "m_itemSwitchClip", Clip("reel_click"), "m_animSelectedClip", Clip("reel_selected"));

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // The map's jobs, driven as a player does through host's typed commands.
@@ -294,6 +296,41 @@ public class MapHudTests
         Assert.Equal(20, (int)GamePlayer.Instance.Coins);
         Assert.Equal(5, Inventory.Instance.GetCount(InventoryItemId.Spam));
         Assert.Equal(0, GameProgress.Instance.GiftCount);
+    }
+
+    // Opens random gift n and spins its reel: the entry left on the middle line of the 300-high area
+    // (100-high entries) is the reward shown as won. Closing the reel sends the gift to the map.
+    private static InventoryItemId Spin(int n)
+    {
+        const string Shop = "DialogManager/DialogBuyGift(Clone)/", Reel = Shop + "GiftRandomScrollDialog/Panel/";
+        Run("click " + Hud + "GiftShop/Button", "click " + Shop + "Panel/ButtonRandomGift" + n, "click " + Shop + "GiftRandomInfoDialog/Panel/ButtonBuy", "wait 5");
+        var middle = Game.Find(Reel + "ScrollArea/Content").transform.Cast<RectTransform>()
+            .Single(t => t.gameObject.activeSelf && t.anchoredPosition.y < -150 && t.anchoredPosition.y > -250);
+        var won = Game.Find(Reel + "SelectedItem/SelectedItemInfo(Clone)/Icon").GetComponent<Image>().sprite.name;
+        Assert.Equal(won, middle.GetComponentInChildren<Image>().sprite.name);
+        Run("click " + Reel + "ButtonClose", "wait 1");
+        return (InventoryItemId)Enum.Parse(typeof(InventoryItemId), won.Substring("item_".Length));
+    }
+
+    [Fact]
+    public void TheRandomGiftReelStopsOnTheDrawnRewardAndItIsFreeOnceEveryFourHours()
+    {
+        MapTests.Map(() => ZPlayerPrefs.SetInt("PlayerCoins", 100, true));
+        Assert.NotNull(Game.Find(Hud + "GiftShop/FreeGift"));
+
+        var free = Spin(0);
+        Assert.Equal(100, (int)GamePlayer.Instance.Coins);
+        Assert.Null(Game.Find(Hud + "GiftShop/FreeGift"));
+        var bought = Spin(0);
+        Assert.Equal(90, (int)GamePlayer.Instance.Coins);
+        Assert.True(GameProgress.Instance.Gifts.ContainsKey(free) && GameProgress.Instance.Gifts.ContainsKey(bought));
+
+        Run("wait 5", "click " + Hud + "GiftPickup");
+        Assert.Equal(0, GameProgress.Instance.GiftCount);
+
+        ZPlayerPrefs.SetDateTime("FreeGiftLastOpen", UnbiasedTimeProvider.Now.AddHours(-4), true);
+        Run("wait 2");
+        Assert.NotNull(Game.Find(Hud + "GiftShop/FreeGift"));
     }
 
     [Fact]
