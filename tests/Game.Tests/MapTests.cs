@@ -298,17 +298,16 @@ public class MapHudTests
         Assert.Equal(0, GameProgress.Instance.GiftCount);
     }
 
-    // Opens random gift n and spins its reel: the entry left on the middle line of the 300-high area
-    // (100-high entries) is the reward shown as won. Closing the reel sends the gift to the map.
-    private static InventoryItemId Spin(int n)
+    private const string Shop = "DialogManager/DialogBuyGift(Clone)/", Reel = Shop + "GiftRandomScrollDialog/Panel/";
+
+    // Spins the random gift's reel: the entry left on the middle line of the 300-high area (100-high entries) is the reward shown as won.
+    private static InventoryItemId Spin(params string[] clicks)
     {
-        const string Shop = "DialogManager/DialogBuyGift(Clone)/", Reel = Shop + "GiftRandomScrollDialog/Panel/";
-        Run("click " + Hud + "GiftShop/Button", "click " + Shop + "Panel/ButtonRandomGift" + n, "click " + Shop + "GiftRandomInfoDialog/Panel/ButtonBuy", "wait 5");
+        Run(clicks.Append("wait 5").ToArray());
         var middle = Game.Find(Reel + "ScrollArea/Content").transform.Cast<RectTransform>()
             .Single(t => t.gameObject.activeSelf && t.anchoredPosition.y < -150 && t.anchoredPosition.y > -250);
         var won = Game.Find(Reel + "SelectedItem/SelectedItemInfo(Clone)/Icon").GetComponent<Image>().sprite.name;
         Assert.Equal(won, middle.GetComponentInChildren<Image>().sprite.name);
-        Run("click " + Reel + "ButtonClose", "wait 1");
         return (InventoryItemId)Enum.Parse(typeof(InventoryItemId), won.Substring("item_".Length));
     }
 
@@ -318,15 +317,15 @@ public class MapHudTests
         MapTests.Map(() => ZPlayerPrefs.SetInt("PlayerCoins", 100, true));
         Assert.NotNull(Game.Find(Hud + "GiftShop/FreeGift"));
 
-        var free = Spin(0);
+        var free = Spin("click " + Hud + "GiftShop/Button", "click " + Shop + "Panel/ButtonRandomGift0", "click " + Shop + "GiftRandomInfoDialog/Panel/ButtonBuy");
         Assert.Equal(100, (int)GamePlayer.Instance.Coins);
-        Assert.Null(Game.Find(Hud + "GiftShop/FreeGift"));
-        var bought = Spin(0);
+        var bought = Spin("click " + Reel + "BuyPanel/ButtonBuy");
         Assert.Equal(90, (int)GamePlayer.Instance.Coins);
         Assert.True(GameProgress.Instance.Gifts.ContainsKey(free) && GameProgress.Instance.Gifts.ContainsKey(bought));
 
-        Run("wait 5", "click " + Hud + "GiftPickup");
+        Run("click " + Reel + "ButtonClose", "wait 6", "click " + Hud + "GiftPickup");
         Assert.Equal(0, GameProgress.Instance.GiftCount);
+        Assert.Null(Game.Find(Hud + "GiftShop/FreeGift"));
 
         ZPlayerPrefs.SetDateTime("FreeGiftLastOpen", UnbiasedTimeProvider.Now.AddHours(-4), true);
         Run("wait 2");

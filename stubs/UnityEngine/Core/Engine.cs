@@ -105,6 +105,9 @@ namespace UnityEngine
             s_Destroys.Add(new KeyValuePair<Object, float>(obj, time));
         }
 
+        // Due to go at the end of this frame (Unity's layout, run after the delayed destroys, no longer sees it).
+        internal static bool IsDestroying(Object obj) { return s_Destroys.Exists(d => ReferenceEquals(d.Key, obj) && d.Value <= Time.time + 1e-5f); }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj == null) return;

@@ -128,7 +128,7 @@ namespace UnityEngine.UI
     {
     }
 
-    // Stacks the active children from the top down, each frame while enabled.
+    // Stacks the active children from the top down (but those destroyed this frame), each frame while enabled.
     public class VerticalLayoutGroup : LayoutGroup
     {
         public float spacing;
@@ -139,7 +139,7 @@ namespace UnityEngine.UI
             foreach (Transform child in transform)
             {
                 var rect = child as RectTransform;
-                if (rect == null || !child.gameObject.activeSelf)
+                if (rect == null || !child.gameObject.activeSelf || Engine.IsDestroying(child.gameObject))
                 {
                     continue;
                 }
