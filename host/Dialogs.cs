@@ -131,6 +131,7 @@ namespace Host
             var gunInfo = GiftGunInfo("GiftGunInfo");
             var itemInfo = GiftItemInfo("GiftItemInfo");
 
+            // The reel: 100-high entries in a 300-high area, refilled from below, so a random gift lists five or more.
             var scroll = Dialog<GiftRandomScrollDialog>(d.transform);
             var sp = P(scroll);
             var area = Go("ScrollArea", sp).Rect(600, 300);
