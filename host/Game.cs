@@ -23,6 +23,10 @@ namespace Host
             Engine.IsDebugBuild = debugBuild;
             UnityEngine.Random.InitState(seed);
             Engine.RegisterScene("EpisodeSelection", Scenes.EpisodeSelection);
+            Engine.RegisterScene("TextQuest", TextQuestScene.Build);
+            Engine.RegisterScene("MainMenu", MainMenuScene.Build);
+            Engine.RegisterScene("TestDrawing", MainMenuScene.TestScene);
+            Engine.RegisterScene("Demo", MainMenuScene.TestScene);
             // The map scene's content: Host.MapScene.Build when it is written, else a blank scene.
             var map = typeof(Game).Assembly.GetType("Host.MapScene")?.GetMethod("Build", BindingFlags.Public | BindingFlags.Static);
             Engine.RegisterScene(MapSceneName, map != null ? (Action)Delegate.CreateDelegate(typeof(Action), map) : Scenes.Blank);
