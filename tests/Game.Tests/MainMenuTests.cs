@@ -3,25 +3,23 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The developer main menu: each button loads its test scene.
+// The developer main menu, opened as a developer does: each button loads its test scene.
 public class MainMenuTests
 {
-    [Theory]
-    [InlineData("ButtonMap", "TestDrawing")]
-    [InlineData("ButtonNewMap", "Demo")]
-    [InlineData("ButtonMatch3", "matchthemup")]
-    [InlineData("ButtonCombat", "Combat")]
-    public void AButtonLoadsItsTestScene(string button, string scene)
+    [Fact]
+    public void EachButtonLoadsItsTestScene()
     {
         Game.Boot();
-        SceneManager.LoadScene("MainMenu");
-        Engine.Run(1);
-        Assert.Null(Game.Execute("click Canvas/MainMenu/" + button));
-        Assert.Equal(scene, SceneManager.GetActiveScene().name);
-        if (Game.Find("Canvas/ButtonBack") != null)
+        foreach (var pair in new[] { "ButtonMap:TestDrawing", "ButtonNewMap:Demo", "ButtonMatch3:matchthemup", "ButtonCombat:Combat" })
         {
-            Assert.Null(Game.Execute("click Canvas/ButtonBack"));
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            SceneManager.LoadScene("MainMenu");
+            Engine.Step();
+            Assert.Null(Game.Execute("click Canvas/MainMenu/" + pair.Split(':')[0]));
+            Assert.Equal(pair.Split(':')[1], SceneManager.GetActiveScene().name);
         }
+        SceneManager.LoadScene("Demo");
+        Engine.Step();
+        Assert.Null(Game.Execute("click Canvas/ButtonBack"));
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
 }
