@@ -1,5 +1,4 @@
 // The developer main menu's content, and the test scenes its buttons load that no other scene stands for.
-using UnityEngine;
 using static Host.Ui;
 
 namespace Host
@@ -17,11 +16,10 @@ namespace Host
             canvas.SetActive(true);
         }
 
-        // A test scene ("TestDrawing", "Demo"): its name and the way back to the menu.
+        // A test scene ("TestDrawing", "Demo"): blank but for the way back to the menu.
         public static void TestScene()
         {
             var canvas = Scenes.Canvas();
-            Label(canvas.transform, "Title", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             var back = Btn(canvas.transform, "ButtonBack", null, null, null, "ID_MENU_BACK").gameObject;
             back.Add<OnClickCall>("target", back.Add<ButtonBackToMenu>(), "method", "BackToMenu");
             canvas.SetActive(true);
