@@ -53,7 +53,8 @@ namespace Host
             Manager<GamePlayer>("GamePlayer", go => go.GetComponent<GamePlayer>().Set("m_characterParams", new[]
                 { New<CharacterParams>("MaxFullness", 100, "MaxEnergy", 100, "MaxHealth", 100, "InitialAmmo", 20, "InitialCoins", 50) }));
             Manager<GameProgress>("GameProgress", go => go.GetComponent<GameProgress>().Set("m_unlockRules", UnlockRules()));
-            Manager<Inventory>("Inventory", go => go.GetComponent<Inventory>().Set("m_allItems", items.Values.ToArray()));
+            Manager<Inventory>("Inventory", go => go.GetComponent<Inventory>().Set("m_allItems", items.Values.ToArray(),
+                "m_items", new List<Inventory.Record> { new Inventory.Record { item = items["Knife"], count = 1 } }));
             Manager<AudioManager>("AudioManager", go => go.GetComponent<AudioManager>().Set(
                 "m_masterMixer", new AudioMixer { name = "MasterMixer" }, "m_sfxAudioSource", go.Add<AudioSource>()));
             Manager<AnalyticsManager>("AnalyticsManager", go => go.GetComponent<AnalyticsManager>().Set(

@@ -19,6 +19,7 @@ public class CombatPlayerTests
         File.Delete(s_prefs);
         Engine.Reset();
         Host.Boot.Run();
+        Inventory.Instance.AddItem(InventoryItemId.Knife, -1); // the starting knife: only the given weapons are held
         foreach (var weapon in weapons)
         {
             Inventory.Instance.AddItem(weapon, 1);
