@@ -52,39 +52,23 @@ namespace Assets.Scripts.Advertising
 
         public void PrepareInterstitial()
         {
-            if (Provider)
-            {
-                Provider.PrepareInterstitial();
-            }
+            Provider.PrepareInterstitial();
         }
 
         public void ShowInterstitial(Action afterShowInterstitialAction)
         {
             m_winsCount = 0;
-            if (Provider)
-            {
-                Provider.ShowInterstitial(afterShowInterstitialAction);
-            }
-            else if (afterShowInterstitialAction != null)
-            {
-                afterShowInterstitialAction();
-            }
+            Provider.ShowInterstitial(afterShowInterstitialAction);
         }
 
         public void PrepareRewardedVideo(string currencyId)
         {
-            if (Provider)
-            {
-                Provider.PrepareRewardedVideo(currencyId);
-            }
+            Provider.PrepareRewardedVideo(currencyId);
         }
 
         public void ShowRewardedVideo()
         {
-            if (Provider)
-            {
-                Provider.ShowRewardedVideo();
-            }
+            Provider.ShowRewardedVideo();
         }
 
         public void ShowNoConnectionError()
