@@ -56,7 +56,7 @@ public class CombatPlayer : MonoBehaviour
         }
     }
 
-    public int InvulnerabilityTurns
+    private int InvulnerabilityTurns
     {
         get { return m_invulnerabilityTurns; }
         set
