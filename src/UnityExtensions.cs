@@ -90,7 +90,7 @@ public static class GameObjectExtensions
     }
 }
 
-public static class TransformExtensions
+public static class TransformExt
 {
     public static IEnumerable<Transform> GetChildren(this Transform transform)
     {
@@ -116,13 +116,7 @@ public static class TransformExtensions
         Vector3 scale = rectTransform.lossyScale;
         return new Vector2(rectTransform.rect.width * scale.x, rectTransform.rect.height * scale.y);
     }
-}
 
-/// <summary>
-/// Static helpers on transforms.
-/// </summary>
-public static class TransformExt
-{
     /// <summary>The first T on the parents of transform (the transform itself excluded).</summary>
     public static T FindComponentInParents<T>(Transform transform) where T : Component
     {
