@@ -1,3 +1,4 @@
+// Part of the stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (GetComponent, enabling, coroutines, Invoke).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,7 +55,6 @@ namespace UnityEngine
                 else if (!value && m_EnabledNotified) NotifyEnable(false);
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && m_EnabledNotified && m_GameObject.activeInHierarchy; } }
 
         internal void NotifyEnable(bool on)
         {

@@ -188,7 +188,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { co.m_Stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
                 co.m_Wait = y;
                 co.m_Frame = Time.frameCount;
                 if (y is WaitForSeconds w) co.m_Until = Time.time + w.m_Seconds;
@@ -204,7 +204,6 @@ namespace UnityEngine
             if (w is WaitForSeconds) return Time.time >= co.m_Until - 1e-5f;
             if (w is Coroutine c) return c.m_Done;
             if (w is AsyncOperation op) return op.isDone;
-            if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
             return true;
         }
 
@@ -221,7 +220,6 @@ namespace UnityEngine
             s_Scenes[name] = build;
         }
         internal static int SceneIndex(string name) { return s_SceneOrder.IndexOf(name); }
-        internal static string SceneName(int index) { return index >= 0 && index < s_SceneOrder.Count ? s_SceneOrder[index] : null; }
 
         internal static AsyncOperation RequestScene(string name)
         {

@@ -11,12 +11,8 @@ namespace UnityEngine
         UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
     }
@@ -24,7 +20,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly bool[] s_Held = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
-        private static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
         public static bool touchPressureSupported { get { return false; } }
@@ -34,14 +30,11 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_Held[button]; }
         public static bool GetMouseButtonDown(int button) { return s_Down[button]; }
         public static bool GetMouseButtonUp(int button) { return s_Up[button]; }
-        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
 
         internal static void BeginFrame()
         {
             for (int i = 0; i < 3; i++) s_Down[i] = s_Up[i] = false;
-            s_KeysDown.Clear();
             s_KeysUp.Clear();
         }
         internal static void Reset()
@@ -59,7 +52,7 @@ namespace UnityEngine
         }
         internal static void SetKey(KeyCode key, bool down)
         {
-            if (down) { if (s_Keys.Add(key)) s_KeysDown.Add(key); }
+            if (down) s_Keys.Add(key);
             else { s_Keys.Remove(key); s_KeysUp.Add(key); }
         }
     }

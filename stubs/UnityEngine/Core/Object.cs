@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
-        public int GetInstanceID() { return m_InstanceId; }
         public override int GetHashCode() { return m_InstanceId; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }

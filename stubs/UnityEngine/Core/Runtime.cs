@@ -66,7 +66,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static string s_DataPath;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return true; } }
@@ -74,18 +73,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.company.game";
-        public static string persistentDataPath
-        {
-            get
-            {
-                if (s_DataPath == null)
-                {
-                    s_DataPath = Path.Combine(Path.GetTempPath(), "game-persistent-" + Environment.ProcessId);
-                    Directory.CreateDirectory(s_DataPath);
-                }
-                return s_DataPath;
-            }
-        }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit()
         {

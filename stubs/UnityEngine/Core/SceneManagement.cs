@@ -9,7 +9,6 @@ namespace UnityEngine.SceneManagement
         private readonly int m_Index;
         internal Scene(string name, int index) { m_Name = name; m_Index = index; }
         public string name { get { return m_Name ?? ""; } }
-        public int buildIndex { get { return m_Name == null ? -1 : m_Index; } }
         public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
         public override bool Equals(object o) { return o is Scene s && s == this; }

@@ -122,7 +122,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int AllLayers = -1;
 
         public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)

@@ -26,29 +26,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal float m_Seconds;
-        private float m_Until = -1f;
-        public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Until < 0) m_Until = Time.realtimeSinceStartup + m_Seconds;
-                return Time.realtimeSinceStartup < m_Until - 1e-5f;
-            }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool m_AllowSceneActivation = true;

@@ -21,11 +21,6 @@ namespace UnityEngine.Events
             return m_persistentCalls.Count;
         }
 
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
-        }
-
         private List<Delegate> Calls
         {
             get { return s_calls.GetValue(this, x => new List<Delegate>()); }
