@@ -243,7 +243,7 @@ namespace UnityEngine
             foreach (GameObject go in AllObjects())
                 if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy) DestroyGameObject(go, true);
             s_Destroys.RemoveAll(d => d.Key.m_Destroyed);
-            SceneManager.s_Active = new Scene(name, SceneIndex(name));
+            SceneManager.s_Active = new Scene(name);
             Build(s_Scenes[name]);
             SendToAll("OnLevelWasLoaded", SceneIndex(name));
             op?.Complete();
@@ -315,7 +315,7 @@ namespace UnityEngine
             s_PendingScene = null;
             s_PendingOp = null;
             QuitRequested = false;
-            SceneManager.s_Active = new Scene("", -1);
+            SceneManager.s_Active = new Scene("");
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Load();

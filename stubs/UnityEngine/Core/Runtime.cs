@@ -136,7 +136,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; this.name = name; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
-        public byte[] bytes { get { return m_Bytes; } }
         public override string ToString() { return text; }
     }
 

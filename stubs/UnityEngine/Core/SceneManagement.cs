@@ -1,13 +1,10 @@
 // Part of the stand-in for the Unity engine: UnityEngine.SceneManagement (scenes are builds registered by the host).
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         private readonly string m_Name;
-        private readonly int m_Index;
-        internal Scene(string name, int index) { m_Name = name; m_Index = index; }
+        internal Scene(string name) { m_Name = name; }
         public string name { get { return m_Name ?? ""; } }
         public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
@@ -17,11 +14,9 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal static Scene s_Active = new Scene("", -1);
+        internal static Scene s_Active = new Scene("");
         public static Scene GetActiveScene() { return s_Active; }
         public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.RequestScene(sceneName); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.RequestScene(sceneName); }
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 pressPosition;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
@@ -160,7 +159,7 @@ namespace UnityEngine.EventSystems
             var selectable = go.GetComponentInParent<UI.Selectable>();
             eventSystem.SetSelectedGameObject(selectable != null && selectable.IsActive() && selectable.IsInteractable() ? selectable.gameObject : null);
             var data = new PointerEventData(eventSystem);
-            data.position = data.pressPosition = go.transform.position;
+            data.position = go.transform.position;
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             return data;
         }
