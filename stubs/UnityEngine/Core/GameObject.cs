@@ -1,7 +1,6 @@
 // Part of the stand-in for the Unity engine: GameObject (components, activation, tags, layers, Find).
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -12,13 +11,11 @@ namespace UnityEngine
         internal bool m_DontDestroy;
         internal string m_Tag = "Untagged";
         internal int m_Layer;
-        internal Scene m_Scene;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            m_Scene = SceneManager.GetActiveScene();
             m_Components.Add(new Transform { m_GameObject = this });
             Engine.Register(new List<GameObject> { this });
             foreach (Type t in components) AddComponent(t);
@@ -30,7 +27,6 @@ namespace UnityEngine
         public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
-        public Scene scene { get { return m_Scene; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
 
         public void SetActive(bool value)
@@ -68,7 +64,6 @@ namespace UnityEngine
         internal void ResetClone()
         {
             m_DontDestroy = false;
-            m_Scene = SceneManager.GetActiveScene();
             foreach (Component c in m_Components) c.ResetClone();
         }
 

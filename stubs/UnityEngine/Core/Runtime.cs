@@ -71,7 +71,6 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.company.game";
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit()

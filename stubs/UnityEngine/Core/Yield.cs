@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         private bool m_AllowSceneActivation = true;
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0.9f; } }
         internal void Complete() { isDone = true; }
         public bool allowSceneActivation { get { return m_AllowSceneActivation; } set { m_AllowSceneActivation = value; } }
     }
