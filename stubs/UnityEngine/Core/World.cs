@@ -161,10 +161,5 @@ namespace UnityEngine
             }
             return hits.ToArray();
         }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            List<Collider2D> list = At(point, layerMask);
-            return list.Count > 0 ? list[0] : null;
-        }
     }
 }
