@@ -66,26 +66,12 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static string s_DataPath;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.company.game";
-        public static string persistentDataPath
-        {
-            get
-            {
-                if (s_DataPath == null)
-                {
-                    s_DataPath = Path.Combine(Path.GetTempPath(), "game-persistent-" + Environment.ProcessId);
-                    Directory.CreateDirectory(s_DataPath);
-                }
-                return s_DataPath;
-            }
-        }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit()
         {
@@ -149,7 +135,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; this.name = name; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
-        public byte[] bytes { get { return m_Bytes; } }
         public override string ToString() { return text; }
     }
 

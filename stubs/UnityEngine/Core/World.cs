@@ -122,7 +122,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int AllLayers = -1;
 
         public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
@@ -161,11 +160,6 @@ namespace UnityEngine
                 if (d <= distance) hits.Add(new RaycastHit2D { collider = c, distance = d, point = ray.origin });
             }
             return hits.ToArray();
-        }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            List<Collider2D> list = At(point, layerMask);
-            return list.Count > 0 ? list[0] : null;
         }
     }
 }

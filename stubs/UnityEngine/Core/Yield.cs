@@ -26,34 +26,10 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal float m_Seconds;
-        private float m_Until = -1f;
-        public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Until < 0) m_Until = Time.realtimeSinceStartup + m_Seconds;
-                return Time.realtimeSinceStartup < m_Until - 1e-5f;
-            }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool m_AllowSceneActivation = true;
         public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0.9f; } }
         internal void Complete() { isDone = true; }
         public bool allowSceneActivation { get { return m_AllowSceneActivation; } set { m_AllowSceneActivation = value; } }
     }
