@@ -5,6 +5,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Commands;
 
 // The combat jobs, driven as a player does through host's typed commands: map, the combat location's start dialog, the fight.
 public class CombatSceneTests
@@ -36,19 +37,6 @@ public class CombatSceneTests
         Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0", "click Canvas/Map/Buttons/Location3", "click DialogManager/DialogCombatLevelStart(Clone)/Panel/ButtonStart");
         Assert.Equal("Combat", SceneManager.GetActiveScene().name);
         return CombatManager.Instance.Player;
-    }
-
-    private static void Run(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
-    }
-
-    private static bool IsOpen<T>() where T : DialogBase
-    {
-        return DialogManager.Instance.GetDialog<T>().IsOpen;
     }
 
     // The typed path of an enemy: enemies share names, "#n" picks the nth of a name.

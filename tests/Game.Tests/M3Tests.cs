@@ -2,19 +2,12 @@ using System;
 using Host;
 using UnityEngine;
 using Xunit;
+using static Commands;
 
 // The match-3 level's jobs, driven as a player does through host's typed commands.
 public class M3Tests
 {
     private const string Items = "M3/M3Map/MapItems/";
-
-    private static void Run(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
-    }
 
     // Starts the first level on a save past the map tutorial (and, unless asked for, past the match-3 tutorials); closes the merge help.
     private static void Level(bool tutorials = false, Action savedData = null, int location = 0)

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Commands;
 
 // The map's jobs, driven as a player does through host's typed commands.
 public class MapTests
@@ -35,22 +36,9 @@ public class MapTests
         Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0");
     }
 
-    private static void Run(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
-    }
-
     private static string Show()
     {
         return Game.Execute("show");
-    }
-
-    private static bool IsOpen<T>() where T : DialogBase
-    {
-        return DialogManager.Instance.GetDialog<T>().IsOpen;
     }
 
     private static Vector3 Point(int i)
@@ -240,19 +228,6 @@ public class MapHudTests
 {
     private const string Hud = "Canvas/Hud/";
     private const string Food = Hud + "Items/PanelFood/ScrollView/Content/Spam";
-
-    private static void Run(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
-    }
-
-    private static bool IsOpen<T>() where T : DialogBase
-    {
-        return DialogManager.Instance.GetDialog<T>().IsOpen;
-    }
 
     // Three cans of meat, a pistol and a knife, half the energy.
     internal static void Supplies()

@@ -5,6 +5,7 @@ using DeviceNotifications;
 using Host;
 using UnityEngine;
 using Xunit;
+using static Commands;
 
 // The services jobs rest on: an achievement counter and the notifications switch, kept across a restart.
 public class ServicesTests
@@ -15,14 +16,6 @@ public class ServicesTests
         Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
         File.Delete(prefs);
         Game.Boot();
-    }
-
-    private static void Run(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
     }
 
     [Fact]

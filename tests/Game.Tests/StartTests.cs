@@ -7,6 +7,7 @@ using TextUtils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Commands;
 
 // The jobs of the start, driven as a player does through host's typed commands.
 public class StartTests
@@ -27,14 +28,6 @@ public class StartTests
             PlayerPrefs.Save();
         }
         Game.Boot(0, debugBuild);
-    }
-
-    private static void Run(params string[] commands)
-    {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
     }
 
     // The tutorial locations done and the daily bonus last taken on day 3, two days ago.

@@ -10,10 +10,7 @@ public class TextQuestTests
 
     private static string Run(params string[] commands)
     {
-        foreach (var command in commands)
-        {
-            Assert.Null(Game.Execute(command));
-        }
+        Commands.Run(commands);
         return Game.Execute("show");
     }
 

@@ -1,0 +1,20 @@
+using Host;
+using Xunit;
+
+// What the job tests share: typed commands run as host runs them, and whether a dialog is open.
+internal static class Commands
+{
+    // Runs each command; none may answer with an error.
+    internal static void Run(params string[] commands)
+    {
+        foreach (var command in commands)
+        {
+            Assert.Null(Game.Execute(command));
+        }
+    }
+
+    internal static bool IsOpen<T>() where T : DialogBase
+    {
+        return DialogManager.Instance.GetDialog<T>().IsOpen;
+    }
+}
