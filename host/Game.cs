@@ -17,7 +17,8 @@ namespace Host
         // Frames run after each command, so that what it starts (dialog animations, scene loads) settles.
         public const int FramesAfterCommand = 30;
 
-        public static void Boot(int seed = 0, bool debugBuild = false)
+        // Boots as the player does and opens the first scene (another one as a developer opens it in the editor and presses play).
+        public static void Boot(int seed = 0, bool debugBuild = false, string scene = "EpisodeSelection")
         {
             Engine.Reset();
             Engine.IsDebugBuild = debugBuild;
@@ -33,7 +34,7 @@ namespace Host
             Engine.RegisterScene("matchthemup", M3Scene.Build);
             Engine.RegisterScene("Combat", CombatScene.Build);
             Host.Boot.Run();
-            SceneManager.LoadScene("EpisodeSelection");
+            SceneManager.LoadScene(scene);
             Frames(FramesAfterCommand);
         }
 

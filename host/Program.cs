@@ -10,6 +10,7 @@ namespace Host
         {
             int seed = 0;
             bool debugBuild = false;
+            string scene = "EpisodeSelection";
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--seed" && i + 1 < args.Length)
@@ -20,13 +21,17 @@ namespace Host
                 {
                     debugBuild = true;
                 }
+                else if (args[i] == "--scene" && i + 1 < args.Length)
+                {
+                    scene = args[++i];
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--seed N] [--debug-build] < commands");
+                    Console.Error.WriteLine("usage: Host [--seed N] [--debug-build] [--scene NAME] < commands");
                     return 2;
                 }
             }
-            Game.Boot(seed, debugBuild);
+            Game.Boot(seed, debugBuild, scene);
             Console.WriteLine("> ready: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             string line;
             while ((line = Console.ReadLine()) != null)

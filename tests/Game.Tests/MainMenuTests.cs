@@ -3,19 +3,20 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The developer main menu, opened as a developer does: each button loads its test scene.
+// The developer main menu, opened as a developer does (host's --scene MainMenu): each button loads its test scene.
 public class MainMenuTests
 {
     [Fact]
     public void EachButtonLoadsItsTestScene()
     {
-        Game.Boot();
+        Game.Boot(scene: "MainMenu");
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         foreach (var pair in new[] { "ButtonMap:TestDrawing", "ButtonNewMap:Demo", "ButtonMatch3:matchthemup", "ButtonCombat:Combat" })
         {
-            SceneManager.LoadScene("MainMenu");
-            Engine.Step();
             Assert.Null(Game.Execute("click Canvas/MainMenu/" + pair.Split(':')[0]));
             Assert.Equal(pair.Split(':')[1], SceneManager.GetActiveScene().name);
+            SceneManager.LoadScene("MainMenu");
+            Engine.Step();
         }
         SceneManager.LoadScene("Demo");
         Engine.Step();
