@@ -28,6 +28,7 @@ namespace Host
             Engine.RegisterScene("MainMenu", MainMenuScene.Build);
             Engine.RegisterScene("TestDrawing", MainMenuScene.TestScene);
             Engine.RegisterScene("Demo", MainMenuScene.TestScene);
+            Engine.RegisterScene("DemoScene1", MainMenuScene.TestScene);
             // The map scene's content: Host.MapScene.Build when it is written, else a blank scene.
             var map = typeof(Game).Assembly.GetType("Host.MapScene")?.GetMethod("Build", BindingFlags.Public | BindingFlags.Static);
             Engine.RegisterScene(MapSceneName, map != null ? (Action)Delegate.CreateDelegate(typeof(Action), map) : Scenes.Blank);

@@ -16,7 +16,7 @@ namespace Host
             canvas.SetActive(true);
         }
 
-        // A test scene ("TestDrawing", "Demo"): blank but for the way back to the menu.
+        // A test scene ("TestDrawing", "Demo", the debug panel's "DemoScene1"): blank but for the way back to the menu.
         public static void TestScene()
         {
             var canvas = Scenes.Canvas();

@@ -132,6 +132,9 @@ public class StartTests
         Run("key P", "click " + DebugPanel + "/ButtonAdd10Coins", "click " + DebugPanel + "/ButtonPlayerSetLowEnergy");
         Assert.Equal(coins + 10, ZPlayerPrefs.GetInt("PlayerCoins", 0, true));
         Assert.Equal(1, (int)GamePlayer.Instance.Energy);
+        Run("click " + DebugPanel + "/ButtonLoadDemoScene1");
+        Assert.Equal("DemoScene1", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Inventory.Instance.GetCount(InventoryItemId.WeaponPistol));
 
         Run("key R", "key P");
         Assert.Equal(-1, ZPlayerPrefs.GetInt("PlayerCoins", -1, true));
