@@ -57,6 +57,7 @@ namespace Host
 
             Hud(root);
             Messages(canvas);
+            MainMenuScene.BackButton(canvas).Rect(160, 80, 0, 900);
             root.SetActive(true);
             canvas.SetActive(true);
             Tutorial();

@@ -309,6 +309,7 @@ namespace Host
             var pauseButton = pause.gameObject.Add<M3PauseButton>("m_lifeIcon", Art("life"));
             pause.gameObject.Add<OnClickCall>("target", pauseButton, "method", "OnClick");
             Btn(canvas.transform, "ButtonHelp", gui.GetComponent<MatchMenu>(), "ShowHelp").gameObject.Rect(160, 80, -400, 900);
+            MainMenuScene.BackButton(canvas).Rect(160, 80, 0, 900);
 
             var perItem = new float[6];
             var icons = new GameObject[6];

@@ -1,4 +1,5 @@
 // The developer main menu's content, and the test scenes its buttons load that no other scene stands for.
+using UnityEngine;
 using static Host.Ui;
 
 namespace Host
@@ -20,9 +21,16 @@ namespace Host
         public static void TestScene()
         {
             var canvas = Scenes.Canvas();
+            BackButton(canvas);
+            canvas.SetActive(true);
+        }
+
+        // The way back: to the map from a level started at a location, else to the menu.
+        public static GameObject BackButton(GameObject canvas)
+        {
             var back = Btn(canvas.transform, "ButtonBack", null, null, null, "ID_MENU_BACK").gameObject;
             back.Add<OnClickCall>("target", back.Add<ButtonBackToMenu>(), "method", "BackToMenu");
-            canvas.SetActive(true);
+            return back;
         }
     }
 }

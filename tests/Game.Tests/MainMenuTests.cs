@@ -3,11 +3,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The developer main menu, opened as a developer does (host's --scene MainMenu): each button loads its test scene.
+// The developer main menu, opened as a developer does (host's --scene MainMenu): each button loads its test scene, whose back button returns to the menu.
 public class MainMenuTests
 {
     [Fact]
-    public void EachButtonLoadsItsTestScene()
+    public void EachButtonLoadsItsTestSceneAndItsBackButtonReturns()
     {
         Game.Boot(scene: "MainMenu");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
@@ -15,12 +15,8 @@ public class MainMenuTests
         {
             Assert.Null(Game.Execute("click Canvas/MainMenu/" + pair.Split(':')[0]));
             Assert.Equal(pair.Split(':')[1], SceneManager.GetActiveScene().name);
-            SceneManager.LoadScene("MainMenu");
-            Engine.Step();
+            Assert.Null(Game.Execute("click Canvas/ButtonBack"));
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
-        SceneManager.LoadScene("Demo");
-        Engine.Step();
-        Assert.Null(Game.Execute("click Canvas/ButtonBack"));
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
 }
