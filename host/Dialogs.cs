@@ -66,7 +66,8 @@ namespace Host
             var p = P(d);
             var confirm = Btn(p, "ButtonConfirm", d, "OnConfirmButtonClicked", null, "ID_OK");
             var reject = Btn(p, "ButtonReject", d, "OnRejectButtonClicked", null, "ID_CANCEL");
-            return d.Set("m_messageField", Loc(p, "Message"), "m_icon", Img(p, "Icon"),
+            // This, the pause dialog and the help it opens show while a fight is paused (time scale 0): they animate in real time.
+            return d.Set("m_useRealtime", true, "m_messageField", Loc(p, "Message"), "m_icon", Img(p, "Icon"),
                 "m_confirmButton", confirm, "m_confirmText", Label(confirm.transform, "Coins"), "m_confirmTextLoc", confirm.transform.Find("Text"),
                 "m_confirmCoinImage", Img(confirm.transform, "CoinImage", "coin"),
                 "m_rejectButton", reject, "m_rejectTextLoc", reject.transform.Find("Text"), "m_closeButton", p.Find("ButtonClose"));
@@ -223,7 +224,7 @@ namespace Host
             }).ToArray();
             Btn(p, "ButtonNext", d, "NextPage", 1);
             Btn(p, "ButtonPrev", d, "NextPage", -1);
-            return d.Set("m_pages", pages);
+            return d.Set("m_pages", pages, "m_useRealtime", true);
         }
 
         static DialogBase Inventory()
@@ -276,7 +277,7 @@ namespace Host
                 Btn(root, "Button" + buttons[i], d, "On" + buttons[i], null, buttons[i + 1]);
             }
             var mixer = AudioManager.Instance.MasterMixer;
-            return d.Set("toMainMenuButton", root.Find("ButtonMainMenu").gameObject, "toMainMenuText", root.Find("ButtonMainMenu/Text").GetComponent<Text>(),
+            return d.Set("m_useRealtime", true, "toMainMenuButton", root.Find("ButtonMainMenu").gameObject, "toMainMenuText", root.Find("ButtonMainMenu/Text").GetComponent<Text>(),
                 "m_buttonsRoot", root, "m_openMixer", new AudioMixerSnapshot(mixer) { name = "Paused" },
                 "m_normalMixer", new AudioMixerSnapshot(mixer) { name = "Normal" });
         }

@@ -110,9 +110,12 @@ public class CombatSceneTests
     }
 
     [Fact]
-    public void ASurrenderOrADefeatShowsDialogLostLife()
+    public void APauseResumesOnCloseAndASurrenderOrADefeatShowsDialogLostLife()
     {
         Combat();
+        Run("tap " + Hud + "Pause", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/ButtonClose");
+        Assert.False(IsOpen<DialogPauseAndSettings>());
+        Assert.Equal(1, Time.timeScale);
         Run("tap " + Hud + "Pause", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonSurrender",
             "click DialogManager/DialogActionConfirm(Clone)/Panel/ButtonConfirm", "wait 2");
         Assert.True(IsOpen<DialogLostLife>());
