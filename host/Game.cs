@@ -88,11 +88,18 @@ namespace Host
             }
             var cmd = words[0].ToLowerInvariant();
             GameObject a = null, b = null;
+            float pressure = 0;
+            // hold's last word may be the touch's pressure.
+            bool pressed = cmd == "hold" && words.Length > 2 && float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out pressure);
+            if (pressed)
+            {
+                words = words.Take(words.Length - 1).ToArray();
+            }
             if (cmd == "click" || cmd == "hold" || cmd == "tap" || cmd == "drag")
             {
                 if (words.Length < (cmd == "drag" ? 3 : 2))
                 {
-                    return "usage: " + cmd + (cmd == "drag" ? " PATH PATH" : " PATH");
+                    return "usage: " + cmd + (cmd == "drag" ? " PATH PATH" : cmd == "hold" ? " PATH [PRESSURE]" : " PATH");
                 }
                 // A path may hold spaces, but for drag's two paths.
                 a = Find(cmd == "drag" ? words[1] : string.Join(" ", words.Skip(1)));
@@ -108,7 +115,9 @@ namespace Host
                     UIInput.Click(a);
                     break;
                 case "hold":
+                    Engine.Touch(pressed ? pressure : (float?)null);
                     UIInput.Hold(a);
+                    Engine.Touch(null);
                     break;
                 case "tap":
                 case "drag":

@@ -35,6 +35,8 @@ namespace Host
             // Sibling order is the save index: a match-3 level, a match-3 level with tasks, a text quest, a combat level.
             var locations = Go("Locations", map, false);
             var buttons = Go("Buttons", map);
+            // The long presses on the buttons read the touch's pressure.
+            buttons.Add<TouchManager>();
             Location(locations, buttons, 0, points[0], "m_m3LevelParams", new[] { M3("E1_L1_M3", false) });
             Location(locations, buttons, 1, points[2], "m_m3LevelParams", new[] { M3("E1_L2_M3", true) });
             Location(locations, buttons, 2, points[3], "m_textQuestParams", new[] { Quest("E1_L3_Quest") });
@@ -67,7 +69,16 @@ namespace Host
                 "m_icon", Art("location_" + index), levels, levelData);
             location.transform.position = point.transform.position;
             var b = Btn(buttons.transform, "Location" + index, null, null).gameObject;
-            b.Add<OnClickCall>("target", b.Add<MapButton>(), "method", "HandleInput", "arg", "0");
+            var button = b.Add<MapButton>();
+            b.Add<OnClickCall>("target", button, "method", "HandleInput", "arg", "0");
+            // A long press walks there (HandleInput(1)); a harder one walks there and starts the level (HandleInput(2)).
+            Func<float, int, LongPressEventTrigger.PressureUnityEventPair> press = (pressure, mode) =>
+            {
+                var e = new UnityEvent();
+                e.AddPersistentListener(() => button.HandleInput(mode));
+                return New<LongPressEventTrigger.PressureUnityEventPair>("Key", pressure, "Value", e);
+            };
+            b.Add<LongPressEventTrigger>("m_pressuresAndLongPresses", new[] { press(0, 1), press(0.5f, 2) });
             b.transform.position = point.transform.position;
             b.GetComponent<MapButton>().Set("m_building", location, "m_textLevelsCount", Label(b.transform, "Count"), "m_textLevelsCompleted", Label(b.transform, "Completed"),
                 "m_imageLevelsProgress", Img(b.transform, "Progress", "progress"), "m_imageCompletedMark", Img(b.transform, "CompletedMark", "completed"),

@@ -76,6 +76,19 @@ public class MapTests
     }
 
     [Fact]
+    public void ALongPressWalksThereAndAHarderOneAlsoStartsTheLevel()
+    {
+        Map(FirstLocationDone);
+        Run("hold " + Buttons + "Location1", "wait 3");
+        Assert.Equal(Point(2), Game.Find("Canvas/Map/Avatar").transform.position);
+        Assert.True(IsOpen<DialogM3LevelStart>());
+
+        Map(FirstLocationDone);
+        Run("hold " + Buttons + "Location1 0.8", "wait 3");
+        Assert.Equal("matchthemup", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void ThePlayersPointStatsAndVisitedLocationsAreKeptAfterARestart()
     {
         Map(FirstLocationDone);

@@ -332,6 +332,8 @@ namespace UnityEngine
         public static void PointerUp(Vector2 pos) { s_InputEvents.Enqueue(() => Input.SetButton(0, pos, false)); }
         public static void KeyDown(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, true)); }
         public static void KeyUp(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, false)); }
+        // A touch held down with this pressure (0 to 1) until it is lifted (null).
+        public static void Touch(float? pressure) { Input.SetTouch(pressure); }
 
         // ---- host queries ----
         // The active object at a hierarchy path "Root/Child/Grandchild" (inactive objects are not found).

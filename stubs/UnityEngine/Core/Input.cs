@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: Input (pointer and keys set by the host for the next frame), KeyCode, Touch.
+// Part of the stand-in for the Unity engine: Input (pointer, keys and a touch's pressure set by the host), KeyCode, Touch.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,11 +21,20 @@ namespace UnityEngine
     {
         private static readonly bool[] s_Held = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
         private static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
+        private static float? s_Pressure;
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool touchPressureSupported { get { return false; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { throw new UnityException("Index out of bounds."); }
+        // A device that measures pressure; a touch is down only while the host holds one with a pressure.
+        public static bool touchPressureSupported { get { return true; } }
+        public static int touchCount { get { return s_Pressure.HasValue ? 1 : 0; } }
+        public static Touch GetTouch(int index)
+        {
+            if (index >= touchCount)
+            {
+                throw new UnityException("Index out of bounds.");
+            }
+            return new Touch { pressure = s_Pressure.Value, maximumPossiblePressure = 1f };
+        }
 
         public static bool GetMouseButton(int button) { return s_Held[button]; }
         public static bool GetMouseButtonDown(int button) { return s_Down[button]; }
@@ -42,8 +51,10 @@ namespace UnityEngine
             BeginFrame();
             for (int i = 0; i < 3; i++) s_Held[i] = false;
             s_Keys.Clear();
+            s_Pressure = null;
             mousePosition = Vector3.zero;
         }
+        internal static void SetTouch(float? pressure) { s_Pressure = pressure; }
         internal static void SetButton(int button, Vector2 pos, bool down)
         {
             mousePosition = new Vector3(pos.x, pos.y, 0f);
