@@ -155,8 +155,9 @@ namespace Host
                 {
                     custom.AddPersistentListener(tutorial.AdjustRectToZombie);
                 }
-                return New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom);
+                return New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom, "m_saveStepIndex", i != 0);
             };
+            // Step 0 (aim) is not saved: the fire step needs the panel that aiming brings up.
             tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
             {
                 step(0, "ID_TUTORIAL_COMBAT_AIM", 0, 0, 3, 3, true), step(1, "ID_TUTORIAL_COMBAT_FIRE", 0, 0, 3, 3, true),

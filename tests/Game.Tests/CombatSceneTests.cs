@@ -140,7 +140,11 @@ public class CombatSceneTests
         Assert.True(player.IsTurn);
         Run("tap Combat/Field/Enemies/Enemy0", "wait 1");
         Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | Tap the panel to fire", Game.Execute("show"));
-        Run("tap Combat/AttackPanel", "wait 1");
+        // The aim step is not saved: after a restart it comes again.
+        Run("quit");
+        player = Combat(true, false);
+        Assert.Contains("TutorialCanvas/TutorialCombat/Dialog0/Text | Tap a zombie", Game.Execute("show"));
+        Run("tap Combat/Field/Enemies/Enemy0", "wait 1", "tap Combat/AttackPanel", "wait 1");
         Assert.Equal(8, player.ActionPoints);
         Run("quit");
 
