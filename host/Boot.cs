@@ -158,7 +158,8 @@ namespace Host
             var go = Prefab("Enemy" + id);
             go.transform.localScale = Vector3.one;
             go.Add<SpriteRenderer>();
-            go.Add<BoxCollider2D>();
+            // Enemies sharing a cell stand 0.5 apart: each one's box is that wide, so a tap picks the one tapped.
+            go.Add<BoxCollider2D>("size", new Vector2(0.5f, 1));
             var animator = go.Add<Animator>();
             var health = Go("HealthText", go, false).Add<TextMesh>();
             var head = Go("Head", go, false).transform;

@@ -62,7 +62,7 @@ public class CombatSceneTests
         Run("tap Combat/AttackPanel");
         Assert.Equal(7, player.ActionPoints);
         Assert.Equal(19, player.Ammo);
-        Assert.Contains("Combat/Field/Enemies/Enemy1/HealthText | 33", Game.Execute("show"));
+        Assert.Contains("Combat/Field/Enemies/Enemy0/HealthText | 33", Game.Execute("show"));
 
         Run("tap " + Hud + "MoveLeft");
         Assert.Equal(2, player.ActionPoints);
