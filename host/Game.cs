@@ -2,7 +2,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -29,9 +28,7 @@ namespace Host
             Engine.RegisterScene("TestDrawing", MainMenuScene.TestScene);
             Engine.RegisterScene("Demo", MainMenuScene.TestScene);
             Engine.RegisterScene("DemoScene1", MainMenuScene.TestScene);
-            // The map scene's content: Host.MapScene.Build when it is written, else a blank scene.
-            var map = typeof(Game).Assembly.GetType("Host.MapScene")?.GetMethod("Build", BindingFlags.Public | BindingFlags.Static);
-            Engine.RegisterScene(MapSceneName, map != null ? (Action)Delegate.CreateDelegate(typeof(Action), map) : Scenes.Blank);
+            Engine.RegisterScene(MapSceneName, MapScene.Build);
             Engine.RegisterScene("matchthemup", M3Scene.Build);
             Engine.RegisterScene("Combat", CombatScene.Build);
             Host.Boot.Run();

@@ -21,12 +21,6 @@ namespace Host
             return canvas;
         }
 
-        // A scene with nothing but the camera, for a scene whose content is not written yet.
-        public static void Blank()
-        {
-            Canvas().SetActive(true);
-        }
-
         public static void EpisodeSelection()
         {
             var canvas = Canvas();
