@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Achievements;
 using Assets.Scripts.Advertising;
 using Assets.Scripts.Advertising.AdvertisingProviders;
@@ -9,6 +10,7 @@ using Assets.Scripts.Analytics;
 using TextUtils;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using static Host.Ui;
 
 namespace Host
@@ -164,9 +166,30 @@ namespace Host
             var health = Go("HealthText", go, false).Add<TextMesh>();
             var head = Go("Head", go, false).transform;
             int n = (int)id;
-            go.Add<CombatEnemy>("m_icon", Art("enemy_" + id), "m_enemyId", id, "m_maxHealth", 30f + 20 * n, "m_health", 30f + 20 * n, "m_damage", 5 + 3 * n,
-                "m_shootRange", n == 0 ? 1 : 3, "m_killScore", 10 * (n + 1), "m_animator", animator, "m_healthText", health, "m_headUIPosition", head);
+            go.Add<AudioSource>();
+            // A struck enemy plays a sound; a click aims (or fires), a long press fires.
+            var enemy = go.Add<CombatEnemy>("m_icon", Art("enemy_" + id), "m_enemyId", id, "m_maxHealth", 30f + 20 * n, "m_health", 30f + 20 * n, "m_damage", 5 + 3 * n,
+                "m_shootRange", n == 0 ? 1 : 3, "m_killScore", 10 * (n + 1), "m_animator", animator, "m_healthText", health, "m_headUIPosition", head,
+                "m_audioStruck", go.Add<SimpleAudioPlay>());
+            Func<string, InputHandler.InputEvent, InputHandler.EventHandler> handler = (method, e) =>
+            {
+                var h = New<InputHandler.EventHandler>("m_event", e);
+                // Bound to the enemy itself, so Instantiate points the copy's call at the copy.
+                h.m_callMethod.AddPersistentListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), enemy, typeof(Boot).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static)));
+                return h;
+            };
+            go.Add<InputHandler>("m_handlers", new[] { handler("Aim", InputHandler.InputEvent.Click), handler("Fire", InputHandler.InputEvent.LongPress) });
             return go;
+        }
+
+        static void Aim(CombatEnemy enemy)
+        {
+            enemy.HandleInput(false);
+        }
+
+        static void Fire(CombatEnemy enemy)
+        {
+            enemy.HandleInput(true);
         }
 
         static UnlockRule[] UnlockRules()

@@ -2,7 +2,6 @@
 // tappable buttons read by InputManager), the attack panel, the background, the UI messages and the combat tutorial.
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -14,7 +13,6 @@ namespace Host
     {
         public static void Build()
         {
-            EnemyPrefabs();
             var canvas = Scenes.Canvas();
             var camera = Camera.main.gameObject;
             camera.Add<GUILayer>();
@@ -164,35 +162,6 @@ namespace Host
                 step(2, "ID_TUTORIAL_COMBAT_END_TURN", 3, -4.5f, 2, 1.5f, false),
             });
             root.SetActive(true);
-        }
-
-        // The enemy prefabs of GameData answer taps: a click aims (or fires), a long press fires; a struck enemy plays a sound.
-        static void EnemyPrefabs()
-        {
-            foreach (var go in GameData.Instance.m_enemyPrefabs.Where(x => x.GetComponent<InputHandler>() == null))
-            {
-                var enemy = go.GetComponent<CombatEnemy>();
-                go.Add<AudioSource>();
-                enemy.Set("m_audioStruck", go.Add<SimpleAudioPlay>());
-                Func<string, InputHandler.InputEvent, InputHandler.EventHandler> handler = (method, e) =>
-                {
-                    var h = New<InputHandler.EventHandler>("m_event", e);
-                    // Bound to the enemy itself, so Instantiate points the copy's call at the copy.
-                    h.m_callMethod.AddPersistentListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), enemy, typeof(CombatScene).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static)));
-                    return h;
-                };
-                go.Add<InputHandler>("m_handlers", new[] { handler("Aim", InputHandler.InputEvent.Click), handler("Fire", InputHandler.InputEvent.LongPress) });
-            }
-        }
-
-        static void Aim(CombatEnemy enemy)
-        {
-            enemy.HandleInput(false);
-        }
-
-        static void Fire(CombatEnemy enemy)
-        {
-            enemy.HandleInput(true);
         }
 
         // A world object at a local position with a blank sprite (none when art is null).
