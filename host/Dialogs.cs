@@ -111,12 +111,7 @@ namespace Host
         {
             var go = Boot.Prefab(name).Rect(200, 100).gameObject;
             Img(go.transform, "GunImage");
-            var stats = Go("GunStatsPanel", go);
-            foreach (var s in new[] { "Damage", "HitProb", "CritHit", "Bullet", "AP", "Range" })
-            {
-                Label(Go(s, stats).transform, "Text");
-            }
-            return go.Add<GiftGunInfo>("m_statsPanel", stats);
+            return go.Add<GiftGunInfo>("m_statsPanel", WeaponStats(go, "GunStatsPanel"));
         }
 
         static InventoryItemInfo ItemInfoPrefab(string name)
@@ -356,11 +351,7 @@ namespace Host
         {
             var d = Dialog<DialogWeaponInventory>();
             var cell = Cell(Boot.Prefabs, "WeaponCell");
-            var param = Go("Params", cell);
-            foreach (var s in new[] { "Damage", "HitProb", "CritHit", "Bullet", "AP", "Range" })
-            {
-                Label(Go(s, param).transform, "Text");
-            }
+            WeaponStats(cell, "Params");
             return d.Set("m_itemPrefab", cell, "m_content", Content(P(d), "Weapons"));
         }
 

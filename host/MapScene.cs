@@ -196,11 +196,7 @@ namespace Host
             Btn(hud, "ButtonSettings", items, "OpenSettings");
 
             var weapon = Cell(prefabs.transform, "WeaponRow");
-            var param = Go("Params", weapon);
-            foreach (var s in new[] { "Damage", "HitProb", "CritHit", "Bullet", "AP", "Range" })
-            {
-                Label(Go(s, param).transform, "Text");
-            }
+            WeaponStats(weapon, "Params");
             var weaponPopup = Go("WeaponPopup", hud).Rect(0, 0).gameObject;
             var popup = weaponPopup.Add<MapHudWeaponPopup>("m_itemPrefab", weapon, "m_content", Go("Content", weaponPopup).Rect(600, 400), "m_targetSize", new Vector2(600, 400),
                 "m_audioSource", weaponPopup.Add<AudioSource>());
