@@ -186,7 +186,18 @@ namespace UnityEngine.EventSystems
                 }
                 if (handlers.Count > 0)
                 {
-                    handlers.ForEach(call);
+                    // As Unity's event system does, a handler's exception is logged and the others still run.
+                    foreach (var handler in handlers)
+                    {
+                        try
+                        {
+                            call(handler);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
+                    }
                     return;
                 }
             }
