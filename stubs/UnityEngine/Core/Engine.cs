@@ -14,6 +14,8 @@ namespace UnityEngine
         public static event Action Tweens;
         public static bool IsDebugBuild { get; set; }
         public static bool QuitRequested { get; internal set; }
+        // How many exceptions Debug.LogException has logged (host's commands and the tests check it).
+        public static int LoggedExceptions { get; internal set; }
 
         private static readonly List<GameObject> s_Objects = new List<GameObject>();
         private static readonly List<Behaviour> s_PendingStarts = new List<Behaviour>();

@@ -50,7 +50,7 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
-        public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
+        public static void LogException(Exception exception) { Engine.LoggedExceptions++; Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
 
         private static string FirstFrame(Exception e)
