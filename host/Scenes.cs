@@ -41,7 +41,7 @@ namespace Host
             Img(button.transform, "ItemIcon");
             var lockGo = Go("Lock", button);
             lockGo.Add<Image>("sprite", Art("episode_lock"));
-            lockGo.Add<Animator>();
+            lockGo.Add<Animator>().TriggerStates["Unlock"] = "Unlocking";
 
             var root = Go("EpisodeSelection", canvas).Rect(1080, 1920).gameObject;
             var snap = Go("ScrollSnap", root).Rect(1080, 1200).gameObject;

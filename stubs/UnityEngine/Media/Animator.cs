@@ -1,6 +1,6 @@
 // Part of the stand-in for the Unity engine: an animator without clips. It records its parameters; a trigger or Play
-// makes the state of that name current, which reaches normalizedTime 1 after StateLength seconds and then goes back to
-// the unnamed default state.
+// makes the state of that name (or the state the trigger leads to) current, which reaches normalizedTime 1 after
+// StateLength seconds and then goes back to the unnamed default state.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,10 +19,9 @@ namespace UnityEngine
         public float normalizedTime { get; }
         public float length { get; }
 
-        // A state named after the trigger that leads to it also answers to its longer name ("Unlock" -> "Unlocking").
         public bool IsName(string name)
         {
-            return name == m_name || (!string.IsNullOrEmpty(m_name) && name != null && name.StartsWith(m_name));
+            return name == m_name;
         }
     }
 
@@ -50,7 +49,10 @@ namespace UnityEngine
             m_stateStart = Time.time - normalizedTime * StateLength;
         }
 
-        public void SetTrigger(string name) { Play(name); }
+        // The controller's transitions, as the scene content sets them: the state a trigger leads to, when not the state of its name.
+        public Dictionary<string, string> TriggerStates = new Dictionary<string, string>();
+
+        public void SetTrigger(string name) { Play(TriggerStates.TryGetValue(name, out string state) ? state : name); }
 
         public void SetBool(string name, bool value) { m_parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { m_parameters[id] = value; }
