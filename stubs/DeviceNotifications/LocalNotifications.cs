@@ -1,6 +1,10 @@
-// Stand-in for the device's local notifications: records and prints what is scheduled and cancelled.
+// Stand-in for the device's local notifications: keeps what is scheduled until it is cancelled, across runs, in a file
+// beside the saved prefs (notifications.<prefs file name>), and prints each scheduling and cancel.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
 
 namespace DeviceNotifications
 {
@@ -13,18 +17,28 @@ namespace DeviceNotifications
 
     public static class LocalNotifications
     {
-        public static readonly List<LocalNotification> Scheduled = new List<LocalNotification>();
+        private static string FilePath
+        {
+            get { return Path.Combine(Path.GetDirectoryName(PlayerPrefs.FilePath), "notifications." + Path.GetFileName(PlayerPrefs.FilePath)); }
+        }
+
+        public static List<LocalNotification> Scheduled
+        {
+            get { return File.Exists(FilePath) ? JsonConvert.DeserializeObject<List<LocalNotification>>(File.ReadAllText(FilePath)) : new List<LocalNotification>(); }
+        }
 
         public static void Schedule(string text, TimeSpan delay, TimeSpan repeat)
         {
-            Scheduled.Add(new LocalNotification { Text = text, Delay = delay, Repeat = repeat });
+            var scheduled = Scheduled;
+            scheduled.Add(new LocalNotification { Text = text, Delay = delay, Repeat = repeat });
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(scheduled, Formatting.Indented));
             Console.WriteLine("Notification in " + delay + (repeat > TimeSpan.Zero ? ", every " + repeat : "") + ": " + text);
         }
 
         public static void CancelAll()
         {
             Console.WriteLine("Notifications cancelled: " + Scheduled.Count);
-            Scheduled.Clear();
+            File.Delete(FilePath);
         }
     }
 }

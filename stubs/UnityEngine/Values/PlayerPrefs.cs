@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         private static Dictionary<string, object> s_values;
 
-        private static string FilePath
+        internal static string FilePath
         {
             get
             {
