@@ -121,7 +121,8 @@ namespace Host
         static InventoryItemInfo ItemInfoPrefab(string name)
         {
             var go = Boot.Prefab(name).Rect(100, 100).gameObject;
-            return go.Add<InventoryItemInfo>("m_nameTextLocalization", Loc(go.transform, "Name"), "m_itemImage", Img(go.transform, "Icon"), "m_itemCount", Label(go.transform, "Count"));
+            return go.Add<InventoryItemInfo>("m_nameTextLocalization", Loc(go.transform, "Name"), "m_itemImage", Img(go.transform, "Icon"), "m_itemCount", Label(go.transform, "Count"),
+                "m_giftImageLockedMaterial", new Material((Material)null) { name = "GiftLocked" });
         }
 
         static DialogBase BuyGift()

@@ -77,7 +77,11 @@ public class StartTests
         Start(TutorialsDoneDayMissed);
         var dialog = DialogManager.Instance.GetDialog<DialogDailyBonus>();
         Assert.True(dialog.IsOpen);
-        Assert.Contains("/DayNumber | 1/7", Game.Execute("show"));
+        var show = Game.Execute("show");
+        Assert.Contains("/DayNumber | 1/7", show);
+        // Today's gift shows as it is, tomorrow's in the locked material.
+        Assert.Contains("/DailyItemInfo(Clone)/Icon | item_Coins\n", show);
+        Assert.Contains("/DailyItemInfo(Clone)/Icon | item_Spam material GiftLocked\n", show);
 
         Run("click " + Days + "#1");
 

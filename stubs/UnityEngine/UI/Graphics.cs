@@ -87,9 +87,14 @@ namespace UnityEngine.UI
             }
         }
 
+        // The sprite's name, and the material's when the image has one.
         public override string DumpInfo()
         {
-            return enabled && sprite != null ? sprite.name : null;
+            if (!enabled || material == null)
+            {
+                return enabled && sprite != null ? sprite.name : null;
+            }
+            return (sprite != null ? sprite.name + " " : "") + "material " + material.name;
         }
     }
 
