@@ -276,10 +276,9 @@ namespace Host
             {
                 Btn(root, "Button" + buttons[i], d, "On" + buttons[i], null, buttons[i + 1]);
             }
-            var mixer = AudioManager.Instance.MasterMixer;
             return d.Set("toMainMenuButton", root.Find("ButtonMainMenu").gameObject, "toMainMenuText", root.Find("ButtonMainMenu/Text").GetComponent<Text>(),
-                "m_buttonsRoot", root, "m_openMixer", new AudioMixerSnapshot(mixer) { name = "Paused" },
-                "m_normalMixer", new AudioMixerSnapshot(mixer) { name = "Normal" });
+                "m_buttonsRoot", root, "m_openMixer", new AudioMixerSnapshot { name = "Paused" },
+                "m_normalMixer", new AudioMixerSnapshot { name = "Normal" });
         }
 
         static DialogBase Popup()

@@ -146,11 +146,6 @@ public static class ColliderExtensions
         {
             return new Vector2(box.size.x * scale.x, box.size.y * scale.y);
         }
-        var circle = collider as CircleCollider2D;
-        if (circle != null)
-        {
-            return new Vector2(circle.radius * 2f * scale.x, circle.radius * 2f * scale.y);
-        }
         return collider.bounds.size;
     }
 }

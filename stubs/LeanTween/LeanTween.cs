@@ -5,9 +5,8 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-    easeInSine, easeOutSine, easeInOutSine, easeInBack, easeOutBack, easeInOutBack,
-    easeInElastic, easeOutElastic, easeInOutElastic, easeOutBounce, punch, once, clamp, pingPong
+    linear, easeOutCubic, easeInSine, easeOutSine, easeInOutSine, easeInBack, easeOutBack, easeInOutBack,
+    easeInElastic, easeOutElastic, easeInOutElastic
 }
 
 public class LTDescr

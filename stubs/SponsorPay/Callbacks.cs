@@ -1,3 +1,4 @@
+// Stands in for the SponsorPay (Fyber) ad plugin: its callback types (kept as the game carried them).
 /*
  * SponsorPay callback signatures: request results pass an offers-available flag, failures and
  * closes pass text, and others pass a SuccessfulCurrencyResponse, a RequestError, or a coin delta

@@ -1,3 +1,4 @@
+// Stands in for the SponsorPay (Fyber) ad plugin: its SPLogLevel enum (kept as the game carried it).
 /*
  * SponsorPay log levels: Verbose is 0, rising to Off at 6.
  */

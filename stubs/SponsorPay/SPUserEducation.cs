@@ -1,3 +1,4 @@
+// Stands in for the SponsorPay (Fyber) ad plugin: its SPUserEducation enum (kept as the game carried it).
 /*
  * SponsorPay user education levels, numbered in order from other at 0.
  */

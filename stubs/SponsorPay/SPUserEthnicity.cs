@@ -1,3 +1,4 @@
+// Stands in for the SponsorPay (Fyber) ad plugin: its SPUserEthnicity enum (kept as the game carried it).
 /*
  * SponsorPay user ethnicity values; other is last here, at 8.
  */

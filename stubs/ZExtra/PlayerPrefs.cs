@@ -11,13 +11,10 @@ namespace ZExtra.SPlayerPrefs
 
         public static int GetInt(string key, int defaultValue = 0) { return PlayerPrefs.GetInt(c_prefix + key, defaultValue); }
         public static void SetInt(string key, int value) { PlayerPrefs.SetInt(c_prefix + key, value); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return PlayerPrefs.GetFloat(c_prefix + key, defaultValue); }
         public static void SetFloat(string key, float value) { PlayerPrefs.SetFloat(c_prefix + key, value); }
         public static string GetString(string key, string defaultValue = "") { return PlayerPrefs.GetString(c_prefix + key, defaultValue); }
         public static void SetString(string key, string value) { PlayerPrefs.SetString(c_prefix + key, value); }
-        public static bool GetBool(string key, bool defaultValue = false) { return GetInt(key, defaultValue ? 1 : 0) != 0; }
         public static void SetBool(string key, bool value) { SetInt(key, value ? 1 : 0); }
-        public static DateTime GetDateTime(string key) { return ZPlayerPrefs.ParseDate(GetString(key)); }
         public static void SetDateTime(string key, DateTime value) { SetString(key, ZPlayerPrefs.FormatDate(value)); }
     }
 }

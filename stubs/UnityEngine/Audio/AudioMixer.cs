@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: audio mixers keep their exposed parameters and current snapshot; no output.
+// Part of the stand-in for the Unity engine: audio mixers keep their exposed parameters; snapshots change nothing; no output.
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -6,8 +6,6 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         private readonly Dictionary<string, float> m_values = new Dictionary<string, float>();
-
-        public AudioMixerSnapshot currentSnapshot { get; internal set; }
 
         public bool SetFloat(string name, float value)
         {
@@ -21,17 +19,8 @@ namespace UnityEngine.Audio
 
     public class AudioMixerSnapshot : Object
     {
-        public AudioMixerSnapshot(AudioMixer audioMixer)
-        {
-            this.audioMixer = audioMixer;
-        }
-
-        public AudioMixer audioMixer { get; private set; }
-
         public void TransitionTo(float timeToReach)
         {
-            if (audioMixer != null)
-                audioMixer.currentSnapshot = this;
         }
     }
 }

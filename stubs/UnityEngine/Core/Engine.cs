@@ -73,7 +73,7 @@ namespace UnityEngine
         // Sends a message to one component; with an argument it falls back to the method without parameters.
         internal static bool Send(Object c, string name, params object[] args)
         {
-            if (!(c is MonoBehaviour || c is ScriptableObject) || c.m_Destroyed) return false;
+            if (!(c is MonoBehaviour) || c.m_Destroyed) return false;
             MethodInfo m = FindMethod(c.GetType(), name, args.Length);
             if (m == null && args.Length > 0) { m = FindMethod(c.GetType(), name, 0); args = new object[0]; }
             if (m == null) return false;
@@ -237,7 +237,7 @@ namespace UnityEngine
 
         private static void LoadPendingScene()
         {
-            if (s_PendingScene == null || (s_PendingOp != null && !s_PendingOp.allowSceneActivation)) return;
+            if (s_PendingScene == null) return;
             string name = s_PendingScene;
             AsyncOperation op = s_PendingOp;
             s_PendingScene = null;
@@ -252,7 +252,7 @@ namespace UnityEngine
         }
 
         // Runs a build of objects as a scene load does: Awake and OnEnable come after the whole build, once its fields are set.
-        public static void Build(Action build)
+        private static void Build(Action build)
         {
             int before = s_Objects.Count;
             s_Deferring++;

@@ -71,8 +71,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c;
             if (type == typeof(Transform)) return transform;
             if (type == typeof(RectTransform))
@@ -106,16 +105,11 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { return Collect<T>(false, false, true); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { T[] all = Collect<T>(true, includeInactive, false); return all.Length > 0 ? all[0] : default(T); }
-        public Component GetComponentInChildren(Type type) { Component[] all = Collect<Component>(true, false, false, type); return all.Length > 0 ? all[0] : null; }
         public T[] GetComponentsInChildren<T>() { return Collect<T>(true, false, true); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, true); }
-        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, false, true)); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, includeInactive, true)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect<Component>(true, includeInactive, true, type); }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
         public Component GetComponentInParent(Type type)
         {
@@ -124,10 +118,10 @@ namespace UnityEngine
             return null;
         }
 
-        private T[] Collect<T>(bool children, bool includeInactive, bool all, Type type = null)
+        private T[] Collect<T>(bool children, bool includeInactive, bool all)
         {
             List<T> list = new List<T>();
-            Collect(this, type ?? typeof(T), children, includeInactive, all, list);
+            Collect(this, typeof(T), children, includeInactive, all, list);
             return list.ToArray();
         }
         private static void Collect<T>(GameObject go, Type type, bool children, bool includeInactive, bool all, List<T> list)

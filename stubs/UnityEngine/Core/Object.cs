@@ -60,14 +60,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, new object[] { position, rotation }); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, new object[] { position, rotation }); }
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Clone(original, parent, worldPositionStays, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, new object[] { position, rotation }); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, new object[] { position, rotation }); }
 
         private static Object Clone(Object original, Transform parent, bool worldStays, object[] posRot)
         {

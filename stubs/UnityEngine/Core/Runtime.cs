@@ -43,11 +43,9 @@ namespace UnityEngine
             Console.Out.WriteLine(prefix + text.Replace("\r", "").Replace("\n", " | "));
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Engine.LoggedExceptions++; Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
@@ -93,10 +91,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         private static readonly List<string> s_Names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-        private int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
 
         // Unknown layer names get the next free user layer, so a scene and the code that asks agree.
         public static int NameToLayer(string layerName)
@@ -116,23 +110,9 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Engine.Send(so, "Awake");
-            Engine.Send(so, "OnEnable");
-            return so;
-        }
-    }
-
     public class TextAsset : Object
     {
         private readonly byte[] m_Bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; this.name = name; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
         public override string ToString() { return text; }

@@ -6,10 +6,6 @@ namespace UnityEngine.SceneManagement
         private readonly string m_Name;
         internal Scene(string name) { m_Name = name; }
         public string name { get { return m_Name ?? ""; } }
-        public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
-        public override bool Equals(object o) { return o is Scene s && s == this; }
-        public override int GetHashCode() { return (m_Name ?? "").GetHashCode(); }
     }
 
     public static class SceneManager

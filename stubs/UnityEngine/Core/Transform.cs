@@ -30,7 +30,6 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -161,22 +160,10 @@ namespace UnityEngine
         public Vector2 offsetMin
         {
             get { Vector2 p = anchoredPosition; return new Vector2(p.x - m_SizeDelta.x * m_Pivot.x, p.y - m_SizeDelta.y * m_Pivot.y); }
-            set
-            {
-                Vector2 o = offsetMin, d = new Vector2(value.x - o.x, value.y - o.y), p = anchoredPosition;
-                sizeDelta = new Vector2(m_SizeDelta.x - d.x, m_SizeDelta.y - d.y);
-                anchoredPosition = new Vector2(p.x + d.x * (1 - m_Pivot.x), p.y + d.y * (1 - m_Pivot.y));
-            }
         }
         public Vector2 offsetMax
         {
             get { Vector2 p = anchoredPosition; return new Vector2(p.x + m_SizeDelta.x * (1 - m_Pivot.x), p.y + m_SizeDelta.y * (1 - m_Pivot.y)); }
-            set
-            {
-                Vector2 o = offsetMax, d = new Vector2(value.x - o.x, value.y - o.y), p = anchoredPosition;
-                sizeDelta = new Vector2(m_SizeDelta.x + d.x, m_SizeDelta.y + d.y);
-                anchoredPosition = new Vector2(p.x + d.x * m_Pivot.x, p.y + d.y * m_Pivot.y);
-            }
         }
         public Rect rect
         {

@@ -28,9 +28,7 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        private bool m_AllowSceneActivation = true;
         public bool isDone { get; private set; }
         internal void Complete() { isDone = true; }
-        public bool allowSceneActivation { get { return m_AllowSceneActivation; } set { m_AllowSceneActivation = value; } }
     }
 }

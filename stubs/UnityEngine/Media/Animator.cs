@@ -33,8 +33,6 @@ namespace UnityEngine
         private string m_state = "";
         private float m_stateStart;
 
-        public float speed { get; set; } = 1;
-
         public static int StringToHash(string name)
         {
             int hash = 5381;
@@ -56,16 +54,14 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { m_parameters[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { m_parameters[id] = value; }
-        public bool GetBool(string name) { return m_parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b; }
         public void SetFloat(string name, float value) { m_parameters[StringToHash(name)] = value; }
-        public float GetFloat(string name) { return m_parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            float t = (Time.time - m_stateStart) * speed / StateLength;
+            float t = (Time.time - m_stateStart) / StateLength;
             if (t >= 1 && m_state != "")
             {
-                m_stateStart += StateLength / speed;
+                m_stateStart += StateLength;
                 m_state = "";
                 t -= 1;
             }

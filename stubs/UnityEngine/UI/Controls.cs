@@ -130,8 +130,6 @@ namespace UnityEngine.UI
     // Stacks the active children from the top down (but those destroyed this frame), each frame while enabled.
     public class VerticalLayoutGroup : LayoutGroup
     {
-        public float spacing;
-
         void LateUpdate()
         {
             float y = m_Padding.top;
@@ -146,7 +144,7 @@ namespace UnityEngine.UI
                 rect.anchorMin = new Vector2(rect.anchorMin.x, 1f);
                 rect.anchorMax = new Vector2(rect.anchorMax.x, 1f);
                 rect.anchoredPosition = new Vector2(rect.anchoredPosition.x, -y - height * (1f - rect.pivot.y));
-                y += height + spacing;
+                y += height;
             }
         }
     }

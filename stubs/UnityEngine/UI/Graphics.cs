@@ -1,5 +1,4 @@
 // Part of the stand-in for the Unity engine: UI graphics (plain data; the screen dump shows texts and sprites).
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -100,11 +99,8 @@ namespace UnityEngine.UI
 
     public class RectMask2D : UIBehaviour
     {
-        private readonly HashSet<IClippable> m_clippables = new HashSet<IClippable>();
-
         public void AddClippable(IClippable clippable)
         {
-            m_clippables.Add(clippable);
         }
     }
 

@@ -19,9 +19,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-
-        public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
         public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
         public float xMin { get { return Math.Min(x, x + width); } }
         public float yMin { get { return Math.Min(y, y + height); } }
@@ -29,9 +26,6 @@ namespace UnityEngine
         public float yMax { get { return Math.Max(y, y + height); } }
 
         public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-
-        public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
-        public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 
         public bool Equals(Rect o) { return x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height); }
         public override bool Equals(object obj) { return obj is Rect r && Equals(r); }
