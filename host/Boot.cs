@@ -22,15 +22,15 @@ namespace Host
 
         public static Dictionary<string, InventoryItemBase> ItemPrefabs { get; private set; }
 
-        // Prefabs: templates kept inactive and across scenes; Instantiate makes live copies of them.
+        // Prefabs: prefab assets; Instantiate makes live copies of them.
         public static Transform Prefabs
         {
             get
             {
                 if (s_prefabs == null)
                 {
-                    var go = Root("Prefabs");
-                    UnityEngine.Object.DontDestroyOnLoad(go);
+                    var go = Go("Prefabs");
+                    Engine.MakeAsset(go);
                     s_prefabs = go.transform;
                 }
                 return s_prefabs;

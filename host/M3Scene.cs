@@ -290,7 +290,7 @@ namespace Host
                 Tutorial<TutorialM3BonusClock>(go, "Tutorial", "ID_TUTORIAL_M3_CLOCK", new Vector3(8, 2, 0), SimpleEvents.M3BonusApplied, (Action<TutorialM3BonusClock>)(t => t.ClickBonusStep()));
             });
             Func<Id, GameObject, object> elementTutorial = (id, prefab) => New<TutorialM3Element.TutorialM3ElementData>("m_prefabId", id, "m_prefab", prefab,
-                "m_tutorialM3Element", prefab.GetComponentInChildren<TutorialM3Element>(true));
+                "m_tutorialM3Element", prefab.GetComponentInChildren<TutorialM3Element>());
 
             // The tutorials: the first location is the tutorial level; the crowbar is taught on every level until done.
             TutorialM3 tutorial = null;

@@ -319,7 +319,7 @@ public class MatchThemUp : MonoBehaviour
                 AdvertisingManager.Instance.PrepareInterstitial();
             }
 
-            TutorialM3BonusClock bc = m_tutorialM3BonusClockPrefab.GetComponentInChildren<TutorialM3BonusClock>(true);
+            TutorialM3BonusClock bc = m_tutorialM3BonusClockPrefab.GetComponentInChildren<TutorialM3BonusClock>();
             if (!bc.IsComplete && bc.TriggerLocation && HasTasks() && matchTimer != null && matchTimer.HasTimeout)
             {
                 m_tutorialM3BonusClock = Instantiate(m_tutorialM3BonusClockPrefab);

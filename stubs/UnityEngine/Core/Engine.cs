@@ -243,7 +243,7 @@ namespace UnityEngine
             s_PendingScene = null;
             s_PendingOp = null;
             foreach (GameObject go in AllObjects())
-                if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy) DestroyGameObject(go, true);
+                if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy && !go.m_Asset) DestroyGameObject(go, true);
             s_Destroys.RemoveAll(d => d.Key.m_Destroyed);
             SceneManager.s_Active = new Scene(name);
             Build(s_Scenes[name]);
@@ -334,6 +334,10 @@ namespace UnityEngine
         public static void PointerUp(Vector2 pos) { s_InputEvents.Enqueue(() => Input.SetButton(0, pos, false)); }
         public static void KeyDown(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, true)); }
         public static void KeyUp(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, false)); }
+
+        // Makes a root object a prefab asset (with what is under it): it gets no messages, Find, FindObjectsOfType and the
+        // screen dump do not see it, a scene load keeps it, and lookups inside it go by activeSelf; Instantiate makes live copies.
+        public static void MakeAsset(GameObject root) { root.m_Asset = true; }
 
         // ---- host queries ----
         // The active object at a hierarchy path "Root/Child/Grandchild" (inactive objects are not found).

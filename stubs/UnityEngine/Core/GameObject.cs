@@ -9,6 +9,7 @@ namespace UnityEngine
         internal List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroy;
+        internal bool m_Asset;
         internal string m_Tag = "Untagged";
         internal int m_Layer;
 
@@ -24,7 +25,9 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)m_Components[0]; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
-        public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null ? !m_Asset : transform.m_Parent.gameObject.activeInHierarchy); } }
+        // Active as component lookups see it: inside a prefab asset, by activeSelf up to the asset's root.
+        internal bool activeForLookup { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeForLookup); } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
@@ -64,6 +67,7 @@ namespace UnityEngine
         internal void ResetClone()
         {
             m_DontDestroy = false;
+            m_Asset = false;
             foreach (Component c in m_Components) c.ResetClone();
         }
 
@@ -114,7 +118,7 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type)
         {
             for (Transform t = transform; t != null; t = t.m_Parent)
-                if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
+                if (t.gameObject.activeForLookup) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
             return null;
         }
 
@@ -126,7 +130,7 @@ namespace UnityEngine
         }
         private static void Collect<T>(GameObject go, Type type, bool children, bool includeInactive, bool all, List<T> list)
         {
-            if (children && !includeInactive && !go.activeInHierarchy) return;
+            if (children && !includeInactive && !go.activeForLookup) return;
             foreach (Component c in go.m_Components)
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) { list.Add((T)(object)c); if (!all) return; }
             if (!children) return;
