@@ -8,7 +8,7 @@ public class TutorialRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
     private bool m_isPredefined;
     private bool m_isValid;
 
-    private void Start()
+    private void Awake()
     {
         m_rects = GetComponentsInChildren<TutorialRaycastRect>(true)
             .Select(x => new RectCollider {rect = x.GetComponent<RectTransform>(), collider = x.GetComponent<Collider2D>()}).ToArray();
