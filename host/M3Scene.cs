@@ -230,7 +230,8 @@ namespace Host
             var gui = Go("M3GUI", root, false);
             gui.tag = "M3GUI";
             var next = Sprite("NextItem", gui.transform, -3, 3);
-            var pocket = Sprite("Pocket", gui.transform, -3, 1.5f, 0, true);
+            // The pocket: a drag's length from the next item, behind the items, so an item dragged onto it is dropped there.
+            var pocket = Sprite("Pocket", gui.transform, -3, -3, 1, true);
             Handler(pocket, InputHandler.InputEvent.Press, SimpleEvents.M3ActivatePocket, InputHandler.InputEvent.DragDrop, SimpleEvents.M3DropToPocket);
             var resources = Go("Resources", gui, false);
             for (int i = 0; i < 4; i++)

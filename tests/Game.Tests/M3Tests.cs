@@ -49,10 +49,10 @@ public class M3Tests
     }
 
     // The opening items: base, food 1, food 1, food 0 x3, base, base, ...; the base goes to the pocket; the last food 0 merges
-    // three into a food 1, which merges with the other two into a food 2, the top level.
-    private static void MergeToTopFood()
+    // three into a food 1, which merges with the other two into a food 2, the top level. The base goes by a pocket tap or a drag.
+    private static void MergeToTopFood(bool drag = false)
     {
-        Run("tap M3/M3GUI/Pocket", "wait 1");
+        Run(drag ? "drag M3/M3GUI/NextItem/M3IconBase(Clone) M3/M3GUI/Pocket" : "tap M3/M3GUI/Pocket", "wait 1");
         Tap(0, 1, 0, 2, 2, 1, 2, 2, 1, 1);
     }
 
@@ -60,7 +60,7 @@ public class M3Tests
     public void ItemsArePlacedMergedInCascadeAndTopItemsCollectedWhileTheTimerRuns()
     {
         Level();
-        MergeToTopFood();
+        MergeToTopFood(true);
         Assert.Equal("Food2", Id(1, 1));
         Assert.Equal("-", Id(2, 1));
         Assert.Equal("-", Id(0, 2));
