@@ -42,6 +42,19 @@ namespace Host
             return Go(name, Prefabs);
         }
 
+        // A prefab made once: the one so named, else a new one that fill sets up (a level scene keeps references to them after the map is gone).
+        public static GameObject Prefab(string name, Action<GameObject> fill)
+        {
+            var t = Prefabs.Find(name);
+            if (t != null)
+            {
+                return t.gameObject;
+            }
+            var go = Prefab(name);
+            fill(go);
+            return go;
+        }
+
         public static void Run()
         {
             UpdateScriptsExecutor.Run();

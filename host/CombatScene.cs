@@ -141,20 +141,10 @@ namespace Host
             arrow.gameObject.SetActive(false);
             Func<int, string, float, float, float, float, bool, object> step = (i, textId, x, y, w, h, zombie) =>
             {
-                var dialog = Go("Dialog" + i, go).Rect(6, 2, 0, 2.5f);
-                Img(dialog, "Background", "tutorial_dialog");
-                Loc(dialog, "Text", textId);
-                dialog.gameObject.SetActive(false);
-                var rect = Go("ClickRect" + i, go).Rect(w, h, x, y);
-                rect.gameObject.Add<TutorialRaycastRect>();
-                Go("ArrowAnchor", rect);
-                rect.gameObject.SetActive(false);
-                var custom = new UnityEvent();
-                if (zombie)
-                {
-                    custom.AddPersistentListener(tutorial.AdjustRectToZombie);
-                }
-                return New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom);
+                var s = Step(go, i, textId, Vector3.zero, zombie ? tutorial.AdjustRectToZombie : (UnityAction)null);
+                s.m_dialog.gameObject.Rect(6, 2, 0, 2.5f);
+                s.m_clickRect.gameObject.Rect(w, h, x, y);
+                return s;
             };
             tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
             {

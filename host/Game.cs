@@ -30,7 +30,7 @@ namespace Host
             // The map scene's content: Host.MapScene.Build when it is written, else a blank scene.
             var map = typeof(Game).Assembly.GetType("Host.MapScene")?.GetMethod("Build", BindingFlags.Public | BindingFlags.Static);
             Engine.RegisterScene(MapSceneName, map != null ? (Action)Delegate.CreateDelegate(typeof(Action), map) : Scenes.Blank);
-            Engine.RegisterScene("matchthemup", M3Scene.Build);
+            M3Scene.Register();
             Engine.RegisterScene("Combat", CombatScene.Build);
             Host.Boot.Run();
             SceneManager.LoadScene("EpisodeSelection");

@@ -1,4 +1,5 @@
-// The match-3 level scene's content ("matchthemup"): the board, the items' prefabs and tree, the HUD, the bonus wheel and the tutorials.
+// The match-3 level scenes' content ("matchthemup", and a scene of its own for each level that teaches something): the board, the
+// items' prefabs and tree, the HUD, the bonus wheel and the tutorials.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -21,15 +22,25 @@ namespace Host
         // Energy each bonus costs, by M3BonusType.BonusType (Bomb, Clock, CrowBar, Mat, Retort, Telekinesis).
         static readonly float[] s_bonusPrices = { 350, 100, 50, 50, 300, 150 };
 
-        static Transform Prefab(string name, Action<GameObject> fill)
+        // The level scenes (M3Level.levelName): every level plays the same board; a level that teaches something holds its tutorials.
+        public const string Level = "matchthemup", TutorialLevel = "matchthemup_tutorial", MatLevel = "matchthemup_mat",
+            TelekinesisLevel = "matchthemup_telekinesis", RetortLevel = "matchthemup_retort", BombLevel = "matchthemup_bomb";
+
+        public static void Register()
         {
-            var t = Boot.Prefabs.Find(name);
-            if (t == null)
+            Engine.RegisterScene(Level, () => Build(null));
+            // The tutorial level teaches placing and collecting items, and the crowbar.
+            Engine.RegisterScene(TutorialLevel, () => Build(() =>
             {
-                t = Boot.Prefab(name).transform;
-                fill(t.gameObject);
-            }
-            return t;
+                SceneTutorial<TutorialM3>("TutorialM3", "ID_TUTORIAL_M3_HELLO", new Vector3(1, 1, 0), null, null,
+                    "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
+                    "ID_TUTORIAL_M3_COLLECT", new Vector3(1, 1, 0), SimpleEvents.Tutorial2, null);
+                BonusTutorial<TutorialM3BonusCrowbar>("ID_TUTORIAL_M3_CROWBAR");
+            }));
+            Engine.RegisterScene(MatLevel, () => Build(() => BonusTutorial<TutorialM3BonusMat>("ID_TUTORIAL_M3_MAT")));
+            Engine.RegisterScene(TelekinesisLevel, () => Build(() => BonusTutorial<TutorialM3BonusTelekinesis>("ID_TUTORIAL_M3_TELEKINESIS")));
+            Engine.RegisterScene(RetortLevel, () => Build(() => BonusTutorial<TutorialM3BonusRetort>("ID_TUTORIAL_M3_RETORT")));
+            Engine.RegisterScene(BombLevel, () => Build(() => BonusTutorial<TutorialM3BonusBomb>("ID_TUTORIAL_M3_BOMB")));
         }
 
         static GameObject Sprite(string name, Transform parent, float x = 0, float y = 0, float z = 0, bool collider = false)
@@ -57,7 +68,7 @@ namespace Host
 
         static GameObject Ground(string name, string tag)
         {
-            return Prefab(name, go =>
+            return Boot.Prefab(name, go =>
             {
                 go.AddComponent<SpriteRenderer>().sprite = Art(name.ToLowerInvariant());
                 go.Add<BoxCollider2D>();
@@ -67,7 +78,7 @@ namespace Host
                 {
                     Handler(go, InputHandler.InputEvent.DragDrop, SimpleEvents.M3AcceptDragNDrop);
                 }
-            }).gameObject;
+            });
         }
 
         // Item prefabs by MatchPrefabs: three levels a branch (the third is collected), each with its HUD icon.
@@ -84,14 +95,14 @@ namespace Host
                     return null;
                 }
                 var type = id == Id.Base ? MatchItemParams.ItemTypes.Basic : id == Id.Universal ? MatchItemParams.ItemTypes.Universal : MatchItemParams.ItemTypes.Default;
-                return Prefab("M3Item" + name, go =>
+                return Boot.Prefab("M3Item" + name, go =>
                 {
-                    var icon = Prefab("M3Icon" + name, i =>
+                    var icon = Boot.Prefab("M3Icon" + name, i =>
                     {
                         i.AddComponent<SpriteRenderer>().sprite = Art("item_" + name.ToLowerInvariant());
                         i.Add<BoxCollider2D>();
                         Handler(i);
-                    }).gameObject;
+                    });
                     go.AddComponent<SpriteRenderer>().sprite = Art("item_" + name.ToLowerInvariant());
                     go.Add<BoxCollider2D>();
                     go.Add<Tile>();
@@ -99,19 +110,22 @@ namespace Host
                     go.Add<MatchItemParams>("icon", icon, "itemType", type, "itemId", new MatchItemParams.MatchItemID((Branch)Enum.Parse(typeof(Branch), branch), level),
                         "m_placeClips", new[] { clip }, "m_takeClips", new[] { clip });
                     Handler(go, InputHandler.InputEvent.DragDrop, SimpleEvents.M3AcceptDragNDrop);
-                }).gameObject;
+                });
             }).ToArray();
         }
 
-        // The level's items tree (M3Level.settings): the kinds that come next, with their chances; a merge of
-        // base items gives food; a branch node holds its levels.
-        public static GameObject Tree()
+        // A level's items tree (M3Level.settings): the kinds that come next, with their chances (drawn at random, or the fixed
+        // sequence); a merge of base items gives food; a branch node holds its levels.
+        public static GameObject Tree(bool random = false)
         {
-            return Prefab("M3Tree", go =>
+            return Boot.Prefab(random ? "M3TreeRandom" : "M3Tree", go =>
             {
                 go.Add<M3ResourcesSettings>("ressourceTypes", new[] { Branch.Food, Branch.Ammunition, Branch.Money, Branch.Fuel });
-                var data = typeof(MatchSequenceParams).GetNestedType("ObjectData", System.Reflection.BindingFlags.NonPublic);
-                go.Add<MatchSequenceParams>("m_objects", s_sequence.Select(id => New(data, "m_matchPrefabId", id)).ToArray());
+                if (!random)
+                {
+                    var data = typeof(MatchSequenceParams).GetNestedType("ObjectData", System.Reflection.BindingFlags.NonPublic);
+                    go.Add<MatchSequenceParams>("m_objects", s_sequence.Select(id => New(data, "m_matchPrefabId", id)).ToArray());
+                }
                 Func<GameObject, string, Id, float, float, GameObject> node = (parent, name, id, next, conversion) =>
                     Go(name, parent, false).Add<MatchProbabilityParams>("elementPrefabId", id, "nextTurnProbability", next, "conversionProbability", conversion).gameObject;
                 node(go, "Base", Id.Base, 50, 0);
@@ -124,10 +138,21 @@ namespace Host
                         node(n, b + "_" + level, (Id)Enum.Parse(typeof(Id), b + level), level == 0 ? 1 : 0, 0);
                     }
                 }
-            }).gameObject;
+            });
         }
 
-        // A tutorial's overlay: Image, raycast filter, arrow, and steps (dialog text id, click rect position, wait for event or click, custom logic).
+        // A random level's spawn tree (M3Level.randomSpawnSettings): one item put on the board at random each turn.
+        public static GameObject Spawns()
+        {
+            return Boot.Prefab("M3Spawns", go =>
+            {
+                go.Add<M3RandomInsertSettings>("itemsPerStep", 1);
+                Go("Base", go, false).Add<MatchProbabilityParams>("elementPrefabId", Id.Base, "nextTurnProbability", 1f, "conversionProbability", 0f);
+            });
+        }
+
+        // A tutorial's overlay: Image, raycast filter, arrow, and steps (dialog text id, click rect position, wait for event or click, the
+        // tutorial's method that runs the step; bound to the tutorial, so a copy of a prefab calls its own).
         static T Tutorial<T>(GameObject root, string name, params object[] steps) where T : TutorialBase
         {
             var go = Go(name, root).Rect(1080, 1920).gameObject;
@@ -138,26 +163,24 @@ namespace Host
             var list = new object[steps.Length / 4];
             for (int i = 0; i < list.Length; i++)
             {
-                var dialog = Go("Dialog" + i, go).Rect(800, 300);
-                Img(dialog, "Background", "tutorial_dialog");
-                Loc(dialog, "Text", (string)steps[4 * i]);
-                dialog.gameObject.SetActive(false);
-                var rect = Go("ClickRect" + i, go).Rect(200, 200);
-                rect.position = (Vector3)steps[4 * i + 1];
-                rect.gameObject.Add<TutorialRaycastRect>();
-                Go("ArrowAnchor", rect);
-                rect.gameObject.SetActive(false);
-                var custom = new UnityEvent();
-                var logic = (Action<T>)steps[4 * i + 3];
-                if (logic != null)
-                {
-                    custom.AddPersistentListener(() => logic(t));
-                }
+                var logic = (string)steps[4 * i + 3];
                 var wait = steps[4 * i + 2];
-                list[i] = New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom,
+                list[i] = Step(go, i, (string)steps[4 * i], (Vector3)steps[4 * i + 1], logic == null ? null : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), t, logic),
                     "m_waitForEvent", wait != null, "m_event", wait ?? SimpleEvents.Tutorial1);
             }
             return t.Set("m_arrow", arrow, "m_tutorialSteps", list);
+        }
+
+        // A bonus tutorial's one step: it points at the bonus on the wheel and waits until the bonus is applied.
+        static object[] BonusStep(string textId)
+        {
+            return new object[] { textId, Vector3.zero, SimpleEvents.M3BonusApplied, "ClickBonusStep" };
+        }
+
+        // A bonus tutorial, in the scene of the level that introduces the bonus.
+        static T BonusTutorial<T>(string textId) where T : BaseTutorialM3Bonus
+        {
+            return SceneTutorial<T>(typeof(T).Name, BonusStep(textId));
         }
 
         // A tutorial on its own canvas (a finished tutorial destroys its root).
@@ -173,22 +196,17 @@ namespace Host
         // A tutorial prefab the level instantiates: its own canvas with one step that waits for a click.
         static GameObject TutorialPrefab<T>(string name, string textId) where T : TutorialBase
         {
-            return Prefab(name, go =>
+            return Boot.Prefab(name, go =>
             {
                 go.Rect(1080, 1920);
                 go.Add<Canvas>();
                 Tutorial<T>(go, "Tutorial", textId, Vector3.zero, null, null);
-            }).gameObject;
+            });
         }
 
-        public static void Build()
+        // A level scene with the tutorials it holds (built by tutorials, if any).
+        static void Build(Action tutorials)
         {
-            // A level whose data names no items tree plays this one.
-            var level = GameManager.Instance.M3LevelParams;
-            if (level != null && level.settings == null)
-            {
-                level.settings = Tree();
-            }
             var items = Items();
             var canvas = Scenes.Canvas();
             Camera.main.gameObject.Add<InputCamera>();
@@ -275,34 +293,26 @@ namespace Host
             bonuses.Add<Bonuses>("m_rotatingElements", wheel);
 
             // Effects play once and go; the looped one stays until the swap.
-            Func<string, bool, GameObject> effect = (name, once) => Prefab(name, go =>
+            Func<string, bool, GameObject> effect = (name, once) => Boot.Prefab(name, go =>
             {
                 go.AddComponent<SpriteRenderer>().sprite = Art(name.ToLowerInvariant());
                 if (once)
                 {
                     go.Add<DestroyAfterAnimation>();
                 }
-            }).gameObject;
-            var collectable = Prefab("M3Collectable", go => go.Add<CollectableM3ItemEffect>("m_jumpCurve", new AnimationCurve()));
-            var clockTutorial = Prefab("M3TutorialBonusClock", go =>
+            });
+            var collectable = Boot.Prefab("M3Collectable", go => go.Add<CollectableM3ItemEffect>("m_jumpCurve", new AnimationCurve()));
+            var clockTutorial = Boot.Prefab("M3TutorialBonusClock", go =>
             {
                 go.Rect(1080, 1920);
                 go.Add<Canvas>();
-                Tutorial<TutorialM3BonusClock>(go, "Tutorial", "ID_TUTORIAL_M3_CLOCK", new Vector3(8, 2, 0), SimpleEvents.M3BonusApplied, (Action<TutorialM3BonusClock>)(t => t.ClickBonusStep()));
+                Tutorial<TutorialM3BonusClock>(go, "Tutorial", BonusStep("ID_TUTORIAL_M3_CLOCK"));
             });
             Func<Id, GameObject, object> elementTutorial = (id, prefab) => New<TutorialM3Element.TutorialM3ElementData>("m_prefabId", id, "m_prefab", prefab,
                 "m_tutorialM3Element", prefab.GetComponentInChildren<TutorialM3Element>(true));
 
-            // The tutorials: the first location is the tutorial level; the crowbar is taught on every level until done.
-            TutorialM3 tutorial = null;
-            if (GameManager.Instance.CurrentLocation != null && GameManager.Instance.CurrentLocation.Index == 0)
-            {
-                tutorial = SceneTutorial<TutorialM3>("TutorialM3", "ID_TUTORIAL_M3_HELLO", new Vector3(1, 1, 0), null, null,
-                    "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
-                    "ID_TUTORIAL_M3_COLLECT", new Vector3(1, 1, 0), SimpleEvents.Tutorial2, null);
-            }
-            SceneTutorial<TutorialM3BonusCrowbar>("TutorialM3BonusCrowbar", "ID_TUTORIAL_M3_CROWBAR", Vector3.zero, SimpleEvents.M3BonusApplied,
-                (Action<TutorialM3BonusCrowbar>)(t => t.ClickBonusStep()));
+            tutorials?.Invoke();
+            var tutorial = UnityEngine.Object.FindObjectOfType<TutorialM3>();
             // The buttons sit in the top corners, clear of the board.
             var pause = Btn(canvas.transform, "ButtonPause", null, null);
             pause.gameObject.Rect(160, 80, 400, 900);

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using TextUtils;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using static Host.Ui;
 
@@ -12,8 +11,8 @@ namespace Host
     public static class MapScene
     {
         // Map points in world units (id, x, y); links between them by id.
-        static readonly float[,] s_points = { { 0, 0, 0 }, { 1, 2, 1 }, { 2, 4, 0 }, { 3, 3, 3 }, { 4, 6, 2 } };
-        static readonly int[,] s_links = { { 0, 1 }, { 1, 2 }, { 1, 3 }, { 2, 4 }, { 3, 4 } };
+        static readonly float[,] s_points = { { 0, 0, 0 }, { 1, 2, 1 }, { 2, 4, 0 }, { 3, 3, 3 }, { 4, 6, 2 }, { 5, 8, 3 } };
+        static readonly int[,] s_links = { { 0, 1 }, { 1, 2 }, { 1, 3 }, { 2, 4 }, { 3, 4 }, { 4, 5 } };
 
         public static void Build()
         {
@@ -32,13 +31,20 @@ namespace Host
             graph.Set("m_lastPointId", points.Length - 1, "m_links", Enumerable.Range(0, s_links.GetLength(0))
                 .Select(i => new MapGraph.Link { start = points[s_links[i, 0]], end = points[s_links[i, 1]] }).ToList());
 
-            // Sibling order is the save index: a match-3 level, a match-3 level with tasks, a text quest, a combat level.
+            // Sibling order is the save index: the match-3 tutorial level, a match-3 level with tasks, six match-3 levels (four teach a
+            // bonus, three draw their items at random, the last is timed with tasks), a combat level, a text quest.
             var locations = Go("Locations", map, false);
             var buttons = Go("Buttons", map);
-            Location(locations, buttons, 0, points[0], "m_m3LevelParams", new[] { M3("E1_L1_M3", false) });
-            Location(locations, buttons, 1, points[2], "m_m3LevelParams", new[] { M3("E1_L2_M3", true) });
-            Location(locations, buttons, 2, points[3], "m_textQuestParams", new[] { Quest("E1_L3_Quest") });
+            Location(locations, buttons, 0, points[0], "m_m3LevelParams", new[] { M3("E1_L1_M3", M3Scene.TutorialLevel, 180) });
+            Location(locations, buttons, 1, points[2], "m_m3LevelParams", new[] { M3("E1_L2_M3", M3Scene.Level, 0, 3, 2) });
+            Location(locations, buttons, 2, points[3], "m_m3LevelParams", new[]
+            {
+                M3("E1_L3_M3_1", M3Scene.MatLevel, 180), M3("E1_L3_M3_2", M3Scene.TelekinesisLevel, 180, random: true),
+                M3("E1_L3_M3_3", M3Scene.RetortLevel, 180, random: true), M3("E1_L3_M3_4", M3Scene.BombLevel, 180, random: true),
+                M3("E1_L3_M3_5", M3Scene.Level, 180, random: true), M3("E1_L3_M3_6", M3Scene.Level, 60, 5, 0),
+            });
             Location(locations, buttons, 3, points[4], "m_combatLevelParams", new[] { Combat("E1_L4_Combat") });
+            Location(locations, buttons, 4, points[5], "m_textQuestParams", new[] { Quest("E1_L5_Quest") });
 
             var dot = Img(prefabs.transform, "PathDot", "path_dot").gameObject;
             var arrow = Img(prefabs.transform, "PathEnd", "path_end").gameObject;
@@ -74,30 +80,21 @@ namespace Host
                 "m_imageLockMark", Img(b.transform, "Lock", "lock"));
         }
 
-        // Level data lives in prefabs: the level scene keeps a reference to it after the map is gone.
-        static GameObject LevelPrefab(string name, Action<GameObject> fill)
+        // A match-3 level's data (a prefab: the level scene keeps a reference to it after the map is gone): its scene, time limit in
+        // seconds (0: none), the food and ammunition its tasks ask for, and its items tree; a random level draws its next items and
+        // puts random ones on the board each turn.
+        static M3Level M3(string name, string scene, float time, int food = 0, int ammo = 0, bool random = false)
         {
-            var t = Boot.Prefabs.Find(name);
-            if (t != null)
-            {
-                return t.gameObject;
-            }
-            var go = Boot.Prefab(name);
-            fill(go);
-            return go;
-        }
-
-        static M3Level M3(string name, bool tasks)
-        {
-            return LevelPrefab(name, go =>
+            return Boot.Prefab(name, go =>
             {
                 var loot = Boot.Loot(go, "Loot", Boot.ItemPrefabs, "Spam", 1, 2, "Ammo", 5, 10, "Coins", 5, 10);
-                go.Add<M3Level>("levelName", "matchthemup", "timeLimit", tasks ? 0f : 180f, "lootLists", new[] { loot }, "basePrice", tasks ? 15 : 10);
-                if (tasks)
+                go.Add<M3Level>("levelName", scene, "timeLimit", time, "lootLists", new[] { loot }, "basePrice", food > 0 ? 15 : 10,
+                    "settings", M3Scene.Tree(random), "randomSpawnSettings", random ? M3Scene.Spawns() : null);
+                if (food > 0)
                 {
                     var collect = new int[Enum.GetNames(typeof(MatchItemParams.MatchBranches)).Length];
-                    collect[(int)MatchItemParams.MatchBranches.Food] = 3;
-                    collect[(int)MatchItemParams.MatchBranches.Ammunition] = 2;
+                    collect[(int)MatchItemParams.MatchBranches.Food] = food;
+                    collect[(int)MatchItemParams.MatchBranches.Ammunition] = ammo;
                     go.Add<M3Tasks>("itemsToCollectArray", collect);
                 }
             }).GetComponent<M3Level>();
@@ -105,7 +102,7 @@ namespace Host
 
         static CombatSettings Combat(string name)
         {
-            return LevelPrefab(name, go =>
+            return Boot.Prefab(name, go =>
             {
                 Func<int, int, CombatSettings.EnemiesCount> enemies = (id, n) => new CombatSettings.EnemiesCount { m_enemiesPrefab = GameData.Instance.m_enemyPrefabs[id].GetComponent<CombatEnemy>(), count = n };
                 go.Add<CombatSettings>("m_basePrice", 20, "m_enemyColumns", new[]
@@ -118,7 +115,7 @@ namespace Host
 
         static TextQuestActorSettings Quest(string name)
         {
-            return LevelPrefab(name, go =>
+            return Boot.Prefab(name, go =>
             {
                 var tree = go.Add<DialogueTreeContainer>();
                 tree.nodes.Add(new SpeechNode("Trader", new Statement("ID_QUEST_TRADER_HELLO"), 1));
@@ -241,24 +238,7 @@ namespace Host
 
             // A step: its dialog, the rect that lets input through (over target), and the logic that runs it.
             Func<int, string, Transform, Action<TutorialMap>, bool, object> step = (i, textId, target, logic, wait) =>
-            {
-                var dialog = Go("Dialog" + i, go).Rect(800, 300);
-                Img(dialog, "Background", "tutorial_dialog");
-                Loc(dialog, "Text", textId);
-                dialog.gameObject.SetActive(false);
-                var rect = Go("ClickRect" + i, go).Rect(200, 200);
-                rect.position = target.position;
-                rect.gameObject.Add<TutorialRaycastRect>();
-                Go("ArrowAnchor", rect);
-                rect.gameObject.SetActive(false);
-                var custom = new UnityEvent();
-                if (logic != null)
-                {
-                    custom.AddPersistentListener(() => logic(tutorial));
-                }
-                return New<TutorialStep>("name", "Step" + i, "m_dialog", dialog, "m_clickRect", rect, "m_customStepLogic", custom, "m_waitForEvent", wait,
-                    "m_saveStepIndex", i != 2);
-            };
+                Step(go, i, textId, target.position, logic == null ? null : () => logic(tutorial), "m_waitForEvent", wait, "m_saveStepIndex", i != 2);
             // Step 2 (start the first level) is not saved: the won level moves the tutorial on.
             tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
             {

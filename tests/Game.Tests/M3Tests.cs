@@ -16,7 +16,8 @@ public class M3Tests
         {
             if (!tutorials)
             {
-                foreach (var key in new[] { "TutorialM3.TutorialStepIndex", "TutorialM3BonusCrowbar.TutorialStepIndex", "TutorialM3FinalElementPassed", "TutorialM3BaseElementPassed", "TutorialM3UniversalElementPassed" })
+                foreach (var key in new[] { "TutorialM3.TutorialStepIndex", "TutorialM3BonusCrowbar.TutorialStepIndex", "TutorialM3BonusMat.TutorialStepIndex",
+                    "TutorialM3BonusClock.TutorialStepIndex", "TutorialM3FinalElementPassed", "TutorialM3BaseElementPassed", "TutorialM3UniversalElementPassed" })
                 {
                     PlayerPrefs.SetInt(key, 3);
                 }
@@ -147,6 +148,25 @@ public class M3Tests
         Assert.Equal(100, (int)GamePlayer.Instance.Energy);
         Run("click DialogManager/DialogLostLife(Clone)/Panel/ButtonClose");
         Assert.NotNull(Game.Find("Canvas/Map"));
+
+        // The third location's sixth level is timed, with tasks: met tasks are told and the level plays on; a surrender then keeps what was collected.
+        Action sixthLevel = () => { ZPlayerPrefs.SetInt("Location:0:1", 1); ZPlayerPrefs.SetInt("Location:0:2", 5); };
+        Level(false, sixthLevel, 2);
+        MergeToTopFood();
+        Run("tap " + Items + "Tile_1_1");
+        Assert.True(IsOpen<DialogTasksAccomplished>());
+        Run("click DialogManager/DialogTasksAccomplished(Clone)/Panel/ButtonOk", "click Canvas/ButtonPause", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonSurrender");
+        Assert.Contains("End the level and keep what you have collected?", Game.Execute("show"));
+        Run("click DialogManager/DialogActionConfirm(Clone)/Panel/ButtonConfirm");
+        Assert.True(IsOpen<DialogM3LevelComplete>());
+        Assert.Equal(6, GameProgress.Instance.GetLocationProgress(0, 2));
+        Assert.Contains("Collected/Content/Item0/TextPanel/Text | 5", Game.Execute("show"));
+
+        // With its tasks unmet, the level fails when its time runs out.
+        Level(false, sixthLevel, 2);
+        Run("wait 61");
+        Assert.True(IsOpen<DialogLostLife>());
+        Assert.Equal(5, GameProgress.Instance.GetLocationProgress(0, 2));
     }
 
     [Fact]
@@ -179,5 +199,26 @@ public class M3Tests
         {
             Assert.NotEqual(0, PlayerPrefs.GetInt(key));
         }
+
+        // The level that introduces the mat teaches it the same way.
+        Level(false, () => { ZPlayerPrefs.SetInt("Location:0:1", 1); PlayerPrefs.SetInt("TutorialM3BonusMat.TutorialStepIndex", 0); }, 2);
+        Assert.Contains("Mat/Price | 0", Game.Execute("show"));
+        Bonus("Mat", "M3/M3Map/MapGroundBack/Tile_4_0");
+        Assert.NotNull(Game.Find("M3/M3Map/MapGround/Tile_4_0"));
+        Assert.Null(Game.Find("TutorialM3BonusMatCanvas"));
+        Assert.Contains("Mat/Price | 50", Game.Execute("show"));
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialM3BonusMat.TutorialStepIndex"));
+
+        // On the third location's sixth level (timed, with tasks) the clock is taught when 5 seconds are left.
+        Level(false, () => { ZPlayerPrefs.SetInt("Location:0:1", 1); ZPlayerPrefs.SetInt("Location:0:2", 5); PlayerPrefs.SetInt("TutorialM3BonusClock.TutorialStepIndex", 0); }, 2);
+        Run("wait 54");
+        Assert.Null(Game.Find("M3TutorialBonusClock(Clone)"));
+        Run("wait 2");
+        Assert.Contains("Clock/Price | 0", Game.Execute("show"));
+        Bonus("Clock");
+        Run("wait 1");
+        Assert.Null(Game.Find("M3TutorialBonusClock(Clone)"));
+        Assert.InRange(Game.Find("M3/M3GUI/Timer").GetComponent<MatchTimer>().TimeToEnd, 30, 35);
+        Assert.Equal(1, PlayerPrefs.GetInt("TutorialM3BonusClock.TutorialStepIndex"));
     }
 }

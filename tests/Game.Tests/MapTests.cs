@@ -180,7 +180,7 @@ public class MapTests
 
         Assert.Equal(90, (int)GamePlayer.Instance.Energy);
         Assert.Equal(90, (int)GamePlayer.Instance.Fullness);
-        Assert.Equal("matchthemup", GameManager.Instance.M3LevelParams.levelName);
+        Assert.Equal("matchthemup_tutorial", SceneManager.GetActiveScene().name);
         Assert.Equal("ID_E1_LOC_01", GameManager.Instance.CurrentLocation.Id);
     }
 

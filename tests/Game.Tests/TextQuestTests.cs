@@ -17,8 +17,15 @@ public class TextQuestTests
     [Fact]
     public void SpeechesShowTheSpeakerAChoiceIsTakenAndTheEndRaisesProgressAndLoadsTheMap()
     {
-        MapTests.Map(() => { ZPlayerPrefs.SetInt("Location:0:0", 1); ZPlayerPrefs.SetInt("Location:0:1", 1); });
-        var show = Run("click Canvas/Map/Buttons/Location2", "click Canvas/Map/Buttons/Location2", "wait 3");
+        MapTests.Map(() =>
+        {
+            foreach (var key in new[] { "Location:0:0", "Location:0:1", "Location:0:2", "Location:0:3" })
+            {
+                ZPlayerPrefs.SetInt(key, 1);
+            }
+        });
+        // The tutorial locations done, the daily bonus opens by itself.
+        var show = Run("click DialogManager/DialogDailyBonus(Clone)/Panel/ButtonClose", "click Canvas/Map/Buttons/Location4", "click Canvas/Map/Buttons/Location4", "wait 6");
         Assert.Equal("TextQuest", SceneManager.GetActiveScene().name);
         Assert.Contains(Quest + "TopPanel/Content/Text | Hey, stranger! Want to trade?", show);
         Assert.Contains(Quest + "Actors/Trader/Name | Trader", show);
@@ -34,10 +41,10 @@ public class TextQuestTests
         show = Run("click " + Quest + "Option0");
         Assert.Contains(Quest + "BottomPanel/Content/Text | Thanks, see you.", show);
         Assert.Null(Game.Find(Quest + "Option0"));
-        Assert.Equal(0, GameProgress.Instance.GetLocationProgress(2));
+        Assert.Equal(0, GameProgress.Instance.GetLocationProgress(4));
 
         Run("click " + Quest + "ButtonNext");
         Assert.Equal("Work_ep1", SceneManager.GetActiveScene().name);
-        Assert.Equal(1, GameProgress.Instance.GetLocationProgress(2));
+        Assert.Equal(1, GameProgress.Instance.GetLocationProgress(4));
     }
 }
