@@ -52,7 +52,9 @@ public class CombatPlayer : MonoBehaviour
         {
             GamePlayer.Instance.Health = value;
             if (HealthChanged != null)
+            {
                 HealthChanged(Health);
+            }
         }
     }
 
@@ -63,7 +65,9 @@ public class CombatPlayer : MonoBehaviour
         {
             m_invulnerabilityTurns = value;
             if (InvulnerabilityTurnsChanged != null)
+            {
                 InvulnerabilityTurnsChanged(value);
+            }
         }
     }
 
@@ -92,7 +96,9 @@ public class CombatPlayer : MonoBehaviour
             InvulnerabilityTurns = 0;
         }
         else
+        {
             InvulnerabilityTurns = m_continueInvulnerabilityTurns;
+        }
     }
 
     public void MoveRight()
@@ -115,7 +121,9 @@ public class CombatPlayer : MonoBehaviour
         m_isTurn = true;
         m_actionPoints = m_maxActionPoints;
         if (m_invulnerabilityTurns > 0)
+        {
             InvulnerabilityTurns = m_invulnerabilityTurns - 1;
+        }
     }
 
     public void EndTurn()
@@ -126,7 +134,9 @@ public class CombatPlayer : MonoBehaviour
     public void SwitchToNextWeapon(bool reverse)
     {
         if (m_weapons.Count > 0)
+        {
             m_weaponIndex = (m_weaponIndex + (reverse ? m_weapons.Count - 1 : 1)) % m_weapons.Count;
+        }
     }
 
     public bool IsOutOfWeaponRange(CombatEnemy enemy)
@@ -164,7 +174,9 @@ public class CombatPlayer : MonoBehaviour
     {
         var weapon = CurrentWeapon;
         if (!m_isTurn)
+        {
             return;
+        }
         if (m_actionPoints < weapon.ActionPoints || Ammo < weapon.ShotAmmoCost)
         {
             HudMessenger.Instance.AddMessage(Singleton<TextUtils.LocalizationManager, SingletoPolicyCreate>.Instance.GetString(
@@ -185,11 +197,15 @@ public class CombatPlayer : MonoBehaviour
         {
             bool isCrit = Roll(CalculateCritHitProbabilityWithoutRandomFactors(enemy));
             if (isCrit)
+            {
                 HudMessenger.Instance.ShowHeadshot();
+            }
             enemy.ApplyDamage(isCrit ? -1f : weapon.Damage, weapon);
         }
         else
+        {
             HudMessenger.Instance.ShowMiss();
+        }
     }
 
     public void ApplyDamage(float damage, CombatManager.EnemyId enemyId)
@@ -197,12 +213,16 @@ public class CombatPlayer : MonoBehaviour
         if (m_invulnerabilityTurns > 0)
         {
             if (DamageAbsorbInvulnerability != null)
+            {
                 DamageAbsorbInvulnerability(damage);
+            }
             return;
         }
 
         if (damage < 0f && enemyId == CombatManager.EnemyId.Zombie)
+        {
             HudMessenger.Instance.ShowInfected();
-        Health = damage < 0f ? 0 : Health - Mathf.RoundToInt(damage);
+        }
+        Health = damage < 0f ? 0 : Mathf.Max(0, Health - Mathf.RoundToInt(damage));
     }
 }

@@ -55,7 +55,9 @@ public class MapManager : MonoBehaviour
                     MapLocation location = FindLocation(action.m_location);
 
                     if (location)
+                    {
                         location.SetMapState(action.m_state);
+                    }
                 }
             }
         }
@@ -67,10 +69,14 @@ public class MapManager : MonoBehaviour
     {
         // A trigger written as "Location[level]" or "Func(args)" is parsed once.
         if (!trigger.IsFunction && (trigger.m_location.Contains("[") || trigger.m_location.Contains("(")))
+        {
             trigger.SetFromString(trigger.m_location);
+        }
 
         if (trigger.IsFunction)
+        {
             return trigger.CallFunc();
+        }
 
         MapLocation location = FindLocation(trigger.m_location);
 
@@ -88,7 +94,9 @@ public class MapManager : MonoBehaviour
         foreach (MapLocation location in m_locations)
         {
             if (location.MapButton)
+            {
                 location.MapButton.UpdateData();
+            }
         }
     }
 
@@ -100,7 +108,9 @@ public class MapManager : MonoBehaviour
     public void UnlockAllLocations()
     {
         foreach (MapLocation location in m_locations)
+        {
             location.SetMapState(MapLocation.State.Open);
+        }
 
         UpdateButtons();
     }
@@ -115,10 +125,14 @@ public class MapManager : MonoBehaviour
         m_pathRenderer.SetVertexCount(path.Count);
 
         for (int i = 0; i < path.Count; ++i)
+        {
             m_pathRenderer.SetPosition(i, path[i].transform.position);
+        }
 
         if (path.Count > 0)
+        {
             m_pathRenderer.Build();
+        }
     }
 
     public void ShowPathPopupToLocation(MapLocation location, Vector3 position)
@@ -134,7 +148,9 @@ public class MapManager : MonoBehaviour
     public void GoToLocation(MapLocation location, Action onArrived)
     {
         if (m_isMoving)
+        {
             return;
+        }
 
         float length;
         List<MapPoint> path = m_graph.FindPath(PlayerPoint, location.Point, out length);
@@ -143,7 +159,9 @@ public class MapManager : MonoBehaviour
         int fullnessPrice = GamePlayer.Instance.CharacterParams.GetPathFullnessPrice(length);
 
         if (path.Count == 0)
+        {
             return;
+        }
 
         if (energyPrice >= GamePlayer.Instance.Energy || fullnessPrice >= GamePlayer.Instance.Fullness)
         {

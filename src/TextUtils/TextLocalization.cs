@@ -4,8 +4,8 @@ using UnityEngine.UI;
 namespace TextUtils
 {
     /// <summary>
-    /// Shows the localized text of TextID (or of several ids, one after another) in the Text or
-    /// TextMesh beside it, with its %TOKENS% resolved by the nearest TextTokenManager (or the
+    /// Shows the localized text of TextID (or of several ids, one after another) in the Text beside
+    /// it, with its %TOKENS% resolved by the nearest TextTokenManager (or the
     /// global one); follows token changes and language changes.
     /// </summary>
     public class TextLocalization : MonoBehaviour
@@ -90,12 +90,6 @@ namespace TextUtils
             if (text != null)
             {
                 text.text = value;
-                return;
-            }
-            var textMesh = GetComponent<TextMesh>();
-            if (textMesh != null)
-            {
-                textMesh.text = value;
             }
         }
     }

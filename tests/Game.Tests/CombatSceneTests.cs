@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -10,28 +9,29 @@ using static Commands;
 // The combat jobs, driven as a player does through host's typed commands: map, the combat location's start dialog, the fight.
 public class CombatSceneTests
 {
-    private static readonly string s_prefs = Path.Combine(Path.GetTempPath(), "game-combat-scene-tests.prefs.json");
     private const string Hud = "Combat/Hud/";
 
     // A save past the map tutorial with the combat location open (the combat tutorial done unless asked for); boots as host
     // does, gives the player a knife and a pistol and starts the combat location from the map.
     private static CombatPlayer Combat(bool tutorial = false, bool fresh = true)
     {
-        Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
         if (fresh)
         {
-            File.Delete(s_prefs);
-            Engine.Reset();
-            PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
-            PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", tutorial ? 0 : 3);
-            for (int i = 0; i < 3; i++)
+            Fresh(() =>
             {
-                ZPlayerPrefs.SetInt("Location:0:" + i, 1);
-            }
-            ZPlayerPrefs.SetInt("PlayerLevel:0", 4);
-            PlayerPrefs.Save();
+                PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
+                PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", tutorial ? 0 : 3);
+                for (int i = 0; i < 3; i++)
+                {
+                    ZPlayerPrefs.SetInt("Location:0:" + i, 1);
+                }
+                ZPlayerPrefs.SetInt("PlayerLevel:0", 4);
+            });
         }
-        Game.Boot();
+        else
+        {
+            Game.Boot();
+        }
         Inventory.Instance.AddItem(InventoryItemId.Knife, 1);
         Inventory.Instance.AddItem(InventoryItemId.WeaponPistol, 1);
         Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0", "click Canvas/Map/Buttons/Location3", "click DialogManager/DialogCombatLevelStart(Clone)/Panel/ButtonStart");
@@ -71,6 +71,37 @@ public class CombatSceneTests
         Run("tap " + Hud + "EndTurn", "wait 5");
         Assert.Equal(79, player.Health);
         Assert.Equal(10, player.ActionPoints);
+    }
+
+    [Fact]
+    public void AnAttackIsRefusedWithoutAmmoOrActionPoints()
+    {
+        var player = Combat();
+        Run("tap " + Hud + "NextWeapon", "tap Combat/Field/Enemies/Enemy0");
+        player.Ammo = 0;
+        Run("tap Combat/AttackPanel");
+        Assert.Equal(10, player.ActionPoints);
+        Assert.Contains("Message(Clone) | Not enough ammo!", Game.Execute("show"));
+
+        player.Ammo = 5;
+        player.ActionPoints = 2;
+        Run("tap Combat/Field/Enemies/Enemy0", "tap Combat/AttackPanel");
+        Assert.Equal(5, player.Ammo);
+        Assert.Contains("Message(Clone) | Not enough action points!", Game.Execute("show"));
+    }
+
+    [Fact]
+    public void ACriticalHitKillsTheEnemy()
+    {
+        var player = Combat();
+        Run("tap " + Hud + "NextWeapon", "tap Combat/Field/Enemies/Enemy0");
+        player.CurrentWeapon.Set("m_hitProbability", 1f, "m_critHit", 1f);
+        player.Set("m_randomFactor", 0f);
+
+        Run("tap Combat/AttackPanel");
+
+        Assert.Equal(2, CombatManager.Instance.Enemies.Count(e => e.Health > 0f));
+        Assert.Equal(1, Enum.GetValues<CombatManager.EnemyId>().Sum(id => GamePlayer.Instance.GetEnemyKilled(GameProgress.Instance.EpisodeIndex, id)));
     }
 
     [Fact]

@@ -1,9 +1,24 @@
+using System;
+using System.IO;
 using Host;
+using UnityEngine;
 using Xunit;
 
-// What the job tests share: typed commands run as host runs them, and whether a dialog is open.
+// What the job tests share: a fresh save, typed commands run as host runs them, and whether a dialog is open.
 internal static class Commands
 {
+    // Starts the game as host does on a fresh save holding what savedData writes.
+    internal static void Fresh(Action savedData = null, bool debugBuild = false)
+    {
+        string prefs = Path.Combine(Path.GetTempPath(), "game-tests.prefs.json");
+        Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
+        File.Delete(prefs);
+        Engine.Reset();
+        savedData?.Invoke();
+        PlayerPrefs.Save();
+        Game.Boot(0, debugBuild);
+    }
+
     // Runs each command; none may answer with an error.
     internal static void Run(params string[] commands)
     {

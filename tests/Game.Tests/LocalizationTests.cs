@@ -1,8 +1,6 @@
-using System;
-using System.IO;
 using Host;
-using UnityEngine;
 using Xunit;
+using static Commands;
 
 // Localized texts: a message follows its token and the language chosen in the settings, which is kept.
 public class LocalizationTests
@@ -12,11 +10,7 @@ public class LocalizationTests
     [Fact]
     public void AMessageFollowsItsTokenAndTheChosenLanguageAfterARestart()
     {
-        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-localization-" + Environment.ProcessId + ".prefs.json");
-        Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
-        File.Delete(prefs);
-        Engine.Reset();
-        Game.Boot();
+        MapTests.Map();
         int coins = (int)GamePlayer.Instance.Coins;
 
         GameManager.Instance.HandleNotEnoughCoins(coins + 5);
@@ -24,12 +18,10 @@ public class LocalizationTests
         GameManager.Instance.HandleNotEnoughCoins(coins + 9);
         Assert.Contains(Message + "Not enough coins. You need 9 more.", Game.Execute("show"));
 
-        var settings = DialogManager.Instance.GetDialog<DialogPauseAndSettings>();
-        settings.UpdateData(DialogPauseAndSettings.ConfigMapSettings);
-        settings.Open();
-        Assert.Null(Game.Execute("click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonLanguage"));
-        Assert.Contains(Message + "Не хватает монет. Нужно ещё 9.", Game.Execute("show"));
-        Assert.Null(Game.Execute("quit"));
+        const string Buttons = "DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/";
+        Run("key Escape", "key Escape", "click " + Buttons + "ButtonLanguage");
+        Assert.Contains(Buttons + "ButtonSound/Text | Музыка: вкл.", Game.Execute("show"));
+        Run("quit");
 
         Game.Boot();
         GameManager.Instance.HandleNotEnoughCoins(coins + 1);

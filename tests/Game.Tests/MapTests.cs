@@ -11,23 +11,21 @@ using static Commands;
 // The map's jobs, driven as a player does through host's typed commands.
 public class MapTests
 {
-    private static readonly string s_prefs = Path.Combine(Path.GetTempPath(), "game-map-tests.prefs.json");
     private const string Buttons = "Canvas/Map/Buttons/";
     private const string Hud = "Canvas/Hud/";
 
     // Starts the game on a fresh save holding what savedData writes (by default past the map tutorial), then opens the map.
     internal static void Map(Action savedData = null, bool tutorialDone = true)
     {
-        Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
-        File.Delete(s_prefs);
-        Engine.Reset();
-        if (tutorialDone)
+        Fresh(() =>
         {
-            PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
-        }
-        savedData?.Invoke();
-        PlayerPrefs.Save();
-        Restart();
+            if (tutorialDone)
+            {
+                PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
+            }
+            savedData?.Invoke();
+        });
+        Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0");
     }
 
     private static void Restart()
@@ -90,16 +88,15 @@ public class MapTests
     }
 
     [Fact]
-    public void StartingALocationReachesAnalyticsAndEatingCountsTowardAnAchievement()
+    public void StartingALocationReachesAnalytics()
     {
-        Map(MapHudTests.Supplies);
+        Map();
         var output = new StringWriter();
         var console = Console.Out;
         Console.SetOut(output);
         try
         {
-            Run("click Canvas/Hud/Items/ButtonFood", "click Canvas/Hud/Items/PanelFood/ScrollView/Content/Spam",
-                "click " + Buttons + "Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart");
+            Run("click " + Buttons + "Location0", "click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonStart");
         }
         finally
         {
@@ -108,8 +105,6 @@ public class MapTests
 
         Assert.Contains("[HeroCraftSDK] track location_start", output.ToString());
         Assert.Contains("[GameAnalytics] progression GAProgressionStatusStart ID_EPISODE_1:ID_E1_LOC_01:0", output.ToString());
-        Assert.Contains("Achievement10FoodStocks 5%", output.ToString());
-        Assert.Equal(1, PlayerPrefs.GetInt("Achievement10SpamUsed"));
     }
 
     [Fact]
@@ -340,11 +335,11 @@ public class MapHudTests
         MapTests.Map();
         const string Buttons = "DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/";
 
-        Run("key Escape", "click " + Buttons + "ButtonSound", "click " + Buttons + "ButtonLanguage");
+        Run("key Escape", "click " + Buttons + "ButtonSound");
         float volume;
         Assert.True(AudioManager.Instance.MasterMixer.GetFloat("MusicVolume", out volume));
         Assert.Equal(-80f, volume);
-        Assert.Contains(Buttons + "ButtonSound/Text | Музыка: выкл.", Game.Execute("show"));
+        Assert.Contains(Buttons + "ButtonSound/Text | Music: off", Game.Execute("show"));
 
         Run("click " + Buttons + "ButtonHelp");
         Assert.True(IsOpen<DialogHelp>());

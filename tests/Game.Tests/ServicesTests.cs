@@ -10,18 +10,10 @@ using static Commands;
 // The services jobs rest on: an achievement counter and the notifications switch, kept across a restart.
 public class ServicesTests
 {
-    private static void Start()
-    {
-        string prefs = Path.Combine(Path.GetTempPath(), "game-tests-services.prefs.json");
-        Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
-        File.Delete(prefs);
-        Game.Boot();
-    }
-
     [Fact]
     public void KnifeKillsCountUpToTheAchievementAcrossARestartAndUnlockIt()
     {
-        Start();
+        Fresh();
         int target = AchievementsManager.Instance.AchievementsValues.Ach11ZombieKilled;
         for (int i = 1; i < target; i++)
         {
@@ -49,24 +41,21 @@ public class ServicesTests
     [Fact]
     public void TheNotificationsSwitchIsKeptAcrossARestartAndObeyedOnPause()
     {
-        Start();
+        MapTests.Map();
         for (int i = 0; i < 2; i++)
         {
-            var settings = DialogManager.Instance.GetDialog<DialogPauseAndSettings>();
-            settings.UpdateData(DialogPauseAndSettings.ConfigMapSettings);
-            settings.Open();
-            Run("click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonNotifications", "quit");
+            Run("key Escape", "click DialogManager/DialogPauseAndSettings(Clone)/Panel/Buttons/ButtonNotifications", "quit");
             Game.Boot();
             Run("pause");
             Assert.Equal(i == 1, LocalNotifications.Scheduled.Count > 0);
-            Run("resume");
+            Run("resume", "click Canvas/EpisodeSelection/ScrollSnap/Content/Item0");
         }
     }
 
     [Fact]
     public void TheStoreAnswersUnpaidAndOnlyAPaidPurchaseDeliversThePack()
     {
-        Start();
+        Fresh();
         DialogManager.Instance.GetDialog<DialogBuyStarterPack>().Open();
         const string buy = "click DialogManager/DialogBuyStarterPack(Clone)/Panel/ButtonBuy";
         Run(buy);

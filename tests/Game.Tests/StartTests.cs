@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using DeviceNotifications;
 using Host;
@@ -12,23 +11,8 @@ using static Commands;
 // The jobs of the start, driven as a player does through host's typed commands.
 public class StartTests
 {
-    private static readonly string s_prefs = Path.Combine(Path.GetTempPath(), "game-tests.prefs.json");
     private const string Days = "DialogManager/DialogDailyBonus(Clone)/Panel/Weeks/WeekPanel(Clone)/Days/DailyBonusButton(Clone)";
     private const string DebugPanel = "DialogManager/DebugPanel(Clone)";
-
-    // Starts the game on a fresh save holding what savedData writes.
-    private static void Start(Action savedData = null, bool debugBuild = false)
-    {
-        Environment.SetEnvironmentVariable("GAME_PREFS", s_prefs);
-        File.Delete(s_prefs);
-        Engine.Reset();
-        if (savedData != null)
-        {
-            savedData();
-            PlayerPrefs.Save();
-        }
-        Game.Boot(0, debugBuild);
-    }
 
     // The tutorial locations done and the daily bonus last taken on day 3, two days ago.
     private static void TutorialsDoneDayMissed()
@@ -47,7 +31,7 @@ public class StartTests
     [Fact]
     public void StartConvertsAnOldSaveAndShowsTheEpisodeSelection()
     {
-        Start(() => PlayerPrefs.SetInt("PlayerCoins", 77));
+        Fresh(() => PlayerPrefs.SetInt("PlayerCoins", 77));
 
         Assert.Equal("EpisodeSelection", SceneManager.GetActiveScene().name);
         Assert.Contains("Canvas/EpisodeSelection/ScrollSnap/Content/Item0/Title/Text | " + Text("ID_EPISODE_1"), Game.Execute("show"));
@@ -58,7 +42,7 @@ public class StartTests
     [Fact]
     public void EpisodeSelectionOpensHelpAndInfoAndLoadsTheEpisodesMap()
     {
-        Start();
+        Fresh();
 
         Run("click Canvas/EpisodeSelection/Buttons/ButtonHelp");
         Assert.NotNull(Game.Find("DialogManager/DialogHelp(Clone)/Panel/Page1"));
@@ -74,7 +58,7 @@ public class StartTests
     [Fact]
     public void DailyBonusOpensByItselfRestartsAMissedWeekAndGivesTodaysReward()
     {
-        Start(TutorialsDoneDayMissed);
+        Fresh(TutorialsDoneDayMissed);
         var dialog = DialogManager.Instance.GetDialog<DialogDailyBonus>();
         Assert.True(dialog.IsOpen);
         Assert.Contains("/DayNumber | 1/7", Game.Execute("show"));
@@ -90,7 +74,7 @@ public class StartTests
     [Fact]
     public void TheTakenDailyBonusAndItsGiftAreKeptAfterARestart()
     {
-        Start(TutorialsDoneDayMissed);
+        Fresh(TutorialsDoneDayMissed);
         Run("click " + Days + "#1", "quit");
 
         Game.Boot();
@@ -104,7 +88,7 @@ public class StartTests
     [Fact]
     public void PauseSchedulesTheRemindersAndResumeCancelsThem()
     {
-        Start(() =>
+        Fresh(() =>
         {
             TutorialsDoneDayMissed();
             ZPlayerPrefs.SetInt("LivesCount", 1, true);
@@ -125,7 +109,7 @@ public class StartTests
     [Fact]
     public void DebugBuildTogglesTheCheatPanelWithPAndResetsTheSaveWithR()
     {
-        Start(debugBuild: true);
+        Fresh(debugBuild: true);
         var coins = (int)GamePlayer.Instance.Coins;
         Assert.Null(Game.Find(DebugPanel));
 
