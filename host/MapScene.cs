@@ -154,7 +154,7 @@ namespace Host
             ammo.m_textAmmoCounter = Label(ammo.transform, "Text");
             Btn(ammo.transform, "Button", ammo, "OpenWeaponInventory");
 
-            var paramsPanel = Go("Params", hud).Rect(300, 150).gameObject;
+            var paramsPanel = Go("Params", hud).Rect(300, 150, -350, 850).gameObject;
             paramsPanel.Add<MapPlayerParamsPanel>();
             var source = paramsPanel.Add<MapParamsDataSource>();
             Bar(paramsPanel.transform, "Health", source);

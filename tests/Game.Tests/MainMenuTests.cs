@@ -16,6 +16,11 @@ public class MainMenuTests
             Engine.Step();
             Assert.Null(Game.Execute("click Canvas/MainMenu/" + pair.Split(':')[0]));
             Assert.Equal(pair.Split(':')[1], SceneManager.GetActiveScene().name);
+            if (Game.Find("DialogManager/DialogM3ConvertHelp(Clone)") != null)
+            {
+                // The match-3 level's help dialog stays over the next scene until it is closed.
+                Assert.Null(Game.Execute("click DialogManager/DialogM3ConvertHelp(Clone)/Panel/ButtonClose"));
+            }
         }
         SceneManager.LoadScene("Demo");
         Engine.Step();

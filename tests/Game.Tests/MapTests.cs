@@ -115,7 +115,10 @@ public class MapTests
         Assert.NotNull(Game.Find(Tutorial + "Dialog0"));
         Assert.True(TutorialBase.IsAnyTutorialsEnable);
 
-        Run("wait 1", "click TutorialCanvas/TutorialMap", "wait 1");
+        // The shade takes a click off the step's target: the gift shop under it does not open.
+        Run("wait 1", "click Canvas/Hud/GiftShop/Button");
+        Assert.False(IsOpen<DialogBuyGift>());
+        Run("click TutorialCanvas/TutorialMap", "wait 1");
         Assert.NotNull(Game.Find(Tutorial + "Dialog1"));
         Assert.NotNull(Game.Find(Tutorial + "ClickRect1/ArrowAnchor/Arrow"));
         Run("click " + Buttons + "Location0", "wait 2");

@@ -24,8 +24,8 @@ public class TextQuestTests
                 ZPlayerPrefs.SetInt(key, 1);
             }
         });
-        // The tutorial locations done, the daily bonus opens by itself.
-        var show = Run("click DialogManager/DialogDailyBonus(Clone)/Panel/ButtonClose", "click Canvas/Map/Buttons/Location4", "click Canvas/Map/Buttons/Location4", "wait 6");
+        // The tutorial locations done, the daily bonus opens by itself over the episode selection.
+        var show = Run("click DialogManager/DialogDailyBonus(Clone)/Panel/ButtonClose", "click Canvas/EpisodeSelection/ScrollSnap/Content/Item0", "click Canvas/Map/Buttons/Location4", "click Canvas/Map/Buttons/Location4", "wait 6");
         Assert.Equal("TextQuest", SceneManager.GetActiveScene().name);
         Assert.Contains(Quest + "TopPanel/Content/Text | Hey, stranger! Want to trade?", show);
         Assert.Contains(Quest + "Actors/Trader/Name | Trader", show);

@@ -85,9 +85,19 @@ namespace UnityEngine.EventSystems
             return UIInput.IsPointerOverUI;
         }
 
-        // Every active raycast target whose rect holds the point and whose raycast filters (on it and its parents) let it through.
+        // Every active raycast target whose rect holds the point and whose raycast filters (on it and its parents) let it through,
+        // the top one first: canvases off the Default sorting layer draw over those on it, then later in the hierarchy over earlier.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
+            var order = new Dictionary<Transform, int>();
+            foreach (GameObject go in Engine.AllObjects())
+            {
+                if (go.transform.parent == null)
+                {
+                    DrawOrder(go.transform, order);
+                }
+            }
+            var found = new List<UI.Graphic>();
             foreach (var graphic in FindObjectsOfType<UI.Graphic>())
             {
                 var rt = graphic.transform as RectTransform;
@@ -108,9 +118,26 @@ namespace UnityEngine.EventSystems
                 }
                 if (valid)
                 {
-                    raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject });
+                    found.Add(graphic);
                 }
             }
+            found.Sort((a, b) => (OnTopLayer(b) ? 1 : 0).CompareTo(OnTopLayer(a) ? 1 : 0) * 2 + order[b.transform].CompareTo(order[a.transform]));
+            found.ForEach(graphic => raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject }));
+        }
+
+        private static void DrawOrder(Transform t, Dictionary<Transform, int> order)
+        {
+            order[t] = order.Count;
+            foreach (Transform child in t)
+            {
+                DrawOrder(child, order);
+            }
+        }
+
+        private static bool OnTopLayer(UI.Graphic graphic)
+        {
+            var canvas = graphic.GetComponentInParent<Canvas>();
+            return canvas != null && canvas.sortingLayerName != "Default";
         }
     }
 
@@ -147,7 +174,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        // Pointer down on the object; null when there is no enabled event system or the object is hidden.
+        // Pointer down on the object; null when there is no enabled event system, the object is hidden, or the event
+        // system's raycast at its position hits first something under another root that is not inside the object (that
+        // takes the click). Within one root the host's layouts do not place every object, so overlaps there are not covers.
         private static PointerEventData Press(GameObject go)
         {
             var eventSystem = EventSystem.current;
@@ -155,11 +184,23 @@ namespace UnityEngine.EventSystems
             {
                 return null;
             }
+            var data = new PointerEventData(eventSystem);
+            data.position = go.transform.position;
+            var hits = new List<RaycastResult>();
+            eventSystem.RaycastAll(data, hits);
+            if (hits.Count > 0 && !hits[0].gameObject.transform.IsChildOf(go.transform) && hits[0].gameObject.transform.root != go.transform.root)
+            {
+                string path = hits[0].gameObject.name;
+                for (Transform t = hits[0].gameObject.transform.parent; t != null; t = t.parent)
+                {
+                    path = t.name + "/" + path;
+                }
+                Console.WriteLine("The click on " + go.name + " is taken by " + path);
+                return null;
+            }
             MarkOver();
             var selectable = go.GetComponentInParent<UI.Selectable>();
             eventSystem.SetSelectedGameObject(selectable != null && selectable.IsActive() && selectable.IsInteractable() ? selectable.gameObject : null);
-            var data = new PointerEventData(eventSystem);
-            data.position = go.transform.position;
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             return data;
         }
