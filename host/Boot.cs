@@ -24,15 +24,15 @@ namespace Host
 
         public static Dictionary<string, InventoryItemBase> ItemPrefabs { get; private set; }
 
-        // Prefabs: templates kept inactive and across scenes; Instantiate makes live copies of them.
+        // Prefabs: prefab assets; Instantiate makes live copies of them.
         public static Transform Prefabs
         {
             get
             {
                 if (s_prefabs == null)
                 {
-                    var go = Root("Prefabs");
-                    UnityEngine.Object.DontDestroyOnLoad(go);
+                    var go = Go("Prefabs");
+                    Engine.MakeAsset(go);
                     s_prefabs = go.transform;
                 }
                 return s_prefabs;
@@ -42,6 +42,19 @@ namespace Host
         public static GameObject Prefab(string name)
         {
             return Go(name, Prefabs);
+        }
+
+        // A prefab made once: the one so named, else a new one that fill sets up (a level scene keeps references to them after the map is gone).
+        public static GameObject Prefab(string name, Action<GameObject> fill)
+        {
+            var t = Prefabs.Find(name);
+            if (t != null)
+            {
+                return t.gameObject;
+            }
+            var go = Prefab(name);
+            fill(go);
+            return go;
         }
 
         public static void Run()

@@ -117,7 +117,8 @@ namespace Host
         static InventoryItemInfo ItemInfoPrefab(string name)
         {
             var go = Boot.Prefab(name).Rect(100, 100).gameObject;
-            return go.Add<InventoryItemInfo>("m_nameTextLocalization", Loc(go.transform, "Name"), "m_itemImage", Img(go.transform, "Icon"), "m_itemCount", Label(go.transform, "Count"));
+            return go.Add<InventoryItemInfo>("m_nameTextLocalization", Loc(go.transform, "Name"), "m_itemImage", Img(go.transform, "Icon"), "m_itemCount", Label(go.transform, "Count"),
+                "m_giftImageLockedMaterial", new Material((Material)null) { name = "GiftLocked" });
         }
 
         static DialogBase BuyGift()
@@ -271,10 +272,9 @@ namespace Host
             {
                 Btn(root, "Button" + buttons[i], d, "On" + buttons[i], null, buttons[i + 1]);
             }
-            var mixer = AudioManager.Instance.MasterMixer;
             return d.Set("m_useRealtime", true, "toMainMenuButton", root.Find("ButtonMainMenu").gameObject, "toMainMenuText", root.Find("ButtonMainMenu/Text").GetComponent<Text>(),
-                "m_buttonsRoot", root, "m_openMixer", new AudioMixerSnapshot(mixer) { name = "Paused" },
-                "m_normalMixer", new AudioMixerSnapshot(mixer) { name = "Normal" });
+                "m_buttonsRoot", root, "m_openMixer", new AudioMixerSnapshot { name = "Paused" },
+                "m_normalMixer", new AudioMixerSnapshot { name = "Normal" });
         }
 
         static DialogBase Popup()

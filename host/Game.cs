@@ -29,7 +29,7 @@ namespace Host
             Engine.RegisterScene("Demo", MainMenuScene.TestScene);
             Engine.RegisterScene("DemoScene1", MainMenuScene.TestScene);
             Engine.RegisterScene(MapSceneName, MapScene.Build);
-            Engine.RegisterScene("matchthemup", M3Scene.Build);
+            M3Scene.Register();
             Engine.RegisterScene("Combat", CombatScene.Build);
             Host.Boot.Run();
             SceneManager.LoadScene(scene);

@@ -1,15 +1,32 @@
+using System;
+using System.IO;
 using Host;
+using UnityEngine;
 using Xunit;
 
-// What the job tests share: typed commands run as host runs them, and whether a dialog is open.
+// What the job tests share: a fresh save, typed commands run as host runs them, and whether a dialog is open.
 internal static class Commands
 {
-    // Runs each command; none may answer with an error.
+    // Starts the game as host does (with its --scene, on that scene) on a fresh save holding what savedData writes.
+    internal static void Fresh(Action savedData = null, bool debugBuild = false, string scene = "EpisodeSelection")
+    {
+        string prefs = Path.Combine(Path.GetTempPath(), "game-tests.prefs.json");
+        Environment.SetEnvironmentVariable("GAME_PREFS", prefs);
+        File.Delete(prefs);
+        Engine.Reset();
+        savedData?.Invoke();
+        PlayerPrefs.Save();
+        Game.Boot(0, debugBuild, scene);
+    }
+
+    // Runs each command; none may answer with an error or log an exception.
     internal static void Run(params string[] commands)
     {
         foreach (var command in commands)
         {
+            var exceptions = Engine.LoggedExceptions;
             Assert.Null(Game.Execute(command));
+            Assert.True(exceptions == Engine.LoggedExceptions, "an exception was logged by: " + command);
         }
     }
 

@@ -1,7 +1,7 @@
 using Host;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Commands;
 
 // The developer main menu, opened as a developer does (host's --scene MainMenu): each button loads its test scene, whose back button returns to the menu.
 public class MainMenuTests
@@ -9,13 +9,21 @@ public class MainMenuTests
     [Fact]
     public void EachButtonLoadsItsTestSceneAndItsBackButtonReturns()
     {
-        Game.Boot(scene: "MainMenu");
+        Fresh(scene: "MainMenu");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         foreach (var pair in new[] { "ButtonMap:TestDrawing", "ButtonNewMap:Demo", "ButtonMatch3:matchthemup", "ButtonCombat:Combat" })
         {
-            Assert.Null(Game.Execute("click Canvas/MainMenu/" + pair.Split(':')[0]));
+            Run("click Canvas/MainMenu/" + pair.Split(':')[0]);
             Assert.Equal(pair.Split(':')[1], SceneManager.GetActiveScene().name);
-            Assert.Null(Game.Execute("click Canvas/ButtonBack"));
+            // The match-3 level's help and its first tutorial cover the scene until they are closed.
+            foreach (var cover in new[] { "DialogManager/DialogM3ConvertHelp(Clone)/Panel/ButtonClose", "M3TutorialBaseElement(Clone)/Tutorial" })
+            {
+                if (Game.Find(cover) != null)
+                {
+                    Run("click " + cover);
+                }
+            }
+            Run("click Canvas/ButtonBack");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
     }

@@ -14,6 +14,8 @@ namespace UnityEngine
         public static event Action Tweens;
         public static bool IsDebugBuild { get; set; }
         public static bool QuitRequested { get; internal set; }
+        // How many exceptions Debug.LogException has logged (host's commands and the tests check it).
+        public static int LoggedExceptions { get; internal set; }
 
         private static readonly List<GameObject> s_Objects = new List<GameObject>();
         private static readonly List<Behaviour> s_PendingStarts = new List<Behaviour>();
@@ -71,7 +73,7 @@ namespace UnityEngine
         // Sends a message to one component; with an argument it falls back to the method without parameters.
         internal static bool Send(Object c, string name, params object[] args)
         {
-            if (!(c is MonoBehaviour || c is ScriptableObject) || c.m_Destroyed) return false;
+            if (!(c is MonoBehaviour) || c.m_Destroyed) return false;
             MethodInfo m = FindMethod(c.GetType(), name, args.Length);
             if (m == null && args.Length > 0) { m = FindMethod(c.GetType(), name, 0); args = new object[0]; }
             if (m == null) return false;
@@ -235,13 +237,13 @@ namespace UnityEngine
 
         private static void LoadPendingScene()
         {
-            if (s_PendingScene == null || (s_PendingOp != null && !s_PendingOp.allowSceneActivation)) return;
+            if (s_PendingScene == null) return;
             string name = s_PendingScene;
             AsyncOperation op = s_PendingOp;
             s_PendingScene = null;
             s_PendingOp = null;
             foreach (GameObject go in AllObjects())
-                if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy) DestroyGameObject(go, true);
+                if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_DontDestroy && !go.m_Asset) DestroyGameObject(go, true);
             s_Destroys.RemoveAll(d => d.Key.m_Destroyed);
             SceneManager.s_Active = new Scene(name);
             Build(s_Scenes[name]);
@@ -250,7 +252,7 @@ namespace UnityEngine
         }
 
         // Runs a build of objects as a scene load does: Awake and OnEnable come after the whole build, once its fields are set.
-        public static void Build(Action build)
+        private static void Build(Action build)
         {
             int before = s_Objects.Count;
             s_Deferring++;
@@ -334,6 +336,10 @@ namespace UnityEngine
         public static void KeyUp(KeyCode key) { s_InputEvents.Enqueue(() => Input.SetKey(key, false)); }
         // A touch held down with this pressure (0 to 1) until it is lifted (null).
         public static void Touch(float? pressure) { Input.SetTouch(pressure); }
+
+        // Makes a root object a prefab asset (with what is under it): it gets no messages, Find, FindObjectsOfType and the
+        // screen dump do not see it, a scene load keeps it, and lookups inside it go by activeSelf; Instantiate makes live copies.
+        public static void MakeAsset(GameObject root) { root.m_Asset = true; }
 
         // ---- host queries ----
         // The active object at a hierarchy path "Root/Child/Grandchild" (inactive objects are not found).

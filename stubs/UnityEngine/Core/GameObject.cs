@@ -9,6 +9,7 @@ namespace UnityEngine
         internal List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroy;
+        internal bool m_Asset;
         internal string m_Tag = "Untagged";
         internal int m_Layer;
 
@@ -24,7 +25,9 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)m_Components[0]; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
-        public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null ? !m_Asset : transform.m_Parent.gameObject.activeInHierarchy); } }
+        // Active as component lookups see it: inside a prefab asset, by activeSelf up to the asset's root.
+        internal bool activeForLookup { get { return m_ActiveSelf && !m_Destroyed && (transform.m_Parent == null || transform.m_Parent.gameObject.activeForLookup); } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public int layer { get { return m_Layer; } set { m_Layer = value; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
@@ -64,6 +67,7 @@ namespace UnityEngine
         internal void ResetClone()
         {
             m_DontDestroy = false;
+            m_Asset = false;
             foreach (Component c in m_Components) c.ResetClone();
         }
 
@@ -71,8 +75,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             Component c;
             if (type == typeof(Transform)) return transform;
             if (type == typeof(RectTransform))
@@ -106,33 +109,28 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { return Collect<T>(false, false, true); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { T[] all = Collect<T>(true, includeInactive, false); return all.Length > 0 ? all[0] : default(T); }
-        public Component GetComponentInChildren(Type type) { Component[] all = Collect<Component>(true, false, false, type); return all.Length > 0 ? all[0] : null; }
         public T[] GetComponentsInChildren<T>() { return Collect<T>(true, false, true); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(true, includeInactive, true); }
-        public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, false, true)); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(Collect<T>(true, includeInactive, true)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Collect<Component>(true, includeInactive, true, type); }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
         public Component GetComponentInParent(Type type)
         {
             for (Transform t = transform; t != null; t = t.m_Parent)
-                if (t.gameObject.activeInHierarchy) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
+                if (t.gameObject.activeForLookup) { Component c = t.gameObject.GetComponent(type); if (c != null) return c; }
             return null;
         }
 
-        private T[] Collect<T>(bool children, bool includeInactive, bool all, Type type = null)
+        private T[] Collect<T>(bool children, bool includeInactive, bool all)
         {
             List<T> list = new List<T>();
-            Collect(this, type ?? typeof(T), children, includeInactive, all, list);
+            Collect(this, typeof(T), children, includeInactive, all, list);
             return list.ToArray();
         }
         private static void Collect<T>(GameObject go, Type type, bool children, bool includeInactive, bool all, List<T> list)
         {
-            if (children && !includeInactive && !go.activeInHierarchy) return;
+            if (children && !includeInactive && !go.activeForLookup) return;
             foreach (Component c in go.m_Components)
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) { list.Add((T)(object)c); if (!all) return; }
             if (!children) return;

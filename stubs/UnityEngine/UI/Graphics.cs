@@ -1,5 +1,4 @@
 // Part of the stand-in for the Unity engine: UI graphics (plain data; the screen dump shows texts and sprites).
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -87,19 +86,21 @@ namespace UnityEngine.UI
             }
         }
 
+        // The sprite's name, and the material's when the image has one.
         public override string DumpInfo()
         {
-            return enabled && sprite != null ? sprite.name : null;
+            if (!enabled || material == null)
+            {
+                return enabled && sprite != null ? sprite.name : null;
+            }
+            return (sprite != null ? sprite.name + " " : "") + "material " + material.name;
         }
     }
 
     public class RectMask2D : UIBehaviour
     {
-        private readonly HashSet<IClippable> m_clippables = new HashSet<IClippable>();
-
         public void AddClippable(IClippable clippable)
         {
-            m_clippables.Add(clippable);
         }
     }
 
