@@ -140,7 +140,7 @@ namespace Host
             arrow.gameObject.SetActive(false);
             Func<int, string, float, float, float, float, bool, object> step = (i, textId, x, y, w, h, zombie) =>
             {
-                var s = Step(go, i, textId, Vector3.zero, zombie ? tutorial.AdjustRectToZombie : (UnityAction)null, "m_saveStepIndex", i != 0);
+                var s = Step(go, i, textId, Vector3.zero, Vector2.zero, zombie ? tutorial.AdjustRectToZombie : (UnityAction)null, "m_saveStepIndex", i != 0);
                 s.m_dialog.gameObject.Rect(6, 2, 0, 2.5f);
                 s.m_clickRect.gameObject.Rect(w, h, x, y);
                 return s;

@@ -15,6 +15,8 @@ namespace Host
         public static void Build(GameObject go)
         {
             go.Rect(1080, 1920);
+            // The dialogs draw above the tutorials' canvases, so a dialog that opens during a tutorial can be closed.
+            go.GetComponent<Canvas>().sortingOrder = 1;
             var prefabs = new DialogBase[]
             {
                 ActionConfirm(), AddLives(), BuyCoins(), BuyGift(), BuyStarterPack(), DailyBonus(), Help(), Inventory(), ItemInfo(),

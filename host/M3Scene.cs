@@ -26,21 +26,27 @@ namespace Host
         public const string Level = "matchthemup", TutorialLevel = "matchthemup_tutorial", MatLevel = "matchthemup_mat",
             TelekinesisLevel = "matchthemup_telekinesis", RetortLevel = "matchthemup_retort", BombLevel = "matchthemup_bomb";
 
+        // Where a tutorial lets input through: one cell, a bonus on the wheel, and the play area (the board, the next item and the
+        // pocket).
+        static readonly Vector2 Cell = new Vector2(0.75f, 0.75f), Bonus = Vector2.one, PlayAreaSize = new Vector2(8, 8);
+        static readonly Vector3 PlayArea = new Vector3(0.25f, 0.25f, 0);
+
         public static void Register()
         {
             Engine.RegisterScene(Level, () => Build(null));
-            // The tutorial level teaches placing and collecting items, and the crowbar.
-            Engine.RegisterScene(TutorialLevel, () => Build(() =>
+            // The tutorial level teaches placing and collecting items, and the crowbar: "go on" lets nothing through, placing
+            // lets one cell through, collecting the play area.
+            Engine.RegisterScene(TutorialLevel, () => Build(board =>
             {
-                SceneTutorial<TutorialM3>("TutorialM3", "ID_TUTORIAL_M3_HELLO", new Vector3(1, 1, 0), null, null,
-                    "ID_TUTORIAL_M3_PLACE", new Vector3(1, 1, 0), SimpleEvents.Tutorial1, null,
-                    "ID_TUTORIAL_M3_COLLECT", new Vector3(1, 1, 0), SimpleEvents.Tutorial2, null);
-                BonusTutorial<TutorialM3BonusCrowbar>("ID_TUTORIAL_M3_CROWBAR");
+                SceneTutorial<TutorialM3>("TutorialM3", false, "ID_TUTORIAL_M3_HELLO", Vector3.zero, Vector2.zero, null, null,
+                    "ID_TUTORIAL_M3_PLACE", board.Find("Tile_1_1").position, Cell, SimpleEvents.Tutorial1, null,
+                    "ID_TUTORIAL_M3_COLLECT", PlayArea, PlayAreaSize, SimpleEvents.Tutorial2, null);
+                BonusTutorial<TutorialM3BonusCrowbar>("ID_TUTORIAL_M3_CROWBAR", true);
             }));
-            Engine.RegisterScene(MatLevel, () => Build(() => BonusTutorial<TutorialM3BonusMat>("ID_TUTORIAL_M3_MAT")));
-            Engine.RegisterScene(TelekinesisLevel, () => Build(() => BonusTutorial<TutorialM3BonusTelekinesis>("ID_TUTORIAL_M3_TELEKINESIS")));
-            Engine.RegisterScene(RetortLevel, () => Build(() => BonusTutorial<TutorialM3BonusRetort>("ID_TUTORIAL_M3_RETORT")));
-            Engine.RegisterScene(BombLevel, () => Build(() => BonusTutorial<TutorialM3BonusBomb>("ID_TUTORIAL_M3_BOMB")));
+            Engine.RegisterScene(MatLevel, () => Build(board => BonusTutorial<TutorialM3BonusMat>("ID_TUTORIAL_M3_MAT", true)));
+            Engine.RegisterScene(TelekinesisLevel, () => Build(board => BonusTutorial<TutorialM3BonusTelekinesis>("ID_TUTORIAL_M3_TELEKINESIS", true)));
+            Engine.RegisterScene(RetortLevel, () => Build(board => BonusTutorial<TutorialM3BonusRetort>("ID_TUTORIAL_M3_RETORT", false)));
+            Engine.RegisterScene(BombLevel, () => Build(board => BonusTutorial<TutorialM3BonusBomb>("ID_TUTORIAL_M3_BOMB", true)));
         }
 
         static GameObject Sprite(string name, Transform parent, float x = 0, float y = 0, float z = 0, bool collider = false)
@@ -151,8 +157,8 @@ namespace Host
             });
         }
 
-        // A tutorial's overlay: Image, raycast filter, arrow, and steps (dialog text id, click rect position, wait for event or click, the
-        // tutorial's method that runs the step; bound to the tutorial, so a copy of a prefab calls its own).
+        // A tutorial's overlay: Image, raycast filter, arrow, and steps (dialog text id, click rect position and size, wait for event or
+        // click, the tutorial's method that runs the step; bound to the tutorial, so a copy of a prefab calls its own).
         static T Tutorial<T>(GameObject root, string name, params object[] steps) where T : TutorialBase
         {
             var go = Go(name, root).Rect(1080, 1920).gameObject;
@@ -160,12 +166,12 @@ namespace Host
             var t = go.Add<T>();
             var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
             arrow.gameObject.SetActive(false);
-            var list = new object[steps.Length / 4];
+            var list = new object[steps.Length / 5];
             for (int i = 0; i < list.Length; i++)
             {
-                var logic = (string)steps[4 * i + 3];
-                var wait = steps[4 * i + 2];
-                list[i] = Step(go, i, (string)steps[4 * i], (Vector3)steps[4 * i + 1], logic == null ? null : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), t, logic),
+                var logic = (string)steps[5 * i + 4];
+                var wait = steps[5 * i + 3];
+                list[i] = Step(go, i, (string)steps[5 * i], (Vector3)steps[5 * i + 1], (Vector2)steps[5 * i + 2], logic == null ? null : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), t, logic),
                     "m_waitForEvent", wait != null, "m_event", wait ?? SimpleEvents.Tutorial1);
             }
             return t.Set("m_arrow", arrow, "m_tutorialSteps", list);
@@ -174,21 +180,29 @@ namespace Host
         // A bonus tutorial's one step: it points at the bonus on the wheel and waits until the bonus is applied.
         static object[] BonusStep(string textId)
         {
-            return new object[] { textId, Vector3.zero, SimpleEvents.M3BonusApplied, "ClickBonusStep" };
+            return new object[] { textId, Vector3.zero, Bonus, SimpleEvents.M3BonusApplied, "ClickBonusStep" };
         }
 
-        // A bonus tutorial, in the scene of the level that introduces the bonus.
-        static T BonusTutorial<T>(string textId) where T : BaseTutorialM3Bonus
+        // A bonus tutorial, in the scene of the level that introduces the bonus; a bonus applied to an item or a cell lets the play
+        // area through too.
+        static T BonusTutorial<T>(string textId, bool onBoard) where T : BaseTutorialM3Bonus
         {
-            return SceneTutorial<T>(typeof(T).Name, BonusStep(textId));
+            return SceneTutorial<T>(typeof(T).Name, onBoard, BonusStep(textId));
         }
 
-        // A tutorial on its own canvas (a finished tutorial destroys its root).
-        static T SceneTutorial<T>(string name, params object[] steps) where T : TutorialBase
+        // A tutorial on its own canvas (a finished tutorial destroys its root); playArea adds a second rect to its raycast filter, over
+        // the play area, that lets input through in every step.
+        static T SceneTutorial<T>(string name, bool playArea, params object[] steps) where T : TutorialBase
         {
             var root = Root(name + "Canvas").Rect(1080, 1920).gameObject;
             root.Add<Canvas>();
             var t = Tutorial<T>(root, name, steps);
+            if (playArea)
+            {
+                var rect = Go("PlayAreaRect", t.gameObject).Rect(PlayAreaSize.x, PlayAreaSize.y);
+                rect.position = PlayArea;
+                rect.gameObject.Add<TutorialRaycastRect>();
+            }
             root.SetActive(true);
             return t;
         }
@@ -200,12 +214,12 @@ namespace Host
             {
                 go.Rect(1080, 1920);
                 go.Add<Canvas>();
-                Tutorial<T>(go, "Tutorial", textId, Vector3.zero, null, null);
+                Tutorial<T>(go, "Tutorial", textId, Vector3.zero, Vector2.zero, null, null);
             });
         }
 
         // A level scene with the tutorials it holds (built by tutorials, if any).
-        static void Build(Action tutorials)
+        static void Build(Action<Transform> tutorials)
         {
             var items = Items();
             var canvas = Scenes.Canvas();
@@ -311,7 +325,7 @@ namespace Host
             Func<Id, GameObject, object> elementTutorial = (id, prefab) => New<TutorialM3Element.TutorialM3ElementData>("m_prefabId", id, "m_prefab", prefab,
                 "m_tutorialM3Element", prefab.GetComponentInChildren<TutorialM3Element>());
 
-            tutorials?.Invoke();
+            tutorials?.Invoke(ground.transform);
             var tutorial = UnityEngine.Object.FindObjectOfType<TutorialM3>();
             // The buttons sit in the top corners, clear of the board.
             var pause = Btn(canvas.transform, "ButtonPause", null, null);

@@ -246,7 +246,7 @@ namespace Host
 
             // A step: its dialog, the rect that lets input through (over target), and the logic that runs it.
             Func<int, string, Transform, Action<TutorialMap>, bool, object> step = (i, textId, target, logic, wait) =>
-                Step(go, i, textId, target.position, logic == null ? null : () => logic(tutorial), "m_waitForEvent", wait, "m_saveStepIndex", i != 2);
+                Step(go, i, textId, target.position, ((RectTransform)target).sizeDelta, logic == null ? null : () => logic(tutorial), "m_waitForEvent", wait, "m_saveStepIndex", i != 2);
             // Step 2 (start the first level) is not saved: the won level moves the tutorial on.
             tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
             {

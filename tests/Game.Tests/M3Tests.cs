@@ -176,17 +176,26 @@ public class M3Tests
         Assert.NotNull(Game.Find("TutorialM3Canvas/TutorialM3/Dialog0"));
         Assert.Equal("0", Game.Execute("show").Split("CrowBar/Price | ")[1].Substring(0, 1));
 
+        // "Tap to go on" lets no tap reach the board; the next step lets only its cell through.
+        Tap(0, 1);
         Run("click TutorialM3Canvas/TutorialM3", "wait 1");
         Assert.NotNull(Game.Find("TutorialM3Canvas/TutorialM3/Dialog1"));
         Assert.Equal(1, PlayerPrefs.GetInt("TutorialM3.TutorialStepIndex"));
+        Run("tap M3/M3GUI/Pocket");
+        Tap(0, 1);
+        Assert.Null(Item(0, 1));
+        Assert.Equal("-", Id(1, 1));
 
-        // Placing an item is the next step's input; the first top item and the first base item bring their own tutorials.
-        MergeToTopFood();
+        // Placing an item on that cell is the step's input; the next step opens the play area. The first top item and the first base
+        // item bring their own tutorials.
+        Tap(1, 1);
+        Run("wait 1");
+        Tap(0, 1, 0, 2, 2, 2, 2, 3, 1, 2);
         Assert.NotNull(Game.Find("TutorialM3Canvas/TutorialM3/Dialog2"));
-        Run("click M3TutorialFinalElement(Clone)/Tutorial", "click M3TutorialBaseElement(Clone)/Tutorial");
+        Run("click M3TutorialBaseElement(Clone)/Tutorial", "click M3TutorialFinalElement(Clone)/Tutorial");
         Assert.Null(Game.Find("M3TutorialFinalElement(Clone)"));
         Assert.Null(Game.Find("M3TutorialBaseElement(Clone)"));
-        Run("tap " + Items + "Tile_1_1");
+        Run("tap " + Items + "Tile_1_2");
         Assert.Null(Game.Find("TutorialM3Canvas"));
 
         // The crowbar is free while it is taught.

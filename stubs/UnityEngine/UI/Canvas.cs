@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         public Camera worldCamera;
         public string sortingLayerName = "Default";
+        public int sortingOrder;
     }
 
     public static class RectTransformUtility

@@ -121,7 +121,7 @@ namespace UnityEngine.EventSystems
                     found.Add(graphic);
                 }
             }
-            found.Sort((a, b) => (OnTopLayer(b) ? 1 : 0).CompareTo(OnTopLayer(a) ? 1 : 0) * 2 + order[b.transform].CompareTo(order[a.transform]));
+            found.Sort((a, b) => Sorting(b).CompareTo(Sorting(a)) * 2 + order[b.transform].CompareTo(order[a.transform]));
             found.ForEach(graphic => raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject }));
         }
 
@@ -134,10 +134,11 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        private static bool OnTopLayer(UI.Graphic graphic)
+        // A canvas off the "Default" sorting layer draws above those on it; within a layer, the higher sorting order draws above.
+        private static (bool, int) Sorting(UI.Graphic graphic)
         {
             var canvas = graphic.GetComponentInParent<Canvas>();
-            return canvas != null && canvas.sortingLayerName != "Default";
+            return canvas == null ? (false, 0) : (canvas.sortingLayerName != "Default", canvas.sortingOrder);
         }
     }
 
