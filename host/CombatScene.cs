@@ -133,20 +133,16 @@ namespace Host
             var root = Root("TutorialCanvas").Rect(1280, 720).gameObject;
             root.Add<Canvas>();
             root.Add<CanvasScaler>("referenceResolution", new Vector2(1280, 720));
-            var go = Go("TutorialCombat", root).Rect(1280, 720).gameObject;
-            go.Add<Image>("sprite", Art("tutorial_shade"));
-            var tutorial = go.Add<TutorialCombat>();
-            var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
-            arrow.gameObject.SetActive(false);
+            var tutorial = Overlay<TutorialCombat>(root, "TutorialCombat", 1280, 720);
             Func<int, string, float, float, float, float, bool, object> step = (i, textId, x, y, w, h, zombie) =>
             {
-                var s = Step(go, i, textId, Vector3.zero, Vector2.zero, zombie ? tutorial.AdjustRectToZombie : (UnityAction)null, "m_saveStepIndex", i != 0);
+                var s = Step(tutorial.gameObject, i, textId, Vector3.zero, Vector2.zero, zombie ? tutorial.AdjustRectToZombie : (UnityAction)null, "m_saveStepIndex", i != 0);
                 s.m_dialog.gameObject.Rect(6, 2, 0, 2.5f);
                 s.m_clickRect.gameObject.Rect(w, h, x, y);
                 return s;
             };
             // Step 0 (aim) is not saved: the fire step needs the panel that aiming brings up.
-            tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
+            tutorial.Set("m_tutorialSteps", new[]
             {
                 step(0, "ID_TUTORIAL_COMBAT_AIM", 0, 0, 3, 3, true), step(1, "ID_TUTORIAL_COMBAT_FIRE", 0, 0, 3, 3, true),
                 step(2, "ID_TUTORIAL_COMBAT_END_TURN", 3, -4.5f, 2, 1.5f, false),

@@ -157,24 +157,20 @@ namespace Host
             });
         }
 
-        // A tutorial's overlay: Image, raycast filter, arrow, and steps (dialog text id, click rect position and size, wait for event or
+        // A tutorial's overlay and its steps (dialog text id, click rect position and size, wait for event or
         // click, the tutorial's method that runs the step; bound to the tutorial, so a copy of a prefab calls its own).
         static T Tutorial<T>(GameObject root, string name, params object[] steps) where T : TutorialBase
         {
-            var go = Go(name, root).Rect(1080, 1920).gameObject;
-            go.Add<UnityEngine.UI.Image>("sprite", Art("tutorial_shade"));
-            var t = go.Add<T>();
-            var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
-            arrow.gameObject.SetActive(false);
+            var t = Overlay<T>(root, name, 1080, 1920);
             var list = new object[steps.Length / 5];
             for (int i = 0; i < list.Length; i++)
             {
                 var logic = (string)steps[5 * i + 4];
                 var wait = steps[5 * i + 3];
-                list[i] = Step(go, i, (string)steps[5 * i], (Vector3)steps[5 * i + 1], (Vector2)steps[5 * i + 2], logic == null ? null : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), t, logic),
+                list[i] = Step(t.gameObject, i, (string)steps[5 * i], (Vector3)steps[5 * i + 1], (Vector2)steps[5 * i + 2], logic == null ? null : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), t, logic),
                     "m_waitForEvent", wait != null, "m_event", wait ?? SimpleEvents.Tutorial1);
             }
-            return t.Set("m_arrow", arrow, "m_tutorialSteps", list);
+            return t.Set("m_tutorialSteps", list);
         }
 
         // A bonus tutorial's one step: it points at the bonus on the wheel and waits until the bonus is applied.

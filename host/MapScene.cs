@@ -238,17 +238,13 @@ namespace Host
         {
             var root = Root("TutorialCanvas").Rect(1080, 1920).gameObject;
             root.Add<Canvas>();
-            var go = Go("TutorialMap", root).Rect(1080, 1920).gameObject;
-            go.Add<Image>("sprite", Art("tutorial_shade"));
-            var tutorial = go.Add<TutorialMap>("mapHudItemsPanel", items);
-            var arrow = Img(go.transform, "Arrow", "tutorial_arrow").rectTransform;
-            arrow.gameObject.SetActive(false);
+            var tutorial = Overlay<TutorialMap>(root, "TutorialMap", 1080, 1920, "mapHudItemsPanel", items);
 
             // A step: its dialog, the rect that lets input through (over target), and the logic that runs it.
             Func<int, string, Transform, Action<TutorialMap>, bool, object> step = (i, textId, target, logic, wait) =>
-                Step(go, i, textId, target.position, ((RectTransform)target).sizeDelta, logic == null ? null : () => logic(tutorial), "m_waitForEvent", wait, "m_saveStepIndex", i != 2);
+                Step(tutorial.gameObject, i, textId, target.position, ((RectTransform)target).sizeDelta, logic == null ? null : () => logic(tutorial), "m_waitForEvent", wait, "m_saveStepIndex", i != 2);
             // Step 2 (start the first level) is not saved: the won level moves the tutorial on.
-            tutorial.Set("m_arrow", arrow, "m_tutorialSteps", new[]
+            tutorial.Set("m_tutorialSteps", new[]
             {
                 step(0, "ID_TUTORIAL_MAP_PARAMS", paramsPanel, t => t.LookAtParams(), false),
                 step(1, "ID_TUTORIAL_MAP_LOCATION", buttons.Find("Location0"), null, true),

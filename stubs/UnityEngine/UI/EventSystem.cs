@@ -86,7 +86,7 @@ namespace UnityEngine.EventSystems
         }
 
         // Every active raycast target whose rect holds the point and whose raycast filters (on it and its parents) let it through,
-        // the top one first: canvases off the Default sorting layer draw over those on it, then later in the hierarchy over earlier.
+        // the top one first: by the canvas's sorting layer and order (Sorting), then later in the hierarchy over earlier.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             var order = new Dictionary<Transform, int>();
