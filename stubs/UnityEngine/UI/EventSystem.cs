@@ -1,6 +1,7 @@
 // Part of the stand-in for the Unity engine: the UI event system and the host's UI input.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
@@ -121,7 +122,8 @@ namespace UnityEngine.EventSystems
                     found.Add(graphic);
                 }
             }
-            found.Sort((a, b) => Sorting(b).CompareTo(Sorting(a)) * 2 + order[b.transform].CompareTo(order[a.transform]));
+            var sorting = found.ToDictionary(graphic => graphic, Sorting);
+            found.Sort((a, b) => sorting[b].CompareTo(sorting[a]) * 2 + order[b.transform].CompareTo(order[a.transform]));
             found.ForEach(graphic => raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject }));
         }
 
