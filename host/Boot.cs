@@ -136,10 +136,11 @@ namespace Host
                 Go("GiftFood", packs).Add<GiftItemsList>("m_items", new[] { gift("Spam", 5) }, "m_productId", "gift_food", "m_basePricePremium", 30),
                 Go("GiftAmmo", packs).Add<GiftItemsList>("m_items", new[] { gift("Ammo", 20), gift("Knife", 1) }, "m_productId", "gift_ammo", "m_basePricePremium", 60),
             };
+            // A random gift's reel stops on the first entry of the drawn item, so each entry has its own item.
             var randomGifts = new[]
             {
                 Go("RandomGiftSmall", packs).Add<GiftRandomItemsList>("m_productId", "random_gift_small", "m_price", 10, "m_pricePremium", 10,
-                    "m_lootList", Loot(packs, "LootSmall", items, "Coins", 10, 20, "Spam", 1, 2, "Ammo", 5, 10, "Coins", 20, 30, "Ammo", 10, 20)),
+                    "m_lootList", Loot(packs, "LootSmall", items, "Coins", 10, 20, "Spam", 1, 2, "Ammo", 5, 10, "Knife", 1, 1, "WeaponPistol", 1, 1)),
                 Go("RandomGiftBig", packs).Add<GiftRandomItemsList>("m_productId", "random_gift_big", "m_price", 40, "m_pricePremium", 40,
                     "m_lootList", Loot(packs, "LootBig", items, "Coins", 30, 60, "Spam", 3, 5, "Knife", 1, 0, "Ammo", 20, 30, "WeaponPistol", 1, 1)),
             };
@@ -177,7 +178,9 @@ namespace Host
             go.Add<BoxCollider2D>("size", new Vector2(0.5f, 1));
             var animator = go.Add<Animator>();
             var health = Go("HealthText", go, false).Add<TextMesh>();
+            // The attack panel shows at the head, over the upper half of the body.
             var head = Go("Head", go, false).transform;
+            head.localPosition = new Vector3(0, 0.25f, 0);
             int n = (int)id;
             go.Add<AudioSource>();
             // A struck enemy plays a sound; a click aims (or fires), a long press fires.

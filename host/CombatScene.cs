@@ -37,7 +37,8 @@ namespace Host
             var panel = World("AttackPanel", root, 0, 0, "attack_panel");
             panel.transform.position = new Vector3(0, 0, -5);
             var attack = panel.Add<CombatAttackPanel>("m_text", Text("Hit", panel), "m_critText", Text("Crit", panel));
-            Tappable(panel, 2, 1, Call(attack, "OnAttackButton"));
+            // As wide as an enemy and half as tall, so the panel over a head covers no other enemy.
+            Tappable(panel, 0.5f, 0.5f, Call(attack, "OnAttackButton"));
             panel.SetActive(false);
 
             var manager = Go("CombatManager", root, false);
@@ -125,15 +126,15 @@ namespace Host
                 "m_headShotAnim", anim("Headshot"), "m_missAnim", anim("Miss"), "m_victoryAnim", anim("Victory"), "m_defeatAnim", anim("Defeat"), "m_infectedAnim", anim("Infected"));
         }
 
-        // The combat tutorial on its own canvas, whose reference resolution is the screen's: aim at a zombie, fire (the
-        // attack panel shows at the zombie), end the turn.
+        // The combat tutorial on its own canvas, whose shade covers the whole screen and whose reference resolution is the screen's:
+        // aim at a zombie, fire (the attack panel shows at the zombie), end the turn.
         // Only taps inside the step's click rect reach the field; a finished tutorial destroys its root.
         static void Tutorial()
         {
-            var root = Root("TutorialCanvas").Rect(1280, 720).gameObject;
+            var root = Root("TutorialCanvas").Rect(1080, 1920).gameObject;
             root.Add<Canvas>();
             root.Add<CanvasScaler>("referenceResolution", new Vector2(1280, 720));
-            var tutorial = Overlay<TutorialCombat>(root, "TutorialCombat", 1280, 720);
+            var tutorial = Overlay<TutorialCombat>(root, "TutorialCombat", 1080, 1920);
             Func<int, string, float, float, float, float, bool, object> step = (i, textId, x, y, w, h, zombie) =>
             {
                 var s = Step(tutorial.gameObject, i, textId, Vector3.zero, Vector2.zero, zombie ? tutorial.AdjustRectToZombie : (UnityAction)null, "m_saveStepIndex", i != 0);

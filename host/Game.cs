@@ -17,10 +17,11 @@ namespace Host
         public const int FramesAfterCommand = 30;
 
         // Boots as the player does and opens the first scene (another one as a developer opens it in the editor and presses play).
-        public static void Boot(int seed = 0, bool debugBuild = false, string scene = "EpisodeSelection")
+        public static void Boot(int seed = 0, bool debugBuild = false, string scene = null)
         {
             Engine.Reset();
             Engine.IsDebugBuild = debugBuild;
+            Engine.IsEditor = scene != null;
             UnityEngine.Random.InitState(seed);
             Engine.RegisterScene("EpisodeSelection", Scenes.EpisodeSelection);
             Engine.RegisterScene("TextQuest", TextQuestScene.Build);
@@ -32,7 +33,7 @@ namespace Host
             M3Scene.Register();
             Engine.RegisterScene("Combat", CombatScene.Build);
             Host.Boot.Run();
-            SceneManager.LoadScene(scene);
+            SceneManager.LoadScene(scene ?? "EpisodeSelection");
             Frames(FramesAfterCommand);
         }
 

@@ -41,12 +41,12 @@ namespace Host
                 SceneTutorial<TutorialM3>("TutorialM3", false, "ID_TUTORIAL_M3_HELLO", Vector3.zero, Vector2.zero, null, null,
                     "ID_TUTORIAL_M3_PLACE", board.Find("Tile_1_1").position, Cell, SimpleEvents.Tutorial1, null,
                     "ID_TUTORIAL_M3_COLLECT", PlayArea, PlayAreaSize, SimpleEvents.Tutorial2, null);
-                BonusTutorial<TutorialM3BonusCrowbar>("ID_TUTORIAL_M3_CROWBAR", true);
+                BonusTutorial<TutorialM3BonusCrowbar>("ID_TUTORIAL_M3_CROWBAR");
             }));
-            Engine.RegisterScene(MatLevel, () => Build(board => BonusTutorial<TutorialM3BonusMat>("ID_TUTORIAL_M3_MAT", true)));
-            Engine.RegisterScene(TelekinesisLevel, () => Build(board => BonusTutorial<TutorialM3BonusTelekinesis>("ID_TUTORIAL_M3_TELEKINESIS", true)));
-            Engine.RegisterScene(RetortLevel, () => Build(board => BonusTutorial<TutorialM3BonusRetort>("ID_TUTORIAL_M3_RETORT", false)));
-            Engine.RegisterScene(BombLevel, () => Build(board => BonusTutorial<TutorialM3BonusBomb>("ID_TUTORIAL_M3_BOMB", true)));
+            Engine.RegisterScene(MatLevel, () => Build(board => BonusTutorial<TutorialM3BonusMat>("ID_TUTORIAL_M3_MAT")));
+            Engine.RegisterScene(TelekinesisLevel, () => Build(board => BonusTutorial<TutorialM3BonusTelekinesis>("ID_TUTORIAL_M3_TELEKINESIS")));
+            Engine.RegisterScene(RetortLevel, () => Build(board => BonusTutorial<TutorialM3BonusRetort>("ID_TUTORIAL_M3_RETORT")));
+            Engine.RegisterScene(BombLevel, () => Build(board => BonusTutorial<TutorialM3BonusBomb>("ID_TUTORIAL_M3_BOMB")));
         }
 
         static GameObject Sprite(string name, Transform parent, float x = 0, float y = 0, float z = 0, bool collider = false)
@@ -179,11 +179,11 @@ namespace Host
             return new object[] { textId, Vector3.zero, Bonus, SimpleEvents.M3BonusApplied, "ClickBonusStep" };
         }
 
-        // A bonus tutorial, in the scene of the level that introduces the bonus; a bonus applied to an item or a cell lets the play
-        // area through too.
-        static T BonusTutorial<T>(string textId, bool onBoard) where T : BaseTutorialM3Bonus
+        // A bonus tutorial, in the scene of the level that introduces the bonus; it lets the play area through too, so the free
+        // bonus applies to what the player places.
+        static T BonusTutorial<T>(string textId) where T : BaseTutorialM3Bonus
         {
-            return SceneTutorial<T>(typeof(T).Name, onBoard, BonusStep(textId));
+            return SceneTutorial<T>(typeof(T).Name, true, BonusStep(textId));
         }
 
         // A tutorial on its own canvas (a finished tutorial destroys its root); playArea adds a second rect to its raycast filter, over

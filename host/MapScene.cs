@@ -69,7 +69,7 @@ namespace Host
             canvas.SetActive(true);
         }
 
-        // A location with its level data, and its button over the location's point.
+        // A location with its level data, and its button over the location's point, as large as the avatar.
         static void Location(GameObject parent, GameObject buttons, int index, MapPoint point, string levels, object levelData)
         {
             var location = Go("Location" + index, parent, false).Add<MapLocation>("m_point", point, "m_locationName", Boot.Locations[index],
@@ -86,7 +86,7 @@ namespace Host
                 return New<LongPressEventTrigger.PressureUnityEventPair>("Key", pressure, "Value", e);
             };
             b.Add<LongPressEventTrigger>("m_pressuresAndLongPresses", new[] { press(0, 1), press(0.5f, 2) });
-            b.transform.position = point.transform.position;
+            b.Rect(1, 1).position = point.transform.position;
             b.GetComponent<MapButton>().Set("m_building", location, "m_textLevelsCount", Label(b.transform, "Count"), "m_textLevelsCompleted", Label(b.transform, "Completed"),
                 "m_imageLevelsProgress", Img(b.transform, "Progress", "progress"), "m_imageCompletedMark", Img(b.transform, "CompletedMark", "completed"),
                 "m_imageLockMark", Img(b.transform, "Lock", "lock"));
@@ -149,20 +149,21 @@ namespace Host
                 "m_dataSource", source, "dataSourceName", name, "dataSourceNameNormalized", name + "Norm");
         }
 
-        // The HUD; returns the item panels (the tutorial opens the food panel).
+        // The HUD along the screen's top and bottom edges, apart from the map in the middle; returns the item panels (the tutorial opens
+        // the food panel).
         static MapHudItemsPanel Hud(GameObject canvas, GameObject prefabs, GameObject avatar)
         {
             var hud = Go("Hud", canvas).Rect(1080, 1920).transform;
 
-            var lives = Go("Lives", hud).Add<MapLivesPanel>();
+            var lives = Go("Lives", hud).Rect(100, 100, -50, 880).gameObject.Add<MapLivesPanel>();
             lives.Set("m_textCount", Label(lives.transform, "Count"), "m_textTimer", Label(lives.transform, "Timer"));
             Btn(lives.transform, "ButtonPlus", lives, "PlusButton");
 
-            var coins = Go("Coins", hud).Add<MapCoinsPanel>();
+            var coins = Go("Coins", hud).Rect(100, 100, 150, 880).gameObject.Add<MapCoinsPanel>();
             coins.m_textCounter = Label(coins.transform, "Text");
             Btn(coins.transform, "ButtonPlus", coins, "OnButtonClick");
 
-            var ammo = Go("Ammo", hud).Add<MapAmmoPanel>();
+            var ammo = Go("Ammo", hud).Rect(100, 100, 350, 880).gameObject.Add<MapAmmoPanel>();
             ammo.m_textAmmoCounter = Label(ammo.transform, "Text");
             Btn(ammo.transform, "Button", ammo, "OpenWeaponInventory");
 
@@ -179,7 +180,7 @@ namespace Host
             item.Add<LongPressEventTrigger>();
             Img(item.transform, "Icon");
             Label(Go("TextPanel", item).transform, "Text");
-            var itemsGo = Go("Items", hud).Rect(600, 200).gameObject;
+            var itemsGo = Go("Items", hud).Rect(600, 200, 0, -820).gameObject;
             var panels = new[] { "Food", "Drugs" }.Select(n =>
             {
                 var panel = Go("Panel" + n, itemsGo).Rect(0, 120);
@@ -191,31 +192,33 @@ namespace Host
             items.Set("m_panelsGroup", panels.Select(p => p.transform).ToArray(), "m_itemPrefab", item, "m_panelCounters", counters, "m_itemsPanelOpenCloseClip", Dialogs.Clip("panel"),
                 "m_panelsInventoryGroups", new[] { New<MapHudItemsPanel.PanelGroups>("groups", new[] { InventoryItemGroup.Food }),
                     New<MapHudItemsPanel.PanelGroups>("groups", new[] { InventoryItemGroup.Drugs, InventoryItemGroup.Vitamins }) });
-            Btn(hud, "ButtonSettings", items, "OpenSettings");
+            Btn(hud, "ButtonSettings", items, "OpenSettings").gameObject.Rect(160, 80, 440, -880);
 
             var weapon = Cell(prefabs.transform, "WeaponRow");
             WeaponStats(weapon, "Params");
             var weaponPopup = Go("WeaponPopup", hud).Rect(0, 0).gameObject;
             var popup = weaponPopup.Add<MapHudWeaponPopup>("m_itemPrefab", weapon, "m_content", Go("Content", weaponPopup).Rect(600, 400), "m_targetSize", new Vector2(600, 400),
                 "m_audioSource", weaponPopup.Add<AudioSource>());
-            Btn(hud, "ButtonWeapons", popup, "Toggle");
+            Btn(hud, "ButtonWeapons", popup, "Toggle").gameObject.Rect(160, 80, -440, -880);
 
             var inventory = Btn(hud, "ButtonInventory", null, null).gameObject;
+            inventory.Rect(160, 80, -440, -760);
             inventory.Add<OnClickCall>("target", inventory.Add<MapInventoryButton>(), "method", "OnClick");
 
-            var watch = Go("Watch", hud).Rect(100, 100).gameObject;
+            var watch = Go("Watch", hud).Rect(100, 100, 450, 760).gameObject;
             var overlay = Go("TimeOverlay", canvas).Rect(1080, 1920).gameObject.Add<Animator>();
             var watchButton = watch.Add<MapWatchButton>();
             watch.Add<Animator>();
             watchButton.Set("m_hoursArrow", Img(watch.transform, "HoursArrow", "hours_arrow").transform, "m_timeOverlay", overlay, "m_clickClip", Dialogs.Clip("watch"));
             Btn(watch.transform, "Button", watchButton, "OnClick");
 
-            var shop = Go("GiftShop", hud).Add<GiftButton>();
+            var shop = Go("GiftShop", hud).Rect(100, 100, 440, -760).gameObject.Add<GiftButton>();
             shop.Set("m_freeGiftImage", Img(shop.transform, "FreeGift", "free_gift"));
             Btn(shop.transform, "Button", shop, "OnClick");
 
             // Gifts: the pickup button starts active (it hides itself when nothing is pending), the helicopter drops them.
             var pickup = Btn(hud, "GiftPickup", null, null).gameObject;
+            pickup.Rect(160, 80, -440, 700);
             var pickupButton = pickup.Add<GiftPickupButton>();
             pickup.Add<OnClickCall>("target", pickupButton, "method", "PickupGift");
             pickupButton.Set("m_text", Label(pickup.transform, "Count"), "m_backSmall", Img(pickup.transform, "BackSmall", "gift_small").gameObject,

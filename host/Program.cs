@@ -10,7 +10,7 @@ namespace Host
         {
             int seed = 0;
             bool debugBuild = false;
-            string scene = "EpisodeSelection";
+            string scene = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--seed" && i + 1 < args.Length)

@@ -108,6 +108,10 @@ public class DialogM3LevelStart : DialogBase
 
       UIItemListUtils.UpdateItemsList(taskItemList, m_tasksContent, m_tasksItemPrefab);
     }
+    else
+    {
+      m_tasksContent.DestroyChildren();
+    }
 
     if (m3LevelParams.lootLists.Length > 0)
     {

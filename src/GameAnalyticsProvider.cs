@@ -30,7 +30,7 @@ public class GameAnalyticsProvider : MonoBehaviour
 
     public void LocationProgressionEvent(MapLocationInfo location, GA_Progression.GAProgressionStatus status)
     {
-        var episode = location.Episode.NameTextId;
+        var episode = location.Episode != null ? location.Episode.NameTextId : string.Empty;
         var textNameId = location.Id;
 
         episode = ReplaceWrongSymbols(episode);

@@ -59,6 +59,11 @@ public class CombatSceneTests
         Assert.Contains("Combat/AttackPanel/Hit | 70%", show);
         Assert.Contains("Combat/AttackPanel/Crit | 10%", show);
 
+        // The panel covers no other enemy: a tap on the zombie beside the aimed one aims at it.
+        Run("tap Combat/Field/Enemies/Enemy1");
+        Assert.Equal(20, player.Ammo);
+        Assert.InRange(Game.Find("Combat/AttackPanel").transform.position.x, -3.7f, -3.3f);
+        Run("tap Combat/Field/Enemies/Enemy0");
         Run("tap Combat/AttackPanel");
         Assert.Equal(7, player.ActionPoints);
         Assert.Equal(19, player.Ammo);
@@ -104,11 +109,9 @@ public class CombatSceneTests
         Assert.Equal(1, Enum.GetValues<CombatManager.EnemyId>().Sum(id => GamePlayer.Instance.GetEnemyKilled(GameProgress.Instance.EpisodeIndex, id)));
     }
 
-    [Fact]
-    public void KillingEveryEnemyShowsTheKilledAndGoesBackToTheMap()
+    // Knife in hand: fires at the nearest enemy while it is in reach, else walks right, else ends the turn.
+    internal static void KillEveryEnemy(CombatPlayer player)
     {
-        var player = Combat();
-        // Knife in hand: fire at the nearest enemy while it is in reach, else walk right, else end the turn.
         for (int i = 0; i < 40 && CombatManager.Instance.Enemies.Any(e => e.Health > 0); i++)
         {
             var enemy = CombatManager.Instance.Enemies.Where(e => e.Health > 0).OrderBy(e => e.Column).First();
@@ -127,8 +130,15 @@ public class CombatSceneTests
                 Run("tap " + Hud + "EndTurn", "wait 5");
             }
         }
-        Assert.Equal(1, player.Column);
         Run("wait 2");
+    }
+
+    [Fact]
+    public void KillingEveryEnemyShowsTheKilledAndGoesBackToTheMap()
+    {
+        var player = Combat();
+        KillEveryEnemy(player);
+        Assert.Equal(1, player.Column);
         Assert.True(IsOpen<DialogCombatLevelComplete>());
         var show = Game.Execute("show");
         Assert.Contains("KilledEnemies/Content/Item0/ItemIcon | enemy_Zombie", show);
@@ -167,8 +177,10 @@ public class CombatSceneTests
     {
         var player = Combat(true);
         Assert.Contains("TutorialCanvas/TutorialCombat/Dialog0/Text | Tap a zombie", Game.Execute("show"));
-        Run("tap " + Hud + "EndTurn");
+        // The shade takes every tap and click off the zombie, the back button's too.
+        Run("tap " + Hud + "EndTurn", "click Canvas/ButtonBack");
         Assert.True(player.IsTurn);
+        Assert.Equal("Combat", SceneManager.GetActiveScene().name);
         Run("tap Combat/Field/Enemies/Enemy0", "wait 1");
         Assert.Contains("TutorialCanvas/TutorialCombat/Dialog1/Text | Tap the panel to fire", Game.Execute("show"));
         // The aim step is not saved: after a restart it comes again.

@@ -8,7 +8,7 @@ using Xunit;
 internal static class Commands
 {
     // Starts the game as host does (with its --scene, on that scene) on a fresh save holding what savedData writes.
-    internal static void Fresh(Action savedData = null, bool debugBuild = false, string scene = "EpisodeSelection")
+    internal static void Fresh(Action savedData = null, bool debugBuild = false, string scene = null)
     {
         string prefs = Path.Combine(Path.GetTempPath(), "game-tests.prefs.json");
         Environment.SetEnvironmentVariable("GAME_PREFS", prefs);

@@ -218,6 +218,14 @@ public class M3Tests
         Assert.Contains("Mat/Price | 50", Game.Execute("show"));
         Assert.Equal(1, PlayerPrefs.GetInt("TutorialM3BonusMat.TutorialStepIndex"));
 
+        // The free retort of its level's tutorial upgrades what the player placed (a base item becomes a drawn one).
+        Level(false, () => { ZPlayerPrefs.SetInt("Location:0:1", 1); ZPlayerPrefs.SetInt("Location:0:2", 2); }, 2);
+        Tap(0, 0);
+        var placed = Id(0, 0);
+        Bonus("Retort");
+        Assert.NotEqual(placed, Id(0, 0));
+        Assert.Null(Game.Find("TutorialM3BonusRetortCanvas"));
+
         // On the third location's sixth level (timed, with tasks) the clock is taught when 5 seconds are left.
         Level(false, () => { ZPlayerPrefs.SetInt("Location:0:1", 1); ZPlayerPrefs.SetInt("Location:0:2", 5); PlayerPrefs.SetInt("TutorialM3BonusClock.TutorialStepIndex", 0); }, 2);
         Run("wait 54");

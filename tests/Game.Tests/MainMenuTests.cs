@@ -1,4 +1,6 @@
+using System.Linq;
 using Host;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Commands;
@@ -9,7 +11,7 @@ public class MainMenuTests
     [Fact]
     public void EachButtonLoadsItsTestSceneAndItsBackButtonReturns()
     {
-        Fresh(scene: "MainMenu");
+        Fresh(() => PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", 3), scene: "MainMenu");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         foreach (var pair in new[] { "ButtonMap:TestDrawing", "ButtonNewMap:Demo", "ButtonMatch3:matchthemup", "ButtonCombat:Combat" })
         {
@@ -26,5 +28,19 @@ public class MainMenuTests
             Run("click Canvas/ButtonBack");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
+    }
+
+    [Fact]
+    public void AFightFromTheMenuEndsWithItsResultAndStartsAgain()
+    {
+        Fresh(() => PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", 3), scene: "MainMenu");
+        Run("click Canvas/MainMenu/ButtonCombat");
+        CombatSceneTests.KillEveryEnemy(CombatManager.Instance.Player);
+        Assert.True(IsOpen<DialogCombatLevelComplete>());
+
+        // Without a map location the closed result starts the fight again.
+        Run("click DialogManager/DialogCombatLevelComplete(Clone)/Panel/ButtonClose", "wait 2");
+        Assert.Equal("Combat", SceneManager.GetActiveScene().name);
+        Assert.Equal(3, CombatManager.Instance.Enemies.Count(e => e.Health > 0));
     }
 }

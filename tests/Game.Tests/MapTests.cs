@@ -15,7 +15,7 @@ public class MapTests
     private const string Hud = "Canvas/Hud/";
 
     // Starts the game on a fresh save holding what savedData writes (by default past the map tutorial), then opens the map.
-    internal static void Map(Action savedData = null, bool tutorialDone = true)
+    internal static void Map(Action savedData = null, bool tutorialDone = true, bool debugBuild = false)
     {
         Fresh(() =>
         {
@@ -24,7 +24,7 @@ public class MapTests
                 PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
             }
             savedData?.Invoke();
-        });
+        }, debugBuild);
         Run("click Canvas/EpisodeSelection/ScrollSnap/Content/Item0");
     }
 
@@ -134,6 +134,9 @@ public class MapTests
         Run("click TutorialCanvas/TutorialMap", "wait 1");
         Assert.NotNull(Game.Find(Tutorial + "Dialog1"));
         Assert.NotNull(Game.Find(Tutorial + "ClickRect1/ArrowAnchor/Arrow"));
+        // Off the step's location the shade takes the click: the watch does not end the step.
+        Run("click " + Hud + "Watch/Button", "wait 1");
+        Assert.NotNull(Game.Find(Tutorial + "Dialog1"));
         Run("click " + Buttons + "Location0", "wait 2");
         Assert.NotNull(Game.Find(Tutorial + "Dialog2"));
         Assert.True(IsOpen<DialogM3LevelStart>());
@@ -193,6 +196,23 @@ public class MapTests
         Assert.Equal(90, (int)GamePlayer.Instance.Fullness);
         Assert.Equal("matchthemup_tutorial", SceneManager.GetActiveScene().name);
         Assert.Equal("ID_E1_LOC_01", GameManager.Instance.CurrentLocation.Id);
+    }
+
+    [Fact]
+    public void ALevelWithoutTasksListsNoneAfterOneWithTasks()
+    {
+        Map(() =>
+        {
+            FirstLocationDone();
+            ZPlayerPrefs.SetInt("PlayerLevel:0", 2);
+        }, debugBuild: true);
+        Run("click " + Buttons + "Location1");
+        Assert.Contains("DialogM3LevelStart(Clone)/Panel/Tasks/Content/Item0", Show());
+
+        Run("click DialogManager/DialogM3LevelStart(Clone)/Panel/ButtonClose", "key P", "click DialogManager/DebugPanel(Clone)/ButtonUnlockAllLocations", "key P",
+            "click " + Buttons + "Location2", "click " + Buttons + "Location2", "wait 3");
+        Assert.True(IsOpen<DialogM3LevelStart>());
+        Assert.DoesNotContain("DialogM3LevelStart(Clone)/Panel/Tasks/Content/Item0", Show());
     }
 
     [Fact]

@@ -13,6 +13,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 30f;
         public static event Action Tweens;
         public static bool IsDebugBuild { get; set; }
+        public static bool IsEditor { get; set; }
         public static bool QuitRequested { get; internal set; }
         // How many exceptions Debug.LogException has logged (host's commands and the tests check it).
         public static int LoggedExceptions { get; internal set; }

@@ -237,6 +237,10 @@ namespace UnityEngine.EventSystems
                         {
                             call(handler);
                         }
+                        catch (System.Reflection.TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException ?? e);
+                        }
                         catch (Exception e)
                         {
                             Debug.LogException(e);
