@@ -8,10 +8,16 @@ using static Commands;
 // The developer main menu, opened as a developer does (host's --scene MainMenu): each button loads its test scene, whose back button returns to the menu.
 public class MainMenuTests
 {
+    // Opens the menu on a fresh save past the combat tutorial, whose shade would cover the fight's back button.
+    private static void Menu()
+    {
+        Fresh(() => PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", 3), scene: "MainMenu");
+    }
+
     [Fact]
     public void EachButtonLoadsItsTestSceneAndItsBackButtonReturns()
     {
-        Fresh(() => PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", 3), scene: "MainMenu");
+        Menu();
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         foreach (var pair in new[] { "ButtonMap:TestDrawing", "ButtonNewMap:Demo", "ButtonMatch3:matchthemup", "ButtonCombat:Combat" })
         {
@@ -33,7 +39,7 @@ public class MainMenuTests
     [Fact]
     public void AFightFromTheMenuEndsWithItsResultAndStartsAgain()
     {
-        Fresh(() => PlayerPrefs.SetInt("TutorialCombat.TutorialStepIndex", 3), scene: "MainMenu");
+        Menu();
         Run("click Canvas/MainMenu/ButtonCombat");
         CombatSceneTests.KillEveryEnemy(CombatManager.Instance.Player);
         Assert.True(IsOpen<DialogCombatLevelComplete>());
