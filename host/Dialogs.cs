@@ -33,12 +33,14 @@ namespace Host
             return clip;
         }
 
-        // The frame every dialog shares: an overlay and the animated panel that holds the content.
+        // The frame every dialog shares: an overlay over the whole screen, which takes every click outside the dialog, and the
+        // animated panel that holds the content.
         static T Dialog<T>(Transform parent = null, bool close = true) where T : DialogBase
         {
             var go = parent == null ? Boot.Prefab(typeof(T).Name) : Go(typeof(T).Name, parent);
             go.Rect(1080, 1920);
             var overlay = Img(go.transform, "Overlay", "overlay");
+            overlay.gameObject.Rect(1080, 1920);
             var panel = Go("Panel", go).Rect(900, 1200).gameObject;
             Img(panel.transform, "Background", "dialog_background");
             var d = go.Add<T>("m_overlay", overlay, "m_animTarget", panel, "m_audioSource", go.Add<AudioSource>());

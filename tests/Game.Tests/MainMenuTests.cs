@@ -43,6 +43,9 @@ public class MainMenuTests
         Run("click Canvas/MainMenu/ButtonCombat");
         CombatSceneTests.KillEveryEnemy(CombatManager.Instance.Player);
         Assert.True(IsOpen<DialogCombatLevelComplete>());
+        // The open result takes the click on the scene's back button.
+        Run("click Canvas/ButtonBack");
+        Assert.Equal("Combat", SceneManager.GetActiveScene().name);
 
         // Without a map location the closed result starts the fight again.
         Run("click DialogManager/DialogCombatLevelComplete(Clone)/Panel/ButtonClose", "wait 2");

@@ -17,8 +17,9 @@ public class TextQuestTests
     [Fact]
     public void SpeechesShowTheSpeakerAChoiceIsTakenAndTheEndRaisesProgressAndLoadsTheMap()
     {
-        MapTests.Map(() =>
+        Commands.Fresh(() =>
         {
+            PlayerPrefs.SetInt("TutorialMap.TutorialStepIndex", 6);
             foreach (var key in new[] { "Location:0:0", "Location:0:1", "Location:0:2", "Location:0:3" })
             {
                 ZPlayerPrefs.SetInt(key, 1);
