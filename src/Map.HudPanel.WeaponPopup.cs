@@ -103,8 +103,8 @@ public class MapHudWeaponPopup : MonoBehaviour
 
     private void UpdateData()
     {
-        Inventory.Record[] items = Inventory.Instance.GetItemsByGroups(InventoryItemGroup.Weapon).ToArray();
-        List<UIItemListUtils.ItemData> itemDatas = items.Where(x => x.count > 0).Select(x => new UIItemListUtils.ItemData() { count = x.count, icon = x.item.Icon}).ToList();
+        Inventory.Record[] items = Inventory.Instance.GetItemsByGroups(InventoryItemGroup.Weapon).Where(x => x.count > 0).ToArray();
+        List<UIItemListUtils.ItemData> itemDatas = items.Select(x => new UIItemListUtils.ItemData() { count = x.count, icon = x.item.Icon}).ToList();
         UIItemListUtils.UpdateItemsList(itemDatas, m_content, m_itemPrefab, true, null);
 
         for (int i = 0; i < m_content.childCount; i++)

@@ -289,6 +289,20 @@ public class MapHudTests
     }
 
     [Fact]
+    public void TheWeaponListShowsTheStatsOfTheWeaponsHeldPastOneNoLongerHeld()
+    {
+        MapTests.Map(() => ZPlayerPrefs.SetString("Inventory", "{\"Inventory\":[{\"ItemId\":\"Spam\",\"Count\":3}]}"));
+        // A gift's knife whose count rounds to nothing leaves a record of none, listed before the pistol.
+        Inventory.Instance.AddItem(InventoryItemId.Knife, 0);
+        Inventory.Instance.AddItem(InventoryItemId.WeaponPistol, 1);
+
+        Run("click " + Hud + "ButtonWeapons");
+        var show = Game.Execute("show");
+        Assert.Contains(Hud + "WeaponPopup/Content/Item0/ItemIcon | item_WeaponPistol", show);
+        Assert.Contains(Hud + "WeaponPopup/Content/Item0/Params/Damage/Text | 20", show);
+    }
+
+    [Fact]
     public void ABoughtGiftIsDroppedOnTheMapAndPickedUpIntoTheInventory()
     {
         MapTests.Map();
