@@ -53,6 +53,7 @@ public class GiftRandomScrollDialog : DialogBase
 
 	private InventoryItemInfo m_selectedItemView;
 	private bool m_isFreeOpen;
+	private Coroutine m_scrollCoroutine;
 
 	/// <summary>
 	/// The reel starts only after the dialog's open and overlay time, so SelectGift must already
@@ -63,7 +64,7 @@ public class GiftRandomScrollDialog : DialogBase
 		base.Open(onClose);
 		LeanTween.delayedCall(OpenAndOverlayTime, () =>
 		{
-			StartCoroutine(ScrollCoroutine());
+			m_scrollCoroutine = StartCoroutine(ScrollCoroutine());
 		});
 	}
 
@@ -129,7 +130,7 @@ public class GiftRandomScrollDialog : DialogBase
 		{
 			m_buyPanel.gameObject.SetActive(false);
 			SelectGift(m_currentGift, m_isFreeOpen);
-			StartCoroutine(ScrollCoroutine());
+			m_scrollCoroutine = StartCoroutine(ScrollCoroutine());
 		}
 		else
 		{
@@ -246,8 +247,8 @@ public class GiftRandomScrollDialog : DialogBase
 
 			var lastCurrent = m_currentScrolling[m_currentScrolling.Count - 1];
 			// While the bottom of the last visible entry is still inside the area, the next
-			// waiting entry is placed directly below it.
-			while (lastCurrent.RectTransform.anchoredPosition.y >= -m_scrollArea.rect.height) // New item needed
+			// waiting entry, if any, is placed directly below it.
+			while (m_waitingScrolling.Count > 0 && lastCurrent.RectTransform.anchoredPosition.y >= -m_scrollArea.rect.height) // New item needed
 			{
 				var newItem = m_waitingScrolling[0];
 				m_currentScrolling.Add(newItem);
@@ -274,7 +275,7 @@ public class GiftRandomScrollDialog : DialogBase
 			}
 
 
-			if (itemBelowEndScrollY.RectTransform.anchoredPosition.y + itemBelowEndScrollY.RectTransform.rect.height >= preEndScrollY)
+			if (itemBelowEndScrollY != null && itemBelowEndScrollY.RectTransform.anchoredPosition.y + itemBelowEndScrollY.RectTransform.rect.height >= preEndScrollY)
 			{
 				AudioManager.PlaySfx(m_itemSwitchClip);
 				itemBelowEndScrollY = m_currentScrolling.Find(i => i.RectTransform.anchoredPosition.y +
@@ -344,7 +345,10 @@ public class GiftRandomScrollDialog : DialogBase
 	{
 		base.OnClose();
 
-		StopCoroutine(ScrollCoroutine());
+		if (m_scrollCoroutine != null)
+		{
+			StopCoroutine(m_scrollCoroutine);
+		}
 		m_currentGift = null;
 		EventManager.SendSimpleEvent(SimpleEvents.AdditionalDialogBuyGiftClosed);
 	}
