@@ -82,7 +82,8 @@ public class MapGraph : MonoBehaviour
     /// <summary>
     /// Explores outward from the start in breadth-first order. Each neighbor's cumulative distance
     /// is computed, and when a point is reached again by a shorter route, its distance and parent
-    /// are replaced. The start must appear in some link, since its neighbor list is read directly.
+    /// are replaced and it is queued again, so that its neighbors are reached by the shorter route
+    /// too. The start must appear in some link, since its neighbor list is read directly.
     /// </summary>
     public List<MapPoint> FindPath(MapPoint start, MapPoint end, out float fullPathLength)
     {
@@ -114,8 +115,8 @@ public class MapGraph : MonoBehaviour
                 MapPoint nextNeighbour = pointNeighbors[i];
                 float neighbourPathLength = curSearchPoint.pathLength + Vector3.Distance(nextPoint.transform.position, nextNeighbour.transform.position);
 
-                // Only a point seen for the first time is queued, so each point is expanded at
-                // most once.
+                // A point seen for the first time is queued; one reached again by a shorter route is
+                // queued again below.
                 if (!searchPoints.ContainsKey(nextNeighbour))
                 {                    
                     searchPoints.Add(nextNeighbour, new SearchPoint()
@@ -135,6 +136,7 @@ public class MapGraph : MonoBehaviour
                     {
                         searchPoint.pathLength = neighbourPathLength;
                         searchPoint.parent = nextPoint;
+                        searchQueue.Enqueue(nextNeighbour);
                     }
                         
                 }
