@@ -201,7 +201,7 @@ public class DialogBase : MonoBehaviour
             .setUseEstimatedTime(m_useRealtime);
     }
 
-    protected virtual void AnimTargetCloseAnimation(LTDescr lastDesc, ref float moveDelay)
+    protected virtual void AnimTargetCloseAnimation(ref LTDescr lastDesc, ref float moveDelay)
     {
         lastDesc = LeanTween.moveLocal(m_animTarget, m_initialPosition, m_closeTime)
                             .setEase(m_closeTween)
@@ -245,7 +245,7 @@ public class DialogBase : MonoBehaviour
         // Close animation
         if (m_animTarget)
         {
-            AnimTargetCloseAnimation(lastDesc, ref moveDelay);
+            AnimTargetCloseAnimation(ref lastDesc, ref moveDelay);
         }
 
         // Close overlay

@@ -32,6 +32,8 @@ public class DialogPopup : DialogBase
     {
         if (!IsOpen)
         {
+            // The clearing left from the last close must not clear the new text and linked object.
+            LeanTween.cancel(gameObject);
             m_initialPosition = transform.InverseTransformPoint(LinkedGameObject.transform.position);
             MakeInvisible();
             base.Open(onClose);
@@ -47,7 +49,7 @@ public class DialogPopup : DialogBase
             {
                 LeanTween.scale(m_animTarget, Vector3.zero, m_closeTime).setEase(m_closeTween).setUseEstimatedTime(m_useRealtime);
             }
-            LeanTween.delayedCall(m_closeTime, () => 
+            LeanTween.delayedCall(gameObject, m_closeTime, () => 
             {
                 Text = string.Empty;
                 LinkedGameObject = null;

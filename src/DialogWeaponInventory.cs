@@ -30,7 +30,7 @@ public class DialogWeaponInventory : DialogBase
         LeanTween.scale(m_animTarget, m_animTargetStartScale, m_openTime).setEase(m_openTween).setDelay(OverlayDelay()).setUseEstimatedTime(m_useRealtime);
     }
 
-    protected override void AnimTargetCloseAnimation(LTDescr lastDesc, ref float moveDelay)
+    protected override void AnimTargetCloseAnimation(ref LTDescr lastDesc, ref float moveDelay)
     {
         lastDesc = LeanTween.scale(m_animTarget, Vector3.zero, m_closeTime).setEase(m_closeTween).setDelay(moveDelay).setUseEstimatedTime(m_useRealtime);
         moveDelay += m_closeTime * 0.5f;
