@@ -74,6 +74,11 @@ public class GUIProgressBar : GUIWidget {
 		mMeshRenderer.sharedMaterials = new Material[] {mMaterial};
 	}
 
+	void OnDestroy() {
+		Destroy(mMesh);
+		Destroy(mMaterial);
+	}
+
 	void Update() {
 		if (!isMeshValid) {
 			mMesh.Clear();
@@ -116,9 +121,9 @@ public class GUIProgressBar : GUIWidget {
 			mMesh.vertices = vertices;
 			mMesh.uv = new Vector2[]{
 				new Vector2(0, 0), 
-				new Vector2(1, 0), 
+				new Vector2(0, 1), 
 				new Vector2(1, 1),
-				new Vector2(0, 1)
+				new Vector2(1, 0)
 			};
 			mMesh.triangles = new int[]{0, 1, 2, 0, 2, 3};
 			mMesh.RecalculateNormals();

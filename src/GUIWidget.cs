@@ -28,7 +28,7 @@ public class GUIWidget : GUIRect {
 		set
 		{
 			mBinding = value;
-			UpdateRect();
+			Invalidate();
 		}
 	}
 	

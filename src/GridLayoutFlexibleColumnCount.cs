@@ -28,12 +28,10 @@ public class GridLayoutFlexibleColumnCount : UIBehaviour
 		{
 			int horizontalPadding = m_target.padding.left + m_target.padding.right;
 			float spacing = m_target.spacing.x;
-			// The first estimate ignores spacing. That count then gives the gaps to subtract:
-			// width 700, padding 20, cells 100 and spacing 10 give floor(680/100)=6, then
-			// floor((680-50)/100)=6.
-			int count = Mathf.Max(m_minColumnCount, (int)Mathf.Floor((m_rt.rect.width - horizontalPadding) / m_target.cellSize.x));
-			m_target.constraintCount = Mathf.Max(m_minColumnCount, (int)Mathf.Floor((m_rt.rect.width - horizontalPadding - (count - 1) * spacing)
-				/ m_target.cellSize.x));
+			// n cells fit while n cells and the n-1 gaps between them fit: width 1000, no padding,
+			// cells 100 and spacing 50 give floor(1050/150)=7.
+			int count = Mathf.Max(m_minColumnCount, (int)Mathf.Floor((m_rt.rect.width - horizontalPadding + spacing) / (m_target.cellSize.x + spacing)));
+			m_target.constraintCount = count;
 		}
 	}
 

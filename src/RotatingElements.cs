@@ -56,7 +56,7 @@ public class RotatingElements : MonoBehaviour
 
         Vector3 wheelTopWorldPos = transform.position;
         wheelTopWorldPos.y = wheelTopWorldPos.y + radius + childWidth;
-        wheelSizeInPxels = tranformCamera.WorldToScreenPoint(wheelTopWorldPos - transform.position).magnitude;
+        wheelSizeInPxels = (tranformCamera.WorldToScreenPoint(wheelTopWorldPos) - tranformCamera.WorldToScreenPoint(transform.position)).magnitude;
         UpdatePositions(true);
     }
 
@@ -129,10 +129,10 @@ public class RotatingElements : MonoBehaviour
                 float frameAngle = scrollRadPerSecond * (Time.time - scrollPrevTime);
                 scrollPrevTime = Time.time;
 
-                if (frameAngle > scrollingTargetAngle - angleOffset)
-                    frameAngle = angleOffset - scrollingTargetAngle;
+                if (frameAngle > Mathf.Abs(scrollingTargetAngle - angleOffset))
+                    frameAngle = Mathf.Abs(scrollingTargetAngle - angleOffset);
 
-                angleOffset += frameAngle;
+                angleOffset += Mathf.Sign(scrollingTargetAngle - angleOffset) * frameAngle;
             }
         }
 
