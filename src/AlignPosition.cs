@@ -11,7 +11,7 @@ public class AlignPosition : MonoBehaviour
 	{
 		if (m_camera == null)
 			m_camera = Camera.main;
-		if (!m_camera.orthographic)
+		if (m_camera != null && !m_camera.orthographic)
 			Debug.LogWarning("Target camera must be orthographic");				
 		
 		Align();
@@ -48,7 +48,7 @@ public class AlignPosition : MonoBehaviour
 			float orthographicSize = cam.orthographicSize;
 			float orthographicSizeX = cam.aspect * orthographicSize;
 
-			Vector3 pos = cam.transform.TransformPoint(transform.position);
+			Vector3 pos = cam.transform.InverseTransformPoint(transform.position);
 			m_preview.x = (float)pos.x/orthographicSizeX;
 			m_preview.y = (float)pos.y/orthographicSize;
 		}

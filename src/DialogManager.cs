@@ -94,9 +94,9 @@ public class DialogManager : MonoBehaviour
 
                 m_debugPanel.SetActive(false);
             }
-        }
 
-        DontDestroyOnLoad(gameObject);
+            DontDestroyOnLoad(gameObject);
+        }
     }
 
     public T GetDialog<T>() where T : DialogBase

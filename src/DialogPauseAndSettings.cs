@@ -8,7 +8,8 @@ using UnityEngine.Audio;
 public class DialogPauseAndSettings : DialogBase
 {
   public static readonly string ConfigMapSettings = "Language,Help,Sound,Sfx,MainMenu,Notifications";
-  public static readonly string ConfigM3Pause = "Surrender,Help,Sound,Sfx,Notifications";
+  // The same buttons as the combat pause, listed in another order so that Open tells the two apart.
+  public static readonly string ConfigM3Pause = "Help,Surrender,Sound,Sfx,Notifications";
   public static readonly string ConfigCombatPause = "Surrender,Help,Sound,Sfx,Notifications";
   public GameObject toMainMenuButton;
   public Text toMainMenuText;

@@ -32,7 +32,7 @@ public class ListScrollIndicator : MonoBehaviour
         StartCoroutine(UpdateIndicatorInternal());
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         m_scrollRect.onValueChanged.RemoveListener(OnScrollValueChanged);
     }
