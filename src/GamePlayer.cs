@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using TextUtils;
 using ZExtra;
 using ZExtra.SVars;
@@ -136,7 +137,7 @@ public class GamePlayer : MonoBehaviour
 
                 m_livesCount = Mathf.Clamp(m_livesCount + livesToRefill, 0, m_maxLivesCount);
 
-                ZPlayerPrefs.SetString("LastLifeRefillTime", Convert.ToString(m_lastLifeRefillTime), true);
+                ZPlayerPrefs.SetString("LastLifeRefillTime", Convert.ToString(m_lastLifeRefillTime, CultureInfo.InvariantCulture), true);
                 ZPlayerPrefs.SetInt("LivesCount", m_livesCount, true);
             }
         }
@@ -185,7 +186,7 @@ public class GamePlayer : MonoBehaviour
                 if (m_livesCount == m_maxLivesCount)
                 {
                     m_lastLifeRefillTime = UnbiasedTimeProvider.Now;
-                    ZPlayerPrefs.SetString("LastLifeRefillTime", Convert.ToString(m_lastLifeRefillTime), true);
+                    ZPlayerPrefs.SetString("LastLifeRefillTime", Convert.ToString(m_lastLifeRefillTime, CultureInfo.InvariantCulture), true);
                 }
                 --m_livesCount;
             }
@@ -304,7 +305,7 @@ public class GamePlayer : MonoBehaviour
         m_ammo = ZPlayerPrefs.GetInt("PlayerAmmo", CharacterParams.InitialAmmo, true);
         m_coins = ZPlayerPrefs.GetInt("PlayerCoins", CharacterParams.InitialCoins, true);
 
-	    m_lastLifeRefillTime = Convert.ToDateTime(ZPlayerPrefs.GetString("LastLifeRefillTime", Convert.ToString(UnbiasedTimeProvider.Now), true));
+	    m_lastLifeRefillTime = Convert.ToDateTime(ZPlayerPrefs.GetString("LastLifeRefillTime", Convert.ToString(UnbiasedTimeProvider.Now, CultureInfo.InvariantCulture), true), CultureInfo.InvariantCulture);
         m_maxLivesCount = ZPlayerPrefs.GetInt("MaxLivesCount", 3, true);
         m_livesCount = ZPlayerPrefs.GetInt("LivesCount", m_maxLivesCount, true);
 	    UpdateLivesCount();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Host;
@@ -353,6 +354,31 @@ public class MapHudTests
         Assert.Equal(3, GamePlayer.Instance.GetLivesCount());
         Assert.Equal(0, (int)GamePlayer.Instance.Coins);
         Assert.Contains(Hud + "Lives/Timer | --:--", Game.Execute("show"));
+    }
+
+    [Fact]
+    public void TheNextLifeTimerIsKeptWhenTheDeviceLanguageChangesBetweenRuns()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            // Lives ran out an hour and a half ago: one is back, the next comes in half an hour.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            MapTests.Map(() =>
+            {
+                ZPlayerPrefs.SetInt("LivesCount", 1, true);
+                ZPlayerPrefs.SetString("LastLifeRefillTime", UnbiasedTimeProvider.Now.AddMinutes(-90).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), true);
+            });
+            Run("quit");
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Game.Boot();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(2, GamePlayer.Instance.GetLivesCount());
+        Assert.InRange(GamePlayer.Instance.SecondsToNextLife(), 1700, 1800);
     }
 
     [Fact]
