@@ -221,7 +221,7 @@ namespace TextUtils
 				}
 				public int CompareTo(ParsedListElement other)
 				{
-					return m_srcFirstIndex - other.m_srcFirstIndex;
+					return m_srcFirstIndex != other.m_srcFirstIndex ? m_srcFirstIndex - other.m_srcFirstIndex : other.m_srcLastIndex - m_srcLastIndex;
 				}
 
 				public string Substring
@@ -308,6 +308,12 @@ namespace TextUtils
 				}
 
 				toProcess.Sort();
+				// A match that starts inside the one before it (the longer one first at the same start) is dropped.
+				for (int i = 1; i < toProcess.Count; ++i)
+				{
+					if (toProcess[i].StartIndex <= toProcess[i - 1].EndIndex)
+						toProcess.RemoveAt(i--);
+				}
 
 				if (toProcess.Count == 0)
 				{
@@ -385,6 +391,7 @@ namespace TextUtils
 						{
 							element.Provider = m_globalProvider;
 							element.Value = element.Provider.GetTokenValue(tokenId);
+							m_globalProvider.SubcribeOnTokenChange(this, tokenId);
 							changed = true;
 						}
 						else
@@ -415,12 +422,15 @@ namespace TextUtils
 						{
 							element.Provider = provider;
 							element.Value = provider.GetTokenValue(tokenId);
+							provider.SubcribeOnTokenChange(this, tokenId);
 							changed = true;
 						}
 						else if (element.Provider == m_globalProvider && provider == m_localProvider)
 						{
+							m_globalProvider.UnsubcribeOnTokenChange(this, tokenId);
 							element.Provider = provider;
 							element.Value = provider.GetTokenValue(tokenId);
+							provider.SubcribeOnTokenChange(this, tokenId);
 							changed = true;
 						}
 					}
@@ -481,7 +491,7 @@ namespace TextUtils
 				}
 			}
 		}
-		~TextTokenManager()
+		private void OnDestroy()
 		{
 			if (m_tokens != null)
 			{
