@@ -275,9 +275,9 @@ public class InputManager : MonoBehaviour
         // button up
         if (Input.GetMouseButtonUp(0))
         {
-            // Releasing over UI is ignored unless a long press was reported, so a long press that
-            // ends over UI still gets its Release and cleanup.
-            if(IsPointerOverUnityUI() && !m_wasLongPress)
+            // Releasing over UI is ignored unless the press reached an InputHandler, so a press,
+            // long press or drag that ends over UI still gets its Release and cleanup.
+            if(IsPointerOverUnityUI() && !m_isHandling)
             {
                 return;
             }
