@@ -69,7 +69,9 @@ public class AudioPlayRepeat : MonoBehaviour
 
     public void Play(System.Action onPlayCompleted)
     {
-        // Each Play restarts the count, so a count of 3 gives three passes of the loop.
+        // Each Play ends a loop still running (whose onPlayCompleted is then not called) and
+        // restarts the count, so a count of 3 gives three passes of the loop.
+        StopAllCoroutines();
         m_repeates = m_repeatCount;
         StartCoroutine(PlayRepeat(onPlayCompleted));
     }

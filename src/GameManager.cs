@@ -184,7 +184,7 @@ public class GameManager : MonoBehaviour
 
         if (async)
         {
-            result = SceneManager.LoadSceneAsync("Work_ep1");
+            result = SceneManager.LoadSceneAsync(levelName);
         }
         else
         {

@@ -127,7 +127,6 @@ namespace Assets.Scripts.Advertising.AdvertisingProviders
             if (RewardedVideoAvailable)
             {
                 RewardedVideoAvailable = false;
-                RewardedVideoCurrencyId = string.Empty;
 
                 m_sponsorPayPlugin.StartBrandEngage();
             }
@@ -198,6 +197,7 @@ namespace Assets.Scripts.Advertising.AdvertisingProviders
             }
 
             RaiseRewardedVideoResultReceived(RewardedVideoCurrencyId, result);
+            RewardedVideoCurrencyId = string.Empty;
         }
 
         private void OnSuccessfulCurrencyRequestReceived(SponsorPay.SuccessfulCurrencyResponse response)
