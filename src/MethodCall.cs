@@ -35,8 +35,6 @@ public class MethodCall
 
     public object Run ()
     {
-        Prepare ();
-
         if (m_target != null)
         {
             Debug.Log("Run call " + m_target.name + "." + m_targetComponent + "." + m_targetMethod);
@@ -44,8 +42,10 @@ public class MethodCall
         else
         {
             Debug.LogWarning("Can't run call. Target is not set!");
+            return null;
         }
 
+        Prepare ();
         return m_method.Invoke (m_component, null);
     }
 
