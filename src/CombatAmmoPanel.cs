@@ -25,8 +25,12 @@ public class CombatAmmoPanel : MonoBehaviour
 				lastVal = val;
 
 				Rect r	= m_origSprite.rect;
-				r.width = Mathf.Min(r.width, val * 14.4f) + 3;
+				r.width = Mathf.Min(r.width, val * 14.4f + 3);
 				
+				if (m_fill.sprite != m_origSprite)
+				{
+					Destroy(m_fill.sprite);
+				}
 				m_fill.sprite = Sprite.Create(m_origSprite.texture, r, Vector2.up * 0.5f, m_pixelsToUnits, 0, SpriteMeshType.FullRect);
 
 				m_text.text = val.ToString();

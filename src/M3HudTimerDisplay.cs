@@ -39,7 +39,7 @@ public class M3HudTimerDisplay : MonoBehaviour {
 
     void UpdateText()
     {
-        if (matchTimer.HasTimeout)
+        if (matchTimer && matchTimer.HasTimeout)
         {
             float time = 0.0f;
             time = matchTimer.TimeToEnd;

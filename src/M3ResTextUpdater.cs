@@ -66,7 +66,10 @@ public class M3ResTextUpdater : MonoBehaviour
                 textMeshRes.color = (value >= maxResValue) ? maxResTextColor : resTextColor;
             }
 
-            textMeshTask.color = (value >= taskResValue) ? Color.green : Color.white;
+            if (textMeshTask != null)
+            {
+                textMeshTask.color = (value >= taskResValue) ? taskAccomplishedColor : taskInProgressColor;
+            }
 
             if (hasTask && !isTaskAccomplished && taskResValue <= value)
             {

@@ -2136,7 +2136,7 @@ public class MatchThemUp : MonoBehaviour
 					InstatiateBonusEffectBomb(item);
 
                     item.gameObject.RemoveColliders();
-                    bombCenter.gameObject.ChangeSortingLayer("M3TopItem");
+                    item.gameObject.ChangeSortingLayer("M3TopItem");
                     Vector3 neighbourPos = item.transform.position;
                     Vector3 destPos = neighbourPos + (neighbourPos - bombPos).normalized * m_explodedItemAnimMoveDistance;
                     float time;
@@ -2907,11 +2907,11 @@ public class MatchThemUp : MonoBehaviour
         // Random count objects chosen
         for (int i = 0; i < spawnCountInfo.itemsPerStep; ++i)
         {
-            MatchThemUpCommon.MatchPrefabs nextItemObject = ChooseRandomObject(itemsRoot, childNextTurnProbabilityRange).Value;
-            GameObject newObject = InstantiateItem(nextItemObject, false);
+            MatchThemUpCommon.MatchPrefabs nextItemObject = ChooseRandomObject(randomItemsRoot, spawnChildNextTurnProbabilityRange).Value;
             int column, row;
             if (FindRandomFreeTile(out column, out row))
             {
+                GameObject newObject = InstantiateItem(nextItemObject, false);
                 mapItems.AddTile(newObject.GetComponent<Tile>(), column, row);
                 newObject.gameObject.transform.localScale = Vector3.zero;
                 LeanTween.scale(newObject.gameObject, Vector3.one, 0.25f).setEase(LeanTweenType.easeInOutBack);

@@ -7,7 +7,7 @@ public class TileMapHex : TileMapBase
     {
         // Get Tile Position
         Vector2 coords = HexUtil.HexOddQToPixel(new Vector2(col, row), TileWidth / 2);
-        Vector3 v = new Vector3(coords.x, coords.y, 0);
+        Vector3 v = new Vector3(coords.x + TileWidth / 2, coords.y + TileHeight / 2, 0);
         return transform.TransformPoint(new Vector3(v.x, v.y, 1));
     }
 

@@ -68,7 +68,7 @@ public class TileMapSquare : TileMapBase
     {
         Tile tile = tileGameObject.GetComponent<Tile>();
         Vector2 coords = new Vector2(tile.Column, tile.Row);
-        Vector3 v = new Vector3(coords.x * TileWidth + TileWidth / 2, coords.y * TileHeight + TileHeight / 2, 0);
+        Vector3 v = new Vector3(coords.x * TileWidth + TileWidth / 2, 0, coords.y * TileHeight + TileHeight / 2);
         tileGameObject.transform.position = transform.position + v;
     }
 

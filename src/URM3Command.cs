@@ -52,10 +52,13 @@ abstract class URM3CommandBase : UndoRedoCommand
             }
             if (URM3CommandBase.historyRootTransform != null)
             {
-                Transform[] childList = URM3CommandBase.historyRootTransform.GetComponentsInChildren<Transform>();
+                Transform[] childList = URM3CommandBase.historyRootTransform.GetComponentsInChildren<Transform>(true);
                 foreach (Transform child in childList)
                 {
-                    child.parent = value;
+                    if (child.parent == URM3CommandBase.historyRootTransform)
+                    {
+                        child.parent = value;
+                    }
                 }
             }
             URM3CommandBase.historyRootTransform = value;
@@ -303,6 +306,7 @@ class URM3CommandComplex : URM3CommandBase
         {
             command.Dispose();
         }
+        base.Dispose();
     }
 
     public void AddCommand(URM3CommandBase command, string commandName)

@@ -95,6 +95,17 @@ public class CombatSceneTests
         Assert.Contains("Message(Clone) | Not enough action points!", Game.Execute("show"));
     }
 
+    // The ammo bar's fill is cut from its sprite by the ammo count, never wider than the sprite.
+    [Fact]
+    public void TheAmmoBarShowsTheAmmoWithinItsSprite()
+    {
+        var player = Combat();
+        player.Ammo = 30;
+        Run("wait 1");
+        Assert.Contains("Combat/Hud/Ammo/Text | 30", Game.Execute("show"));
+        Assert.Equal(300, Game.Find(Hud + "Ammo/Fill").GetComponent<SpriteRenderer>().sprite.rect.width);
+    }
+
     [Fact]
     public void ACriticalHitKillsTheEnemy()
     {

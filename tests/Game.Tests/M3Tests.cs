@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -78,6 +79,46 @@ public class M3Tests
         Assert.Contains("M3/M3GUI/Energy/Value | 9", show);
         Run("wait 15");
         Assert.Contains("M3/M3GUI/HudTimer/Text | 02:3", Game.Execute("show"));
+    }
+
+    private static string[] Names(Transform t)
+    {
+        return Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name).ToArray();
+    }
+
+    // The third location's fifth level is random: each placed item brings one from the level's spawn settings (a base item) onto a
+    // free cell, and none when it took the last one; the board is played full, a tap on the first free cell a turn, until a level
+    // ends on such a tap. The undo history keeps its last 16 steps.
+    [Fact]
+    public void ARandomLevelSpawnsItsSpawnItemsOnFreeCellsOnly()
+    {
+        bool lastCellTaken = false;
+        int longest = 0;
+        for (int level = 0; level < 10 && !(lastCellTaken && longest > 16); level++)
+        {
+            Level(false, () => { ZPlayerPrefs.SetInt("Location:0:1", 1); ZPlayerPrefs.SetInt("Location:0:2", 4); }, 2);
+            var items = Game.Find("M3/M3Map/MapItems").transform;
+            for (int turn = 1; ; turn++)
+            {
+                var before = Names(items);
+                var free = Names(Game.Find("M3/M3Map/MapGround").transform).Except(before).ToArray();
+                if (free.Length == 0)
+                {
+                    longest = Math.Max(longest, turn - 1);
+                    break;
+                }
+                Run("tap M3/M3Map/MapGround/" + free[0]);
+                var spawned = Names(items).Except(before).Where(n => n != free[0]).ToArray();
+                if (items.childCount == before.Length + 2)
+                {
+                    Assert.Equal("Base0", Id(int.Parse(spawned[0].Split('_')[1]), int.Parse(spawned[0].Split('_')[2])));
+                }
+                lastCellTaken |= free.Length == 1 && items.childCount == before.Length + 1;
+                Assert.DoesNotContain("\nM3Item", "\n" + Game.Execute("show"));
+                Assert.InRange(GameObject.Find("HistoryRoot").transform.childCount, 1, 16);
+            }
+        }
+        Assert.True(lastCellTaken && longest > 16);
     }
 
     private static void Bonus(string bonus, string target = null)
