@@ -153,7 +153,7 @@ public class CombatHealthPanel : MonoBehaviour
     
     private void Transition(Color sourceBackColor, Color targetBackColor, Color sourceFillColor, Color targetFillColor, Color sourceTextColor, Color targetTextColor, float freezeAlpha)
     {
-        LeanTween.value(gameObject, f =>
+        LeanTween.value(m_fill.gameObject, f =>
             {
                 var animPathPos = f / m_transitionAnimTime;
                 m_healthSign.color = Color.Lerp(sourceBackColor, targetBackColor, animPathPos);

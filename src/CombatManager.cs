@@ -171,6 +171,7 @@ public class CombatManager : MonoBehaviour
 		if (restartMode == RestartModes.Full)
 		{
 			m_field.transform.localPosition = m_fieldInitLocalPos - Vector3.right * (CellSize.x * m_player.Column);
+			m_killedEnemiesCount = new int[(int)EnemyId.Count];
 			GenerateEnemies();
 		}
 	}

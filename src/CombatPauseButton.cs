@@ -18,6 +18,7 @@ public class CombatPauseButton : MonoBehaviour
     {
         GetComponent<SpriteRenderer>().enabled = eventData.isEnabled;
         GetComponent<BoxCollider2D>().enabled = eventData.isEnabled;
+        enabled = eventData.isEnabled;
     }
     
     public void OnClick()

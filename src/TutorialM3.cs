@@ -26,6 +26,11 @@ public class TutorialM3 : TutorialBase
 
     private void OnDestroy()
     {
+        if (m_pauseButton)
+        {
+            m_pauseButton.SetActive(true);
+        }
+
         if (m_wasPaused && MatchThemUp.Instance != null)
         {
             MatchThemUp.Instance.UnpauseGameplay();
