@@ -30,8 +30,7 @@ public class GridLayoutFlexibleColumnCount : UIBehaviour
 			float spacing = m_target.spacing.x;
 			// n cells fit while n cells and the n-1 gaps between them fit: width 1000, no padding,
 			// cells 100 and spacing 50 give floor(1050/150)=7.
-			int count = Mathf.Max(m_minColumnCount, (int)Mathf.Floor((m_rt.rect.width - horizontalPadding + spacing) / (m_target.cellSize.x + spacing)));
-			m_target.constraintCount = count;
+			m_target.constraintCount = Mathf.Max(m_minColumnCount, (int)Mathf.Floor((m_rt.rect.width - horizontalPadding + spacing) / (m_target.cellSize.x + spacing)));
 		}
 	}
 

@@ -111,7 +111,8 @@ public class M3Tests
                 var spawned = Names(items).Except(before).Where(n => n != free[0]).ToArray();
                 if (items.childCount == before.Length + 2)
                 {
-                    Assert.Equal("Base0", Id(int.Parse(spawned[0].Split('_')[1]), int.Parse(spawned[0].Split('_')[2])));
+                    var cell = spawned[0].Split('_');
+                    Assert.Equal("Base0", Id(int.Parse(cell[1]), int.Parse(cell[2])));
                 }
                 lastCellTaken |= free.Length == 1 && items.childCount == before.Length + 1;
                 Assert.DoesNotContain("\nM3Item", "\n" + Game.Execute("show"));
