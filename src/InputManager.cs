@@ -143,7 +143,7 @@ public class InputManager : MonoBehaviour
     {
         Ray ray = camera.ScreenPointToRay(screenPos);
         RaycastHit[] hits = Physics.RaycastAll(ray);
-        RaycastHit2D[] hitss = Physics2D.GetRayIntersectionAll(ray);
+        RaycastHit2D[] hits2D = Physics2D.GetRayIntersectionAll(ray);
 
         foreach (RaycastHit hit in hits)
         {
@@ -152,7 +152,7 @@ public class InputManager : MonoBehaviour
                 list.Add(hit.collider.gameObject);
             }
         }
-        foreach (RaycastHit2D hit in hitss)
+        foreach (RaycastHit2D hit in hits2D)
         {
             if (hit.collider != null && !list.Contains(hit.collider.gameObject))
             {

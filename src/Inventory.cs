@@ -121,15 +121,15 @@ public class Inventory : MonoBehaviour
 
 	public bool ConsumeItem(InventoryItemId itemId, int count)
 	{
-		var property = false;
+		var consumed = false;
 		var record = m_items.Find(x => x.item.Id == itemId);
 		if (record != null)
 		{
 			if (record.count >= count)
 			{
-				property = record.item.Consume(count);
+				consumed = record.item.Consume(count);
 
-				if (property)
+				if (consumed)
 				{
 					record.count -= count;
 				}
@@ -140,12 +140,12 @@ public class Inventory : MonoBehaviour
 			}
 
 			OnInventoryChanged();
-			return property;
+			return consumed;
 		}
 		else
 		{
 			OnInventoryChanged();
-			return property;
+			return consumed;
 		}
 	}
 

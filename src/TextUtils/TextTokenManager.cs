@@ -555,20 +555,19 @@ namespace TextUtils
 
 		public TextTokenResolver ResolverForString(string inStr)
 		{
-			TextTokenManager instance = null;
-			TextTokenManager local = null;
+			TextTokenManager localProvider = null;
+			TextTokenManager globalProvider = null;
 			if (s_instance == this)
 			{
-				local = this;
+				globalProvider = this;
 			}
 			else
 			{
-				local = s_instance;
-				instance = this;
+				globalProvider = s_instance;
+				localProvider = this;
 			}
 
-			TextTokenResolver resolver = new TextTokenResolverImpl(instance, local, inStr);
-			return resolver;
+			return new TextTokenResolverImpl(localProvider, globalProvider, inStr);
 		}
 
 		public string ResolveString(string inStr)
