@@ -328,11 +328,11 @@ public class GamePlayer : MonoBehaviour
 
     void SendNotificationMaxLivesRefill()
     {
-        if (this.GetLivesCount() < this.MaxLivesCount)
+        if (GetLivesCount() < MaxLivesCount)
         {
             NotificationManager.SendNotification(
                 LocalizationManager.Instance.GetString("ID_NOTIFY_MAX_LIVES_REFILL", string.Empty).stringValue, 
-                TimeSpan.FromSeconds(this.SecondsToMaxLives()));
+                TimeSpan.FromSeconds(SecondsToMaxLives()));
         }
     }
 

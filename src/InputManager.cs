@@ -84,7 +84,7 @@ public class InputManager : MonoBehaviour
     {
         if (m_instance)
         {
-            Debug.LogError("Attempt to initialize singleton " + this.name + " second time.");
+            Debug.LogError("Attempt to initialize singleton " + name + " second time.");
         }
         else
         {

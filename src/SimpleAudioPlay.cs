@@ -8,18 +8,14 @@ public class SimpleAudioPlay : MonoBehaviour
 {
     private AudioSource m_audioSource;
 
-    public SimpleAudioPlay()
-    {
-    }
-
     private void Start()
     {
         // PlayOneShot needs this set first; before Start runs, the field is null.
-        this.m_audioSource = base.GetComponent<AudioSource>();
+        m_audioSource = GetComponent<AudioSource>();
     }
 
     public void PlayOneShot(AudioClip audioClip)
     {
-        this.m_audioSource.PlayOneShot(audioClip, this.m_audioSource.volume);
+        m_audioSource.PlayOneShot(audioClip, m_audioSource.volume);
     }
 }
