@@ -215,8 +215,7 @@ public class Inventory : MonoBehaviour
 	public string GetJson()
 	{
 		var data = GetJsonData();
-		var json = JsonFx.Json.JsonWriter.Serialize(data);
-		return json;
+		return JsonFx.Json.JsonWriter.Serialize(data);
 	}
 
 	public void SetJson(string json)

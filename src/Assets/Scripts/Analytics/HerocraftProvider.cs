@@ -186,13 +186,12 @@ namespace Assets.Scripts.Analytics
             var episode = location.Episode != null ? (string.IsNullOrEmpty(location.Episode.EnglishName) ? location.Episode.NameTextId : location.Episode.EnglishName) : string.Empty;
             var locationId = string.IsNullOrEmpty(location.LocationEnglishName) ? location.Id : location.LocationEnglishName;
 
-            var parameters = new Dictionary<string, string>
+            return new Dictionary<string, string>
             {
                 {"episode_id", episode},
                 {"location_id", locationId},
                 {"location_number", location.Progress.ToString(CultureInfo.InvariantCulture)}
             };
-            return parameters;
         }
 
         private string ReplaceSeparatorsSymbols(string input)
