@@ -15,7 +15,7 @@ public class CombatActionPanel : MonoBehaviour
 	{
 		while (true)
 		{
-			var ap = (int)CombatManager.Instance.Player.ActionPoints;
+			var ap = CombatManager.Instance.Player.ActionPoints;
 
 			var newTarget = (float)ap/(float)CombatManager.Instance.Player.MaxActionPoints;
 			if (newTarget - m_targetValue > 0.001f)

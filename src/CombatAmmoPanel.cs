@@ -18,7 +18,7 @@ public class CombatAmmoPanel : MonoBehaviour
 
 		while (true)
 		{
-			int val = (int)CombatManager.Instance.Player.Ammo;
+			int val = CombatManager.Instance.Player.Ammo;
 			
 			if (val != lastVal)
 			{

@@ -48,7 +48,7 @@ public class CombatHealthPanel : MonoBehaviour
 
 	private void Start()
     {
-    	OnHealthChanged((int)CombatManager.Instance.Player.Health);
+    	OnHealthChanged(CombatManager.Instance.Player.Health);
     	CombatManager.Instance.Player.HealthChanged += OnHealthChanged;
         CombatManager.Instance.Player.InvulnerabilityTurnsChanged += OnInvulnerabilityTurnsChanged;
         CombatManager.Instance.Player.DamageAbsorbInvulnerability += OnDamageAbsorbInvulnerability;

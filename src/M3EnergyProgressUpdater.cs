@@ -26,6 +26,6 @@ public class M3EnergyProgressUpdater : MonoBehaviour {
 		{
 			return 100;
 		}
-		return MatchThemUp.Instance.EnergyLevel / (float)MatchThemUp.Instance.EnergyBarMaxLevel * 100;
+		return MatchThemUp.Instance.EnergyLevel / MatchThemUp.Instance.EnergyBarMaxLevel * 100;
 	}
 }
