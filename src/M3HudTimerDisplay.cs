@@ -41,8 +41,7 @@ public class M3HudTimerDisplay : MonoBehaviour {
     {
         if (matchTimer && matchTimer.HasTimeout)
         {
-            float time = 0.0f;
-            time = matchTimer.TimeToEnd;
+            float time = matchTimer.TimeToEnd;
             int minutes = Mathf.Max(0, Mathf.FloorToInt(time / 60.0f));
             int seconds = Mathf.Clamp(Mathf.RoundToInt(time % 60.0f), 0, 59);
 

@@ -58,8 +58,7 @@ public class M3ResTextUpdater : MonoBehaviour
             textMeshRes.gameObject.transform.localScale = m_textMeshResStartScale;
             LeanTween.scale(textMeshRes.gameObject, textMeshRes.transform.localScale * m_textMeshResAnimScale, m_textMeshResAnimTime).setLoopPingPong().setRepeat(2);
 
-            string text = value.ToString();
-            textMeshRes.text = text;
+            textMeshRes.text = value.ToString();
             
             if(maxResValue > 0)
             {

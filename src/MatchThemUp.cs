@@ -176,8 +176,7 @@ public class MatchThemUp : MonoBehaviour
             MatchProbabilityParams rootItemProbability = rootItem.GetComponent<MatchProbabilityParams>();
 
             int prefabIndex = (int)rootItemProbability.PrefabId;
-            MatchItemParams itemParams = null;
-            itemParams = itemPrefabs[prefabIndex].GetComponent<MatchItemParams>();
+            MatchItemParams itemParams = itemPrefabs[prefabIndex].GetComponent<MatchItemParams>();
 
             if (itemParams)
             {
@@ -700,8 +699,7 @@ public class MatchThemUp : MonoBehaviour
                         Inventory.Instance.AddItem(lootItems[i].m_item, count);
                         if (collectedItems.ContainsKey(lootItems[i].m_item))
                         {
-                            var currentInvItem = collectedItems;
-                            currentInvItem[lootItems[i].m_item] += count;
+                            collectedItems[lootItems[i].m_item] += count;
                         }
                         else
                         {
@@ -1583,8 +1581,7 @@ public class MatchThemUp : MonoBehaviour
     {
         var prefab = itemPrefabs[(int)prefabId];
         MatchItemParams itemParams = prefab.GetComponent<MatchItemParams>();
-        var icon = InstantiatePrefab(itemParams.Icon ? itemParams.Icon : prefab, position, rotation);
-        return icon;
+        return InstantiatePrefab(itemParams.Icon ? itemParams.Icon : prefab, position, rotation);
     }
     #endregion
 
@@ -1899,9 +1896,8 @@ public class MatchThemUp : MonoBehaviour
 
     public bool CanSelectBonus()
     {
-        bool canSelect = inputState == InputState.InputActiveItem ||
-                         inputState == InputState.InputStateSelectedBonus;
-        return canSelect;
+        return inputState == InputState.InputActiveItem ||
+               inputState == InputState.InputStateSelectedBonus;
     }
 
     private void SpendBonusEnergy(M3BonusType.BonusType bonusType)
