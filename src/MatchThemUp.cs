@@ -70,13 +70,13 @@ public class MatchThemUp : MonoBehaviour
             mapGround = root.transform.FindChild("MapGround").gameObject.GetComponent<TileMapBase>();
         }
 
-        GameObject childGameObject = Instantiate(mapItems.gameObject);
+        GameObject newObjectMapItems = Instantiate(mapItems.gameObject);
         GameObject newObjectMapGround = Instantiate(mapGround.gameObject);
 
-        childGameObject.SetActive(false);
+        newObjectMapItems.SetActive(false);
         newObjectMapGround.SetActive(false);
 
-        startSetMapItems = childGameObject.GetComponent<TileMapBase>();
+        startSetMapItems = newObjectMapItems.GetComponent<TileMapBase>();
         startSetMapGround = newObjectMapGround.GetComponent<TileMapBase>();
 
         if (!mapGroundBack)
