@@ -27,21 +27,21 @@ public class CombatActionPanel : MonoBehaviour
 					m_curValue = t;
 				}, m_curValue, m_targetValue, 0.4f).setOnComplete(() =>
 				{
-					StopScaleHealthSymbol();
+					StopScaleIcon();
 				});
-				StartScaleHealthSymbol();
+				StartScaleIcon();
 			}
 			else if (m_targetValue - newTarget > 0.001f)
 			{
 				m_targetValue = newTarget;
 				LeanTween.cancel(gameObject);
-				StartScaleHealthSymbol();
+				StartScaleIcon();
 				LeanTween.value(gameObject, t =>
 				{
 					m_curValue = t;
 				}, m_curValue, m_targetValue, 0.4f).setOnComplete(() =>
 				{
-					StopScaleHealthSymbol();
+					StopScaleIcon();
 				});
 			}
 			m_fill.localScale = new Vector3(1, m_curValue, 1);
@@ -51,7 +51,7 @@ public class CombatActionPanel : MonoBehaviour
 		}
 	}
 	
-	private void StartScaleHealthSymbol()
+	private void StartScaleIcon()
 	{
 		if (m_scaleIconDesc == null)
 		{
@@ -59,7 +59,7 @@ public class CombatActionPanel : MonoBehaviour
 		}
 	}
 
-	private void StopScaleHealthSymbol()
+	private void StopScaleIcon()
 	{
 		m_scaleIconDesc = null;
 		LeanTween.cancel(m_icon.gameObject);
