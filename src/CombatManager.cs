@@ -345,8 +345,7 @@ public class CombatManager : MonoBehaviour
 	{
 		int count = 0;
 
-		int childCount = m_enemies.transform.childCount;
-		int i = childCount;
+		int i = m_enemies.transform.childCount;
 		while(--i >= 0)
 		{
 			var enemy = m_enemies.transform.GetChild(i).GetComponent<CombatEnemy>();
@@ -360,8 +359,7 @@ public class CombatManager : MonoBehaviour
 	bool IsAllEnemies(Predicate<CombatEnemy> predicate)
 	{
 		bool result = true;
-		int childCount = m_enemies.transform.childCount;
-		int i = childCount;
+		int i = m_enemies.transform.childCount;
 		while(--i >= 0 && result != false)
 		{
 			var enemy = m_enemies.transform.GetChild(i).GetComponent<CombatEnemy>();
@@ -375,8 +373,7 @@ public class CombatManager : MonoBehaviour
 	{
 		T res = initValue;
 
-		int childCount = m_enemies.transform.childCount;
-		int k = childCount;
+		int k = m_enemies.transform.childCount;
 		while(--k >= 0)
 		{
 			var enemy = m_enemies.transform.GetChild(k).GetComponent<CombatEnemy>();
@@ -563,8 +560,7 @@ public class CombatManager : MonoBehaviour
 		{
 			// check is there any enemy commands executing
 			bool ready = true;
-			int childCount = m_enemies.transform.childCount;
-			int j = childCount;
+			int j = m_enemies.transform.childCount;
 			while(--j >= 0)
 			{
 				var enemy = m_enemies.transform.GetChild(j).GetComponent<CombatEnemy>();
