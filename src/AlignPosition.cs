@@ -49,8 +49,8 @@ public class AlignPosition : MonoBehaviour
 			float orthographicSizeX = cam.aspect * orthographicSize;
 
 			Vector3 pos = cam.transform.InverseTransformPoint(transform.position);
-			m_preview.x = (float)pos.x/orthographicSizeX;
-			m_preview.y = (float)pos.y/orthographicSize;
+			m_preview.x = pos.x/orthographicSizeX;
+			m_preview.y = pos.y/orthographicSize;
 		}
 	}
 }

@@ -88,7 +88,7 @@ public class DialogCombatLevelStart : DialogBase
 		m_priceEnergy.color = (energyPrice >= GamePlayer.Instance.Energy) ? Color.red : m_textColorDefault;
 
 		m_progressText.text = "Lv. " + GameProgress.Instance.GetLocationProgress(mapLocation.Index) + "/" + mapLocation.LevelsCount;
-		m_progressBar.fillAmount = (float)GameProgress.Instance.GetLocationProgress(mapLocation.Index) / (float)mapLocation.LevelsCount;
+		m_progressBar.fillAmount = (float)GameProgress.Instance.GetLocationProgress(mapLocation.Index) / mapLocation.LevelsCount;
 
 		Dictionary<CombatEnemy, int> enemyCountDic = new Dictionary<CombatEnemy, int>();
 		foreach(var column in levelParams.m_enemyColumns)

@@ -121,7 +121,7 @@ public class DialogController : MonoBehaviour
             {
                 optionButtons[statement.Value].transform.GetComponentInChildren<TextUtils.TextLocalization>().TextID = statement.Key.text;
             }
-            Transform imageTransform = (Transform)optionButtons[statement.Value].gameObject.transform.FindChild("AnswerImage");
+            Transform imageTransform = optionButtons[statement.Value].gameObject.transform.FindChild("AnswerImage");
 
             if (imageTransform)
             {
@@ -317,7 +317,7 @@ public class DialogController : MonoBehaviour
         {
             opt.gameObject.SetActive(true);
             opt.GetComponentInChildren<TextUtils.TextLocalization>().TextID = string.Empty;
-            Transform imageTransform = (Transform)opt.transform.FindChild("AnswerImage");
+            Transform imageTransform = opt.transform.FindChild("AnswerImage");
 
             if (imageTransform)
             {

@@ -35,10 +35,10 @@ public class DialogGameOffer : DialogBase
       {
         GamePlayer.Instance.Coins += this.OfferInfo.Reward;
 
-        AnalyticsManager.Instance.Herocraft.ResourceEvent(HerocraftProvider.ResourceFlowTypes.Source, this.OfferInfo.GameNameId, GameData.ResourceCurrencies.Coins, (int)this.OfferInfo.Reward);
+        AnalyticsManager.Instance.Herocraft.ResourceEvent(HerocraftProvider.ResourceFlowTypes.Source, this.OfferInfo.GameNameId, GameData.ResourceCurrencies.Coins, this.OfferInfo.Reward);
         AnalyticsManager.Instance.GameAnalytics.ResourceEvent(
             GameAnalyticsSDK.GA_Resource.GAResourceFlowType.GAResourceFlowTypeSource,
-            GameData.ResourceCurrencies.Coins, (int)this.OfferInfo.Reward,
+            GameData.ResourceCurrencies.Coins, this.OfferInfo.Reward,
             GameData.ResourceItemTypes.All,
             this.OfferInfo.GameNameId);
 

@@ -110,7 +110,7 @@ public class EpisodeSelection : MonoBehaviour
         var autoOfferDialog = (DialogIapAutoOffer)DialogManager.Instance.GetDialog<DialogBuyStarterPack>();
         if (!autoOfferDialog.CanOpen)
         {
-            autoOfferDialog = (DialogIapAutoOffer)DialogManager.Instance.GetDialog<DialogBuyGift>();
+            autoOfferDialog = DialogManager.Instance.GetDialog<DialogBuyGift>();
         }
 
         m_dailyBonusesButton.gameObject.SetActive(dailyBonusDialog.CanOpen);

@@ -70,7 +70,7 @@ public class MapButton : MonoBehaviour
             prog = m_building.Progress;
 
         m_textLevelsCompleted.text = prog.ToString() + "/";
-        m_imageLevelsProgress.fillAmount = (float)prog/(float)m_building.LevelsCount;
+        m_imageLevelsProgress.fillAmount = (float)prog/m_building.LevelsCount;
         
         // Set complete mark
         m_imageCompletedMark.enabled = m_building.IsCompleted;

@@ -94,7 +94,7 @@ public class MapHudItemsPanel : MonoBehaviour
             {
                 FoodItem foodItem = record.item.GetComponent<FoodItem>();
 
-                var itemObj = Instantiate(m_itemPrefab, content.position, Quaternion.identity) as GameObject;
+                var itemObj = Instantiate(m_itemPrefab, content.position, Quaternion.identity);
                 itemObj.name = record.item.name;
                 RectTransform rectTransform = itemObj.GetComponent<RectTransform>();
                 rectTransform.SetParent(content);
