@@ -136,9 +136,7 @@ public class DialogManager : MonoBehaviour
         // at depth 0 and 1, depth 1 wins. Returns null if no camera draws that layer.
         int uiLayerMask = LayerMask.GetMask("UI");
 
-        var camera = Camera.allCameras.Where(x => (x.cullingMask & uiLayerMask) != 0).OrderByDescending(x => x.depth).FirstOrDefault();
-
-        return camera;
+        return Camera.allCameras.Where(x => (x.cullingMask & uiLayerMask) != 0).OrderByDescending(x => x.depth).FirstOrDefault();
     }
 
     public void ToggleDebugPanel()

@@ -38,8 +38,7 @@ public class MessageFader : MonoBehaviour
             guiText.color = color;
             SetChildrenColor(shadowColor);
 
-            Vector2 vel = m_velocity;
-            transform.position += (Vector3)vel * Time.deltaTime;
+            transform.position += (Vector3)m_velocity * Time.deltaTime;
 
             yield return null;
         }
