@@ -228,16 +228,16 @@ public class DialogBuyGift : DialogIapAutoOffer
 			{
 				m_freeGiftTitleTextLoc.TextID = "ID_FREE_GIFT_AVAILABLE";
 				m_freeGiftTimer.text = string.Empty;
-				m_randomGiftsControls[0].PriceText.text = TextUtils.LocalizationManager.Instance.GetString("ID_FREE_GIFT_GET").stringValue;
-				m_randomGiftsControls[0].PriceIcon.gameObject.SetActive(false);
+				m_randomGiftsControls[c_freeGiftNum].PriceText.text = TextUtils.LocalizationManager.Instance.GetString("ID_FREE_GIFT_GET").stringValue;
+				m_randomGiftsControls[c_freeGiftNum].PriceIcon.gameObject.SetActive(false);
 			}
 			else
 			{
 				m_freeGiftTitleTextLoc.TextID = "ID_FREE_GIFT_TIME_LEFT";
 				TimeSpan time = FreeGiftTimeLeft;
 				m_freeGiftTimer.text = string.Format("{0}:{1}:{2}", time.Hours, time.Minutes.ToString("00"), time.Seconds.ToString("00"));
-				m_randomGiftsControls[0].PriceText.text = m_freeGift.Price.ToString();
-				m_randomGiftsControls[0].PriceIcon.gameObject.SetActive(true);
+				m_randomGiftsControls[c_freeGiftNum].PriceText.text = m_freeGift.Price.ToString();
+				m_randomGiftsControls[c_freeGiftNum].PriceIcon.gameObject.SetActive(true);
 			}
 			yield return wait;
 		}
