@@ -71,9 +71,9 @@ public class DialogM3LevelStart : DialogBase
     var ts = TimeSpan.FromSeconds(m3LevelParams.timeLimit);
     this.m_timeText.text = ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
 
-    int floorIndex = mapLocation.GetNextLevelBasePrice();
-    int priceEnergy = GamePlayer.Instance.CharacterParams.GetStartLevelEnergyPrice(floorIndex);
-    int priceFullness = GamePlayer.Instance.CharacterParams.GetStartLevelFullnessPrice(floorIndex);
+    int basePrice = mapLocation.GetNextLevelBasePrice();
+    int priceEnergy = GamePlayer.Instance.CharacterParams.GetStartLevelEnergyPrice(basePrice);
+    int priceFullness = GamePlayer.Instance.CharacterParams.GetStartLevelFullnessPrice(basePrice);
 
     this.m_priceFood.text = "-" + priceFullness;
     this.m_priceFood.color = priceFullness >= (int)GamePlayer.Instance.Fullness ? Color.red : this.m_textColorDefault;

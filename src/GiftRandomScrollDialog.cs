@@ -330,8 +330,8 @@ public class GiftRandomScrollDialog : DialogBase
 			m_isFreeOpen = false;
 			price = 0;
 			productId = m_currentGift.ProductId + "_free";
-			var dt = DialogManager.Instance.GetDialog<DialogBuyGift>();
-			dt.FreeGiftLastOpen = UnbiasedTimeProvider.Now;
+			var dialogBuyGift = DialogManager.Instance.GetDialog<DialogBuyGift>();
+			dialogBuyGift.FreeGiftLastOpen = UnbiasedTimeProvider.Now;
 		}
 		GamePlayer.Instance.Coins -= price;
 		

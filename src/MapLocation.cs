@@ -237,10 +237,10 @@ public class MapLocation : MonoBehaviour {
     {
 		int baseLevelPrice = GetNextLevelBasePrice();
 
-		int priceForStart = GamePlayer.Instance.CharacterParams.GetStartLevelEnergyPrice(baseLevelPrice);
-		int priceForStartEnergy = GamePlayer.Instance.CharacterParams.GetStartLevelFullnessPrice(baseLevelPrice);
+		int priceForStartEnergy = GamePlayer.Instance.CharacterParams.GetStartLevelEnergyPrice(baseLevelPrice);
+		int priceForStartFullness = GamePlayer.Instance.CharacterParams.GetStartLevelFullnessPrice(baseLevelPrice);
 
-		return priceForStart < GamePlayer.Instance.Energy && priceForStartEnergy < GamePlayer.Instance.Fullness && GamePlayer.Instance.GetLivesCount() > 0 && GamePlayer.Instance.Health > 0;
+		return priceForStartEnergy < GamePlayer.Instance.Energy && priceForStartFullness < GamePlayer.Instance.Fullness && GamePlayer.Instance.GetLivesCount() > 0 && GamePlayer.Instance.Health > 0;
 	}
 
 	M3Level GetNextM3LevelParams()

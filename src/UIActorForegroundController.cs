@@ -55,7 +55,7 @@ public class UIActorForegroundController : MonoBehaviour
 	{
 		GameObject actorGO = m_actors[actorName];
 
-		GameObject topGO = FindTopSiblingIndex();
+		GameObject topGO = FindTopActor();
 		setColor(actorGO.transform, foregroundColor);
 
 		if (actorGO.Equals(topGO))
@@ -68,17 +68,17 @@ public class UIActorForegroundController : MonoBehaviour
 		setColor(topGO.transform, backgroundColor);
 	}
 	
-	private GameObject FindTopSiblingIndex()
+	private GameObject FindTopActor()
 	{	
-		GameObject topSiblingIndex = m_actors.FirstOrDefault().Value;
+		GameObject topActor = m_actors.FirstOrDefault().Value;
 		foreach (GameObject actor in m_actors.Values)
 		{
-			if (actor.transform.GetSiblingIndex() > topSiblingIndex.transform.GetSiblingIndex())
+			if (actor.transform.GetSiblingIndex() > topActor.transform.GetSiblingIndex())
 			{
-				topSiblingIndex = actor;
+				topActor = actor;
 			}
 		}
-		return topSiblingIndex;
+		return topActor;
 	}
 
 	public void AllToBackground()
